@@ -1,0 +1,8 @@
+namespace Calranex.Integration.Common {
+
+    public enum LogLevels {
+        INFO,
+        DEBUG,
+        ERROR,
+    }
+}
