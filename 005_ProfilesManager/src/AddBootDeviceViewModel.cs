@@ -777,7 +777,7 @@ private void CloseWindow(object parameter)
                     {
                         errorMsg = String.Format("{0} Already Exists", PropertyName);
                     }
-                    else if (!Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootHdd.NameMeta.Restriction, Name, ref errorMsg))
+                    else if (!Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootHdd.NameMeta.Restriction, Name, out errorMsg))
                     {
                         errorMsg = "Not a Valid Value. Can only contain alphanumerics, hyphen and underscore(in between)";
                     }
@@ -819,11 +819,11 @@ private void CloseWindow(object parameter)
                     }
                     if (_bootDevice == EnumPrecisionBootDevice.PXE)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPxe.PortMeta.Restriction, Port, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPxe.PortMeta.Restriction, Port, out errorMsg);
                     }
                     else if (_bootDevice == EnumPrecisionBootDevice.ISCSI)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootIscsi.PortMeta.Restriction, Port, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootIscsi.PortMeta.Restriction, Port, out errorMsg);
                     }
                     break;
                 case "Slot":
@@ -833,19 +833,19 @@ private void CloseWindow(object parameter)
                     }
                     if (_bootDevice == EnumPrecisionBootDevice.HDD)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootHdd.SlotMeta.Restriction, Slot, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootHdd.SlotMeta.Restriction, Slot, out errorMsg);
                     }
                     else if (_bootDevice == EnumPrecisionBootDevice.PXE)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPxe.SlotMeta.Restriction, Slot, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPxe.SlotMeta.Restriction, Slot, out errorMsg);
                     }
                     else if (_bootDevice == EnumPrecisionBootDevice.SAN)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootSan.SlotMeta.Restriction, Slot, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootSan.SlotMeta.Restriction, Slot, out errorMsg);
                     }
                     else if (_bootDevice == EnumPrecisionBootDevice.ISCSI)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootIscsi.SlotMeta.Restriction, Slot, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootIscsi.SlotMeta.Restriction, Slot, out errorMsg);
                     }
                     break;
                 case "LUN":
@@ -855,11 +855,11 @@ private void CloseWindow(object parameter)
                     }
                     if (_bootDevice == EnumPrecisionBootDevice.SAN)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootSan.LunMeta.Restriction, LUN, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootSan.LunMeta.Restriction, LUN, out errorMsg);
                     }
                     else if (_bootDevice == EnumPrecisionBootDevice.PchStorage)
                     {
-                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPchStorage.LunMeta.Restriction, LUN, ref errorMsg);
+                        Calranex.Integration.Common.Utilities.ValidatePropertyValue(Calranex.Imc.LsbootPchStorage.LunMeta.Restriction, LUN, out errorMsg);
                     }
                     break;
             }

@@ -29,6 +29,7 @@ using Ionic.Zip;
 using System.Diagnostics.Eventing.Reader;
 using DiscUtils;
 using DiscUtils.Iso9660;
+using DiscUtils.Streams;
 using System.Globalization;
 
 namespace Calranex.Integration.Common
@@ -813,6 +814,11 @@ namespace Calranex.Integration.Common
                     errorThread.Start(process.StandardError);
                 }
                 bool isExited = process.WaitForExit(timeoutSeconds * 1000);
+                if (isExited && !bWindowedMode)
+                {
+                    outputThread.Join();
+                    errorThread.Join();
+                }
 
                 stdOutput += strOutput;
 
@@ -1636,8 +1642,9 @@ namespace Calranex.Integration.Common
             return Convert.ToInt64(ipTag);
         }
 
-        public static bool ValidatePropertyValue(UcsPropertyRestriction restriction, string input, ref string error)
+        public static bool ValidatePropertyValue(UcsPropertyRestriction restriction, string input, out string error)
         {
+            error = string.Empty;
             if (string.IsNullOrEmpty(input))
             {
                 error = "Value is Empty";
@@ -1742,7 +1749,7 @@ namespace Calranex.Integration.Common
                 StringBuilder sb = new StringBuilder();
                 byte[] buffer = BitConverter.GetBytes(MacWwnWwp);
                 PhysicalAddress physicalAddress = new PhysicalAddress(buffer);
-                string physicaladdressstring = pooltype == ConfigurationPoolType.Mac
+                string physicaladdressstring = pooltype == ConfigurationPoolType.MacPool
                                                    ? physicalAddress.ToString().Substring(0, MacLength)
                                                    : physicalAddress.ToString().Substring(0, WwnWwpLength);
 

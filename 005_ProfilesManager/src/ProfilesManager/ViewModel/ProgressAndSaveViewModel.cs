@@ -175,7 +175,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
                 if (_profileNames == null)
                 {
                     firmwareUpdateProfileList = new List<CalranexConfigurationProfile>();
-                    firmwareUpdateProfileList = ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.FIRMWARE_UPDATE);
+                    firmwareUpdateProfileList = ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.FirmwareUpgradeRule);
                 }
                 else
                     return _profileNames;

@@ -315,7 +315,7 @@ public class BiosConfigurationViewModel : NotifyPropertyChanged, IDataErrorInfo
 
                 if (_biosProfileList == null)
                 {
-                    _biosProfileList = ProfileManager.Model.ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.BIOS);
+                    _biosProfileList = ProfileManager.Model.ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.BIOSRule);
 
                 }
                 if (_biosProfileList == null || _biosProfileList.Count == 0)

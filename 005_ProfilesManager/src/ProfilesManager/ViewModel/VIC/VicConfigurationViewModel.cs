@@ -81,7 +81,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             get
             {
                 if (_vicProfileList == null)
-                { _vicProfileList = ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.VICADAPTER); }
+                { _vicProfileList = ExecutionContextData.Instance.CMWrapper.GetConfigurationProfileListByProfileType(ConfigurationProfileType.VicAdapter); }
                 if (_vicProfileList == null || _vicProfileList.Count == 0)
                 { return new ObservableCollection<string>();}
 
@@ -1130,7 +1130,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                     break;
                 case "numOfVMFexIfs":
                     if(vntagMode)
-                    Utilities.ValidatePropertyValue(AdaptorGenProfile.NumOfVMFexIfsMeta.Restriction, numOfVMFexIfs, ref ErrorMessage);
+                    Utilities.ValidatePropertyValue(AdaptorGenProfile.NumOfVMFexIfsMeta.Restriction, numOfVMFexIfs, out ErrorMessage);
                     break;
                 case "SelectedvNicMacPool":
                     if (IsvNicMacAuto) break;
@@ -1228,7 +1228,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             {
                 if (_macPools == null)
                 {
-                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.MAC);
+                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.MacPool);
                     if (PoolList != null && PoolList.Count > 0)
                     {
                         _macPools = new ObservableCollection<CalranexConfigurationPool>(PoolList);
@@ -1472,7 +1472,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             {
                 if (_wwnpools == null)
                 {
-                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.WWNN);
+                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.WwnnPool);
                     if (PoolList != null && PoolList.Count > 0)
                     {
                         _wwnpools = new ObservableCollection<CalranexConfigurationPool>(PoolList);
@@ -1552,7 +1552,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             {
                 if (_wwpnpools == null)
                 {
-                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.WWPN);
+                    List<CalranexConfigurationPool> PoolList = ExecutionContextData.Instance.CMWrapper.GetConfigurationPoolByPoolType(ConfigurationPoolType.WwpnPool);
                     if (PoolList != null && PoolList.Count > 0)
                     {
                         _wwpnpools = new ObservableCollection<CalranexConfigurationPool>(PoolList);
@@ -1675,7 +1675,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
         void CreateWwnnPool(object Parameter)
         {
             CommonPoolView view = new CommonPoolView();
-            WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WWNN, new ObservableCollection<string>(WwnPoolsList.Select(d => d.Name)), ExecutionContextData.Instance.ConnectionManager);
+            WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WwnnPool, new ObservableCollection<string>(WwnPoolsList.Select(d => d.Name)), ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
             if (view.ShowDialog().HasValue && vm.IsOkToSave())
@@ -1689,7 +1689,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
         void CreateWwpnPool(object Parameter)
         {
             CommonPoolView view = new CommonPoolView();
-            WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WWPN, new ObservableCollection<string>(WwpPoolsList.Select(d => d.Name)),ExecutionContextData.Instance.ConnectionManager);
+            WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WwpnPool, new ObservableCollection<string>(WwpPoolsList.Select(d => d.Name)),ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
             if (view.ShowDialog().HasValue && vm.IsOkToSave())

@@ -152,7 +152,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                     {
                         error = String.Format(Resources.CannotBeEmpty, propertyName);
                     }
-                    else if (!Utilities.ValidatePropertyValue(_pooltype == ConfigurationPoolType.WwnnPool ? WwnnMeta.Restriction : WwpnMeta.Restriction, this.From, ref error))
+                    else if (!Utilities.ValidatePropertyValue(_pooltype == ConfigurationPoolType.WwnnPool ? WwnnMeta.Restriction : WwpnMeta.Restriction, this.From, out error))
                     {
                         error = "Not a valid value.";
                     }

@@ -209,7 +209,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                     }
                     else
                     {
-                        if (!Utilities.ValidatePropertyValue(ExtMaskMeta.Restriction, SubnetMask.Replace(" ", ""), ref error))
+                        if (!Utilities.ValidatePropertyValue(ExtMaskMeta.Restriction, SubnetMask.Replace(" ", ""), out error))
                         {
                             error = Resources.EnterAValidIPAddress;
                         }

@@ -227,7 +227,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
                     {
                         _error = string.Format(Resources.CannotBeEmpty, propertyName);                        
                     }
-                    else if (!Utilities.ValidatePropertyValue(AaaUser.PwdMeta.Restriction, NewPassword, ref errMsg))
+                    else if (!Utilities.ValidatePropertyValue(AaaUser.PwdMeta.Restriction, NewPassword, out errMsg))
                     {
                         _error = Resources.EnteredValueIsIncorrect;
                     }

@@ -290,7 +290,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
                      {
                          _error = string.Format(Resources.CannotBeEmpty, propertyName);
                      }
-                     else if (AdminState && !Utilities.ValidatePropertyValue(CommSnmpTrap.PortMeta.Restriction, Port, ref _error))
+                     else if (AdminState && !Utilities.ValidatePropertyValue(CommSnmpTrap.PortMeta.Restriction, Port, out _error))
                      {
                          _error = Resources.EnteredValueIsIncorrect;
                      }

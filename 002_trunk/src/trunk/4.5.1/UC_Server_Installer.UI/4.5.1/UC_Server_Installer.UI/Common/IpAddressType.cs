@@ -6,6 +6,7 @@ namespace Calranex.Integration.Common {
         IpAddressRange = 4,
         None = 5,
         SingleAddress = 6,
-        MultiIpAddressRange = 7
+        MultiIpAddressRange = 7,
+        V4 = LastDigitRange
     }
 }
