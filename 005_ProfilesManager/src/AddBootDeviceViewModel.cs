@@ -12,12 +12,12 @@ using Calranex.Integration.Common;
 using System.Windows.Controls;
 using Calranex.Imc;
 using Calranex.Integration.ProfilesManager.Properties;
-using Calranex.Imc.LsbootHdd;
-using Calranex.Imc.LsbootUsb;
-using Calranex.Imc.LsbootVMedia;
-using Calranex.Imc.LsbootSan;
-using Calranex.Imc.LsbootIscsi;
-using Calranex.Imc.LsbootPxe;
+using static Calranex.Imc.LsbootHdd;
+using static Calranex.Imc.LsbootUsb;
+using static Calranex.Imc.LsbootVMedia;
+using static Calranex.Imc.LsbootSan;
+using static Calranex.Imc.LsbootIscsi;
+using static Calranex.Imc.LsbootPxe;
 
 namespace Calranex.Integration.ProfilesManager.ViewModel.BIOS
 {

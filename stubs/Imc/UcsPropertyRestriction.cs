@@ -1,5 +1,6 @@
 // Stand-in for the maker's IMC client SDK (namespace Calranex.Imc), written from its callers in this product.
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace Calranex.Imc
 {
@@ -12,10 +13,65 @@ namespace Calranex.Imc
 
         public int? MaxLength { get; set; }
 
-        public List<string> ValueSet { get; set; }
+        public ReadOnlyCollection<string> ValueSet { get; set; }
 
         public string Pattern { get; set; }
 
-        public List<string> Range { get; set; }
+        public ReadOnlyCollection<string> Range { get; set; }
+    }
+
+    /// <summary>
+    /// A restriction to a set of values.
+    /// </summary>
+    public class SetRestriction : UcsPropertyRestriction
+    {
+        public SetRestriction(params string[] values)
+        {
+            ValueSet = new ReadOnlyCollection<string>(new List<string>(values));
+        }
+    }
+
+    /// <summary>
+    /// The metadata of one property of a managed-object class.
+    /// </summary>
+    public class PropertyMeta
+    {
+        public PropertyMeta(UcsPropertyRestriction restriction)
+        {
+            Restriction = restriction;
+        }
+
+        public UcsPropertyRestriction Restriction { get; private set; }
+
+        /// <summary>A property that takes one of the given values.</summary>
+        public static PropertyMeta Set(params string[] values)
+        {
+            return new PropertyMeta(new SetRestriction(values));
+        }
+
+        /// <summary>A property whose value matches a pattern, within a length.</summary>
+        public static PropertyMeta Text(string pattern, int? minLength, int? maxLength)
+        {
+            return new PropertyMeta(new UcsPropertyRestriction { Pattern = pattern, MinLength = minLength, MaxLength = maxLength });
+        }
+
+        /// <summary>A numeric property within the given ranges ("min-max").</summary>
+        public static PropertyMeta Ranges(params string[] ranges)
+        {
+            return new PropertyMeta(new UcsPropertyRestriction { Range = new ReadOnlyCollection<string>(new List<string>(ranges)) });
+        }
+    }
+
+    /// <summary>
+    /// The metadata of a managed-object class: its relative name.
+    /// </summary>
+    public class ClassMeta
+    {
+        public ClassMeta(string rn)
+        {
+            Rn = rn;
+        }
+
+        public string Rn { get; private set; }
     }
 }

@@ -92,7 +92,7 @@ namespace Calranex.Integration.Tests
         public void PropertyValuesAreCheckedAgainstRestrictions()
         {
             string error;
-            UcsPropertyRestriction valueSet = new UcsPropertyRestriction { ValueSet = new List<string> { "enabled", "disabled" } };
+            UcsPropertyRestriction valueSet = new UcsPropertyRestriction { ValueSet = new List<string> { "enabled", "disabled" }.AsReadOnly() };
             Assert.True(Utilities.ValidatePropertyValue(valueSet, "enabled", out error));
             Assert.False(Utilities.ValidatePropertyValue(valueSet, "maybe", out error));
             Assert.Equal("Not a valid value.", error);
@@ -103,7 +103,7 @@ namespace Calranex.Integration.Tests
             Assert.False(Utilities.ValidatePropertyValue(pattern, "", out error));
             Assert.Equal("Value is Empty", error);
 
-            UcsPropertyRestriction range = new UcsPropertyRestriction { Range = new List<string> { "1-4094" } };
+            UcsPropertyRestriction range = new UcsPropertyRestriction { Range = new List<string> { "1-4094" }.AsReadOnly() };
             Assert.True(Utilities.ValidatePropertyValue(range, "100", out error));
             Assert.False(Utilities.ValidatePropertyValue(range, "5000", out error));
             Assert.False(Utilities.ValidatePropertyValue(range, "abc", out error));

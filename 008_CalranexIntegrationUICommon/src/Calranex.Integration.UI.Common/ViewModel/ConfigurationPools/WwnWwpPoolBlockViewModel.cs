@@ -2,7 +2,7 @@ using Calranex.Integration.Common;
 using Calranex.Integration.Types;
 using Calranex.Integration.UI.Common.Command;
 using Calranex.Integration.UI.Common.Properties;
-using Calranex.Imc.AdaptorHostFcIf;
+using static Calranex.Imc.AdaptorHostFcIf;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Calranex.Integration.Common;
 using Calranex.Integration.Types;
-using Calranex.Imc.MgmtIf;
+using static Calranex.Imc.MgmtIf;
 using Calranex.Integration.UI.Common.Command;
 using System.Windows;
 using Calranex.Integration.UI.Common.PoolData;

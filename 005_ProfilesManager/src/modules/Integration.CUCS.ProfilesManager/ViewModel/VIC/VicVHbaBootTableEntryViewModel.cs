@@ -9,7 +9,6 @@ using Calranex.Integration.UI.Common.Command;
 using System.Windows.Input;
 using System.Windows.Controls;
 using Calranex.Imc;
-using Calranex.Imc.AdaptorHosteth;
 
 using System.Text.RegularExpressions;
 

@@ -1,5 +1,4 @@
 using Calranex.Imc;
-using Calranex.Imc.AdaptorHosteth;
 using Calranex.Integration.ProfilesManager.View.VIC;
 using Calranex.Integration.Types;
 using Calranex.Integration.UI.Common.Command;

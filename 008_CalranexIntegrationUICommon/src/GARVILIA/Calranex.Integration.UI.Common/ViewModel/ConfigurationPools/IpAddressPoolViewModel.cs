@@ -8,7 +8,7 @@ using Calranex.Integration.UI.Common.PoolData;
 using System.Text.RegularExpressions;
 using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using System.Windows;
-using Calranex.Imc.MgmtIf;
+using static Calranex.Imc.MgmtIf;
 using Calranex.Integration.UI.Common.Command;
 using System.IO;
 using Calranex.Integration.UI.Common.View.ConfigurationPools;

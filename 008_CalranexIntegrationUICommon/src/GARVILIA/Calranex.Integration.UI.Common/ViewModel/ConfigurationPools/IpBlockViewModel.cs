@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using Calranex.Integration.Common;
 using Calranex.Integration.Types;
-using Calranex.Imc.MgmtIf;
+using static Calranex.Imc.MgmtIf;
 using Calranex.Integration.UI.Common.Command;
 using System.Collections.ObjectModel;
 using Calranex.Integration.UI.Common.Properties;
