@@ -948,7 +948,7 @@ namespace Calranex.Integration.Common
                     string.Format(
                         "inputXML=<?xml version=\"1.0\" encoding=\"UTF-8\"?><locator><input><mdfConcept id=\"{0}\" name=\"Calranex UCS Request\"></mdfConcept></input></locator>", serverID);
 
-                WebRequest request = WebRequest.Create("https://software.vendor.example/cgi-bin/front.x/ida/locator/locator.pl");
+                WebRequest request = WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["SoftwareSiteLocatorUrl"] ?? "https://software.vendor.example/cgi-bin/front.x/ida/locator/locator.pl");
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Timeout = 60000;
