@@ -163,7 +163,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                 case "From":
                     if (string.IsNullOrEmpty (From))
                         error = string.Format (Resources.CannotBeEmpty, propertyName);
-                    else if (!Utilities.ValidatePropertyValue (Calranex.Imc.AdaptorHostEthIf.MacMeta.Restriction, From, ref error))
+                    else if (!Utilities.ValidatePropertyValue (Calranex.Imc.AdaptorHostEthIf.MacMeta.Restriction, From, out error))
                         error = "Not a valid value.";
                     else if (itemAlreadyExistsinPool (From))
                         error = "From Mac Address already exists in current pool.";
@@ -179,9 +179,9 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                             error = "Not a valid value.";
                         else
                         {
-                            if (size <= 0 || size >= 1000)
+                            if (size <= 0 || size > 1000)
                                 error = "Value out of range. Value must be between 1-1000.";
-                            if (itemAlreadyExistsinPool (Utilities.ConvertLongToMacWwnWwpValue (Utilities.ConvertMacWwnWwpValueToLong (From) + Convert.ToInt32 (Size), ConfigurationPoolType.MacPool)))
+                            if (itemAlreadyExistsinPool (Utilities.ConvertLongToMacWwnWwpValue (Utilities.ConvertMacWwnWwpValueToLong (From) + Convert.ToInt32 (Size) - 1, ConfigurationPoolType.MacPool)))
                                 error = "Mac Addresses already exists in current pool.";
                         }
                     }

@@ -32,7 +32,7 @@ namespace Calranex.Integration.UI.Common.Command
 			}
 		}
 
-		public CustomCommand(Action execute, bool canExecute = false)
+		public CustomCommand(Action execute, bool canExecute = true)
 			: this((Action<object>)delegate
 			{
 				execute();
@@ -40,7 +40,7 @@ namespace Calranex.Integration.UI.Common.Command
 		{
 		}
 
-		public CustomCommand(Action<object> execute, bool canExecute = false)
+		public CustomCommand(Action<object> execute, bool canExecute = true)
 		{
 			_execute = execute;
 			this.canExecute = canExecute;

@@ -136,6 +136,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
         {
             get
             {
+                _configPool.PoolType = ConfigurationPoolType.IpPool;
                 _configPool.PoolData = Utilities.Serialize(Pool);
                 _configPool.ExtraData = GetTotalIpAddressesInPool();
                 _configPool.FreeItems = new List<string>();

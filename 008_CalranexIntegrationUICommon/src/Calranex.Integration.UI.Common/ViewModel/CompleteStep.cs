@@ -1,0 +1,14 @@
+using System;
+
+namespace Calranex.Integration.UI.Common.ViewModel
+{
+    /// <summary>
+    /// One page of a wizard: its view model and the type of the view that shows it.
+    /// </summary>
+    public class CompleteStep
+    {
+        public WizardControlViewModelBase ViewModel { get; set; }
+
+        public Type ViewType { get; set; }
+    }
+}
