@@ -8,7 +8,6 @@ using Calranex.Integration.Common;
 using System.Management;
 using Calranex.Integration.ConfigurationManager.Properties;
 using System.IO;
-using sccmclictr.automation;
 using System.Xml;
 using System.Threading;
 using System.Collections.ObjectModel;
