@@ -328,7 +328,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 else if (sourceInf.Extension.ToLowerInvariant().EndsWith("oem"))
                 {
 
-                    System.Xml.XmlNode nameNode = GetXmlNode(sourceFileInfo, "//Key[translate(@Name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz') ='inf' and contains(translate(@value, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz') ,'" + sourceInf.Name.ToLowerInvariant() + "']");
+                    System.Xml.XmlNode nameNode = GetXmlNode(sourceFileInfo, "//Key[translate(@Name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz') ='inf' and contains(translate(@Value, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz') ,'" + sourceInf.Name.ToLowerInvariant() + "')]");
                     if (nameNode != null)
                     {
                         catalogFileInfoNode =
@@ -484,7 +484,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 {
                     List<string> usage = GetPackagesContainingDriver(connection, driverId);
 
-                    if (usage.Count > 0)
+                    if (usage != null && usage.Count > 0)
                     {
                         LogLine(LogFile, "This driver is still associated with one or more packages. Not deleting the driver.", DebugEnabled);
                         return true;
@@ -492,7 +492,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                     List<string> bootImages = GetBootImagesContainingDriver(connection, driverId);
 
-                    if (bootImages.Count > 0)
+                    if (bootImages != null && bootImages.Count > 0)
                     {
                         LogLine(LogFile, "This driver is still associated with one or more packages. Not deleting the driver.", DebugEnabled);
                         return true;

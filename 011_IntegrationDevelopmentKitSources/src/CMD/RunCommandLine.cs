@@ -42,6 +42,13 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 throw new ArgumentException("RunExe: File name to run (" + exeName + ") was not found. Cannot continue.");
             }
 
+            // Backslash paths are mapped by MONO_IOMAP for file calls but not when a process is started
+            if (Path.DirectorySeparatorChar != '\\')
+            {
+                exeName = exeName.Replace('\\', Path.DirectorySeparatorChar);
+                workingDirectory = workingDirectory.Replace('\\', Path.DirectorySeparatorChar);
+            }
+
             bool showProcessWindow = false;
 
             Process processToLaunch = new Process();

@@ -9,14 +9,6 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 {
     public partial class SccmObjectInstaller
     {
-        public const string LOGFILENAME = "_Installer.log";
-        public const string SECONDARYLOGFILE = "_InstallerDebug.log";
-
-        public System.Text.StringBuilder LogString { get; set; }
-        public InstallerStatus Status { get; set; }
-        public string LogDir { get; set; }
-        public static StreamWriter LogFile { get; set; }
-
         private void WriteLog(string message)
         {
             try

@@ -115,7 +115,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                             // It already exists - nothing to do
                             WriteLog("Cannot create a new node - the node for this DialogId already exists. (non-fatal)");
                             // return success, because this is expected in repair installs
-                            return InstallerReturnValue.Success;
+                            continue;
                         }
 
                         // Get a reference to the AllDialogsHelpInfo node
@@ -147,19 +147,19 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         sw.Write(xmlCmAdminUIInfo.OuterXml);
                         sw.Close();
 
-                        return InstallerReturnValue.Success;
+                        continue;
                     }
                     else if (0 == string.Compare(actionToUse, "Delete", StringComparison.OrdinalIgnoreCase))
                     {
-                        WriteLog("Attempting to delete an element in the XML file - //HelpInfo[/DialogID='" + className + "']");
+                        WriteLog("Attempting to delete an element in the XML file - //HelpInfo[DialogID='" + className + "']");
 
-                        XmlNode helpNode = IntegrationKitUtilities.GetXmlNode(xmlCmAdminUIInfo, "//HelpInfo[/DialogID='" + className + "']");
+                        XmlNode helpNode = IntegrationKitUtilities.GetXmlNode(xmlCmAdminUIInfo, "//HelpInfo[DialogID='" + className + "']");
 
                         if (null == helpNode)
                         {
                             WriteLog("Cannot delete the node - the node for this DialogId does not exist. (non-fatal)");
                             // return success, because this is expected in repair installs
-                            return InstallerReturnValue.Success;
+                            continue;
                         }
 
                         // Get a reference to the AllDialogsHelpInfo node
@@ -179,12 +179,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         sw.Write(xmlCmAdminUIInfo.OuterXml);
                         sw.Close();
 
-                        return InstallerReturnValue.Success;
+                        continue;
                     }
                     else if (0 == string.Compare(actionToUse, "Update", StringComparison.OrdinalIgnoreCase))
                     {
-                        WriteLog("Attempting to modify an existing element in the XML file - //HelpInfo[/DialogID='" + className + "']");
-                        XmlNode helpNode = IntegrationKitUtilities.GetXmlNode(xmlCmAdminUIInfo, "//HelpInfo[/DialogID='" + className + "']");
+                        WriteLog("Attempting to modify an existing element in the XML file - //HelpInfo[DialogID='" + className + "']");
+                        XmlNode helpNode = IntegrationKitUtilities.GetXmlNode(xmlCmAdminUIInfo, "//HelpInfo[DialogID='" + className + "']");
 
                         if (null == helpNode)
                         {
@@ -192,7 +192,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                             return InstallerReturnValue.Error;
                         }
 
-                        XmlNode helpIDNode = IntegrationKitUtilities.GetXmlNode(helpNode.ParentNode, @"/HelpID");
+                        XmlNode helpIDNode = IntegrationKitUtilities.GetXmlNode(helpNode, @"./HelpID");
                         helpIDNode.InnerText = helpId;
 
                         // Save the modified document
@@ -202,10 +202,14 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         sw.Write(xmlCmAdminUIInfo.OuterXml);
                         sw.Close();
 
-                        return InstallerReturnValue.Success;
+                        continue;
+                    }
+                    else
+                    {
+                        return InstallerReturnValue.Error;
                     }
                 }
-                return InstallerReturnValue.Error;
+                return InstallerReturnValue.Success;
             }
             catch
             {

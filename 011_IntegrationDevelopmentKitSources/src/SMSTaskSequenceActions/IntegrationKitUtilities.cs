@@ -508,7 +508,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             try
             {
-                IResultObject imagePackage = ((ConnectionManagerBase)connection).GetInstance("SMS_ImagePackage.PackageID='" + imagePackageId + "'");
+                IResultObject imagePackage = ((ConnectionManagerBase)connection).GetInstance("SMS_BootImagePackage.PackageID='" + imagePackageId + "'");
 
                 imagePackage.AutoCommit = true;
                 imagePackage.Put();

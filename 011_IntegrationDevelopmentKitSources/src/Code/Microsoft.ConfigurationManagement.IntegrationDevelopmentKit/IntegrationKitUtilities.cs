@@ -927,55 +927,6 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             REG_CREATED_NEW_KEY = 0x00000001,
             REG_OPENED_EXISTING_KEY = 0x00000002
         }
-
-        [Flags]
-        public enum RegistryKeyAccess
-        {
-            KEY_QUERY_VALUE = 0x01,
-
-            KEY_SET_VALUE = 0x02,
-
-            KEY_CREATE_SUB_KEY = 0x04,
-
-            KEY_ENUMERATE_SUB_KEYS = 0x08,
-
-            KEY_NOTIFY = 0x10,
-
-            KEY_CREATE_LINK = 0x20,
-
-            KEY_WRITE = 0x20006,
-
-            KEY_EXECUTE = 0x20019,
-
-            KEY_READ = 0x20019,
-
-            KEY_ALL_ACCESS = 0xF003F
-        }
-
-        public enum RegistryKeyType
-        {
-            REG_NONE,
-
-            REG_SZ,
-
-            REG_EXPAND_SZ,
-
-            REG_BINARY,
-
-            REG_DWORD_BIG_ENDIAN,
-
-            REG_LINK,
-
-            REG_MULTI_SZ,
-
-            REG_RESOURCE_LIST,
-
-            REG_FULL_RESOURCE_DESCRIPTOR,
-
-            REG_RESOURCE_REQUIREMENTS_LIST,
-
-            REG_DWORD
-        }
         #endregion
     }
 }

@@ -59,7 +59,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 }
 
                 // Get the CustomActions directory. Create it if it doesn't exist.
-                DirectoryInfo customActionDir = GetCustomActionDir(node);
+                DirectoryInfo customActionDir = GetCustomActionDir(currentNode);
                 if (customActionDir == null)
                 {
                     WriteLog("Error! Could not get the path to the custom action XML directory.");

@@ -500,7 +500,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 packageToCreate["Name"].StringValue = packageName;
                 packageToCreate["Description"].StringValue = packageDescription;
-                packageToCreate["PkgSourceFlag"].IntegerValue = (int)PackageSourceFlag.Copy_Package_content_from_source_directory_to_Distribution_Point;
+                packageToCreate["PkgSourceFlag"].IntegerValue = (int)PackageSourceFlag.StorageDirect;
                 packageToCreate["PkgSourcePath"].StringValue = packageSourcePath;
                 packageToCreate["Manufacturer"].StringValue = packageMfr;
                 packageToCreate["Version"].StringValue = packageVersion;

@@ -784,7 +784,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 {
                     exe_str = GetPeImgPath();
                     pkgmgr_dir = GetFileParentDirectory(exe_str);
-                    arg_str = "/inf=\"" + sourceFile + "\" \"" + quotedTempPath + "\"";
+                    arg_str = "/inf=" + sourceFile + " " + quotedTempPath;
 
                 }
                 else if (waikVersion.Major == 6 && waikVersion.Minor == 1)
