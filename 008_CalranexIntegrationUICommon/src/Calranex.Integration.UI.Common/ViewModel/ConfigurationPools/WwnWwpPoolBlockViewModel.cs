@@ -130,7 +130,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
             get
             {
                 foreach (string property in ValidatedProperties)
-                    if (GetValidationError(property) != null)
+                    if (!string.IsNullOrEmpty(GetValidationError(property)))
                         return false;
 
                 return true;
