@@ -535,6 +535,19 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             return call.Out();
         }
 
+        /// <summary>A stored category is found by its name (LocalizedCategoryInstanceName, from its localized names).</summary>
+        [SiteMethod("SMS_CategoryInstance", Inserted)]
+        private static SiteInstance CategoryInserted(SiteMethodCall call)
+        {
+            SiteInstance category = call.InsertedObject;
+            SiteInstance localized = (category["LocalizedInformation"] as List<object> ?? new List<object>()).OfType<SiteInstance>().FirstOrDefault();
+            if (localized != null && category["LocalizedCategoryInstanceName"] == null)
+            {
+                category.Set("LocalizedCategoryInstanceName", localized.GetString("CategoryInstanceName"), SiteValueType.String);
+            }
+            return category;
+        }
+
         /// <summary>The local file of a driver path and file name (backslashes and UNC paths as this machine maps them).</summary>
         internal static string LocalPath(string directory, string fileName)
         {

@@ -582,6 +582,7 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                 return false;
             }
             instances.Remove(stored);
+            SiteMethods.RunDeletedHook(this, stored);
             return true;
         }
 

@@ -171,10 +171,10 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
                     "User credentials cannot be used for local connections");
             }
             Site = SiteStore.Open(server);
-            NamedValueDictionary["ServerName"] = server;
+            NamedValueDictionary["ServerName"] = Site.ServerName;
             NamedValueDictionary["ConnectedSiteCode"] = Site.SiteCode;
-            NamedValueDictionary["Connection"] = "\\\\" + server + "\\root\\sms\\site_" + Site.SiteCode;
-            Ddm.CreateInbox(server, Site.SiteCode);
+            NamedValueDictionary["Connection"] = "\\\\" + Site.ServerName + "\\root\\sms\\site_" + Site.SiteCode;
+            Ddm.CreateInbox(Site.ServerName, Site.SiteCode);
             return true;
         }
     }

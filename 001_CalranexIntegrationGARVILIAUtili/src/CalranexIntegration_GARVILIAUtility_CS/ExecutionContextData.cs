@@ -15,6 +15,7 @@ namespace Calranex.Integration.GARVILIA.Utility
         public void SetConnectionManager(WqlConnectionManager connection)
         {
             wqlConnection = connection;
+            cmWrapper = null;
         }
         public ConfigMgrWrapper CMWrapper
         {

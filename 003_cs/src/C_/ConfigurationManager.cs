@@ -947,7 +947,7 @@ namespace Calranex.Integration.ConfigurationManager
         {
             IResultObject driver = null;
             GARVILIAApplicationLogger.Instance.LogInfo(string.Empty, "Finding a matching driver with Property Name :" + propertyName + " Property Value: " + propertyValue);
-            string driverQuery = string.Format("Select * From SMS_Driver Where {0} = {1}", propertyName, propertyValue);
+            string driverQuery = string.Format("Select * From SMS_Driver Where {0} = '{1}'", propertyName, EscapeWqlValue(propertyValue));
             try
             {
                 IResultObject results = wqlConnection.QueryProcessor.ExecuteQuery(driverQuery);
@@ -2387,7 +2387,7 @@ namespace Calranex.Integration.ConfigurationManager
             {
                 Monitor.Enter(getFreeItemsLock, ref lockTaken);
                 CalranexConfigurationPool configPool = GetConfigurationPool(poolID);
-                if (configPool != null && configPool.FreeItems.Count > itemsCount)
+                if (configPool != null && configPool.FreeItems.Count >= itemsCount)
                 {
                     IEnumerable<string> freeIPs = configPool.FreeItems.Take(itemsCount);
                     resultList = new List<string>(freeIPs);
@@ -2431,7 +2431,7 @@ namespace Calranex.Integration.ConfigurationManager
                     string[] usedItems = configPoolObj["UsedItems"].StringArrayValue;
                     if (usedItems != null)
                     {
-                        configPoolObj["UsedItems"].StringArrayValue = usedItems.Union(pool.UsedItems).ToArray();
+                        configPoolObj["UsedItems"].StringArrayValue = usedItems.Union(pool.UsedItems).Except(pool.FreeItems).ToArray();
                     }
 
                     string[] freeItems = configPoolObj["FreeItems"].StringArrayValue;
@@ -2632,6 +2632,7 @@ namespace Calranex.Integration.ConfigurationManager
                         taskObj["TaskData"].StringValue = task.TaskData;
                         taskObj["TaskStatus"].StringValue = task.TaskStatus;
                         taskObj["TaskType"].StringValue = task.TaskType;
+                        taskObj["ExtraData"].StringValue = task.ExtraData;
                         taskObj.Put();
                     }
                     finally

@@ -157,6 +157,8 @@ namespace Calranex.Integration.XMLAPIUtils
                     }
 
                     serverInformation.Name = computeUnit.Name;
+                    // E-series servers are modules (the site groups them as blades), the others are rack units
+                    serverInformation.FormFactor = sessionHandle.GetRackSeries() == RackSeries.Ucse ? "Blade" : "Rack";
                     serverInformation.SMBIOSGUID = computeUnit.Uuid;
                     serverInformation.MACAddresses = macAddresses;
 

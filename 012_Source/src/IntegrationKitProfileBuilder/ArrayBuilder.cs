@@ -258,15 +258,11 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             Utilities.ArgumentNotNull(disks, "disks");
 
             for (int i = 0; i < qty; i++) {
-                if (disks.FirstChild == null) {
+                XmlNode hotSpare = IntegrationKitUtilities.GetXmlNode(disks, "./Disk[@Usage='HotSpare']");
+                if (hotSpare == null) {
                     return false;
                 }
-                if (string.Compare(
-                    IntegrationKitUtilities.GetXmlAttribute(
-                    disks.FirstChild, "Usage"), "HotSpare", StringComparison.OrdinalIgnoreCase) == 0) 
-                {
-                    disks.RemoveChild(disks.FirstChild);
-                }
+                disks.RemoveChild(hotSpare);
             }
             return true;
         }

@@ -313,7 +313,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 				return;
 			}
 
-			if ((Utilities.NodeType)node.Tag == Utilities.NodeType.Controller ||
+			if ((Utilities.NodeType)node.Tag == Utilities.NodeType.None ||
+				(Utilities.NodeType)node.Tag == Utilities.NodeType.Controller ||
 				(Utilities.NodeType)node.Tag == Utilities.NodeType.Variable ||
 				(Utilities.NodeType)node.Tag == Utilities.NodeType.LogicalDrives ||
 				(Utilities.NodeType)node.Tag == Utilities.NodeType.LogicalDrive)

@@ -651,7 +651,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             TreeNode toGHS = Utilities.GetSpecificTreeNodeFromXml(variableNode, this.xmlToTreeNode, Utilities.NodeType.GlobalHotSpares);
             Utilities.ArgumentNotNull(toGHS, "ghsNode");
 
-            MoveDisk(this.treeView1.SelectedNode,toGHS, Utilities.NodeType.GlobalHotSpares);
+            MoveDisk(this.treeView1.SelectedNode,toGHS, Utilities.NodeType.GlobalHotSpare);
         }
 
         private void toolStripDiskChangeToAllRemaining_Click(object sender, EventArgs e)

@@ -45,6 +45,21 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             Parent,
         };
 
+        /// <summary>
+        /// Indexes of the tree view images in the dialog's image list.
+        /// </summary>
+        internal enum Icon
+        {
+            Controller = 0,
+            Disk = 1,
+            GlobalHotSpare = 2,
+            Array = 3,
+            LogicalDrive = 4,
+            Raid0 = 6,
+            Variable = 7,
+            None = 7,
+        };
+
         #endregion
 
         #region Constants
@@ -272,26 +287,25 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 
                 //Cell 2 - Option Value
                 comboCol2.Items.Add(Resources.AdditionalOptions_NotUsed);
-                XmlNodeList nodelist = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNodeList(oemOptionsNode.ChildNodes[i], "/OptionValue");
+                XmlNodeList nodelist = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNodeList(oemOptionsNode.ChildNodes[i], "./OptionValue");
                 int optionValueCount;
                 
                 if (nodelist != null)
                 {                  
                     for (optionValueCount = 0; optionValueCount < nodelist.Count; optionValueCount++)
                     {
-                        MessageBox.Show("Adding an item to the combobox "+IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlAttribute(nodelist[optionValueCount], "Name"));
                         comboCol2.Items.Add(IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlAttribute(nodelist[optionValueCount], "Name"));
                     }
                 }
 
-                XmlNode defaultOptionNode = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNode(oemOptionsNode.ChildNodes[i], "//DefaultOption");
+                XmlNode defaultOptionNode = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNode(oemOptionsNode.ChildNodes[i], "./DefaultOption");
                 string strDefaultValue;
                 if (defaultOptionNode != null)
                 {
                     strDefaultValue = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlAttribute(defaultOptionNode, "Name");
-                    if (!string.IsNullOrEmpty(strDefaultValue))
+                    if (!string.IsNullOrEmpty(strDefaultValue) && comboCol2.Items.Contains(strDefaultValue))
                     {
-                        comboCol2.Items.Contains(strDefaultValue);
+                        comboCol2.Value = strDefaultValue;
                     }
                 }
 
@@ -299,7 +313,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                 if (selectedOptions != null)
                 {
                     XmlNode customOptionNode = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNode(selectedOptions
-                        ,"//Option/[@Name='"+textBoxCol1.Value+"']");
+                        ,"./Option[@Name='"+textBoxCol1.Value+"']");
 
                     if (customOptionNode != null)
                     {

@@ -304,8 +304,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 
             XmlNode packageVendorInfoNode = IntegrationKitUtilities.GetXmlNode(this.XmlConfigInfo, "//VendorInfo");
 
-            if (this.XmlConfigInfo == null)
-                return null;
+            if (packageVendorInfoNode == null)
+                return doc;
 
             XmlElement newVendorInfo = this.XmlContent.CreateElement("VendorInfo");
 
@@ -429,6 +429,14 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             if (this.XmlContent == null)
                 LoadDefaultController();
 
+            XmlNode arrayWithoutDisks = IntegrationKitUtilities.GetXmlNode(this.XmlContent, @"//Array[not(.//Disks)]");
+            if (arrayWithoutDisks != null)
+            {
+                // AddDefaultDisk loads the tree again once the array holds its disk
+                AddDefaultDisk(arrayWithoutDisks, Utilities.NodeType.Disk, 1);
+                return;
+            }
+
             treeView1.Nodes.Clear();
 
             XmlNodeList controllerList = IntegrationKitUtilities.GetXmlNodeList(this.XmlContent, @"//Controller");
@@ -442,6 +450,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             else
             {
                 TreeNode noControllersNode = new TreeNode(Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder.Properties.Resources.ArrayBuilder_Text_None, (int)Utilities.Icon.None, (int)Utilities.Icon.None);
+                noControllersNode.Tag = Utilities.NodeType.None;
                 treeView1.Nodes.Add(noControllersNode);
             }
             treeView1.SelectedNode = treeView1.Nodes[0];
@@ -552,6 +561,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             XmlNode logicalDrivesNode = IntegrationKitUtilities.GetXmlNode(arrayNode, @".//LogicalDrives");
 			if (logicalDrivesNode == null)
 			{
+				arrayNode = AddDefaultLogicalDrive(arrayNode);
 				logicalDrivesNode = IntegrationKitUtilities.GetXmlNode(arrayNode, @".//LogicalDrives");
 			}
             Utilities.ArgumentNotNull(logicalDrivesNode, "logicalDrivesNode");

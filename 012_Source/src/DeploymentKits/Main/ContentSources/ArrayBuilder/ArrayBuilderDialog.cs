@@ -501,10 +501,11 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 		{
 			Utilities.ArgumentNotNull(cs, "cs");
 			Utilities.ArgumentNotNull(this.XmlContent, "XmlContent");
+			XmlNode duplicate;
 
 			if (cs.IsMatchEmbeddedSelected)
 			{
-				if (this.XmlContent.GetXmlNode("//Controller[@SlotNumber='Embedded']") != null)
+				if ((duplicate = this.XmlContent.GetXmlNode("//Controller[@SlotNumber='Embedded']")) != null && duplicate != controllerNode)
 				{
 					this.StatusMessage = Properties.Resources.ArrayBuilder_Error_CannotAddControllerDuplicateConfig;
 					return false;
@@ -515,7 +516,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 
 			if (cs.IsMatchSlotSelected)
 			{
-				if (this.XmlContent.GetXmlNode("//Controller[@SlotNumber=" + ToXPathLiteral(cs.SlotNumber) + "]") != null)
+				if ((duplicate = this.XmlContent.GetXmlNode("//Controller[@SlotNumber=" + ToXPathLiteral(cs.SlotNumber) + "]")) != null && duplicate != controllerNode)
 				{
 					this.StatusMessage = Properties.Resources.ArrayBuilder_Error_CannotAddControllerDuplicateConfig;
 					return false;
@@ -543,7 +544,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 					diskMatch = "EqualOrGreater";
 				}
 
-				if (this.XmlContent.GetXmlNode("//Controller[(@NumberOfDisks=" + ToXPathLiteral(cs.DiskQuantity) + ") and (@DiskMatch='" + diskMatch + "')]") != null)
+				if ((duplicate = this.XmlContent.GetXmlNode("//Controller[(@NumberOfDisks=" + ToXPathLiteral(cs.DiskQuantity) + ") and (@DiskMatch='" + diskMatch + "')]")) != null && duplicate != controllerNode)
 				{
 					this.StatusMessage = Properties.Resources.ArrayBuilder_Error_CannotAddControllerDuplicateConfig;
 
@@ -565,7 +566,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 
 			if (cs.IsMatchAllRemainingSelected)
 			{
-				if (this.XmlContent.GetXmlNode("//Controller[@ControllerMatch='AllRemaining']") != null)
+				if ((duplicate = this.XmlContent.GetXmlNode("//Controller[@ControllerMatch='AllRemaining']")) != null && duplicate != controllerNode)
 				{
 					this.StatusMessage = Properties.Resources.ArrayBuilder_Error_CannotAddController_AllRemainingExists;
 					return false;

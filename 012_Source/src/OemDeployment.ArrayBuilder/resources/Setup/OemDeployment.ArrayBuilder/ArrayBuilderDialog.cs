@@ -81,7 +81,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                 XmlNode nodeToAttachTo = Utilities.GetXmlNodeFromTree(this.treeNodeToXml, treeView1.SelectedNode, Utilities.NodeType.Variable);
 
                 //// Make sure we have a valid node to attach the variable condition to
-                if (nodeToAttachTo != null)
+                if (nodeToAttachTo != null && nodeToAttachTo.ParentNode == variablesNode)
                 {
                     variablesNode.InsertAfter(tempNode, nodeToAttachTo);
                 }
@@ -136,7 +136,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                 if (dialogResult == DialogResult.OK)
                 {
                     // Check for validity before completing
-                    if (!IsVariableConfigurationValid(csDialog, null, controllerNode))
+                    if (!IsVariableConfigurationValid(csDialog, variableNode, controllerNode))
                     {
                         // Try again
                         csDialog.ShowDialog();
@@ -144,8 +144,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     else
                     {
                         // Complete configuration
-                        variableNode = SetVariableSettings(csDialog, variableNode, controllerNode);
-                        Utilities.ArgumentNotNull(variableNode, "variableNode");
+                        controllerNode = SetVariableSettings(csDialog, variableNode, controllerNode);
+                        Utilities.ArgumentNotNull(controllerNode, "controllerNode");
 
                         dialogResult = DialogResult.Cancel;
                         csDialog.Close();

@@ -439,6 +439,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                 numAttr.Value = "AllRemaining";
                 usageAttr.Value = "Standard";
             }
+            // keep the rule as it was, to put it back if the move is refused below
+            string ruleBeforeMove = XmlContent.OuterXml;
             diskNode.Attributes.RemoveAll();
             diskNode.Attributes.Append(numAttr);
             diskNode.Attributes.Append(usageAttr);
@@ -473,6 +475,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     if (Utilities.IsControllerFixedDiskQty(controllerNode) ||
                         Utilities.GetControllerMinimumDiskQty(controllerNode) >= Utilities.GetVariableDiskQty(variableNode))
                     {
+                        XmlContent.LoadXml(ruleBeforeMove);
+                        LoadTreeView();
                         StatusMessage = Resources.ArrayBuilder_Error_CannotChangeArrayNotEnoughDisks;
                         return;
                     }
@@ -488,6 +492,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     // otherwise, gracefully remove the disk
                     if (Utilities.IsControllerFixedDiskQty(controllerNode))
                     {
+                        XmlContent.LoadXml(ruleBeforeMove);
+                        LoadTreeView();
                         StatusMessage = Resources.ArrayBuilder_Error_CannotChangeArrayNotEnoughDisks;
                         return;
                     }
@@ -631,21 +637,23 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
             //  fromArrayDisk.childNode order (e.g., the Disk being deleted has child nodes
             //  Disk, Disk, HotSpare and Disk is deleted first followed by any disks lower in the order),
             //  keep incrementing until the last Disk (non Hot Spare) has been removed
+            int next = 0;
             for (int i = 0; i < diskQty; i++)
             {
-                if (i < fromArrayDisks.ChildNodes.Count && fromArrayDisks.ChildNodes[i] != null)
+                if (next < fromArrayDisks.ChildNodes.Count && fromArrayDisks.ChildNodes[next] != null)
                 {
-                    Utilities.NodeType diskTypeToReview = Utilities.GetNodeType(fromArrayDisks.ChildNodes[i]);
+                    Utilities.NodeType diskTypeToReview = Utilities.GetNodeType(fromArrayDisks.ChildNodes[next]);
 
                     // increment the diskQty counter to delete another node so the hot spares stick around,
                     //  delete all others
                     if (diskTypeToReview == Utilities.NodeType.HotSpare)
                     {
                         diskQty++;
+                        next++;
                     }
                     else
                     {
-                        fromArrayDisks.RemoveChild(fromArrayDisks.ChildNodes[i]);
+                        fromArrayDisks.RemoveChild(fromArrayDisks.ChildNodes[next]);
                     }
                 }
             }
@@ -725,8 +733,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     }
 
                     // figure out which array node was selected
-                    int selectedArrayIdx = arrayPickerDialog.SelectedNode.Index;
-                    XmlNode arrayNodeToMoveTo = arrayNodes[selectedArrayIdx];
+                    XmlNode arrayNodeToMoveTo = arrayPickerDialog.SelectedNode.Tag as XmlNode;
                     Utilities.ArgumentNotNull(arrayNodeToMoveTo, "destinationArray");
 
                     // get a reference to the array nodeset

@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Calranex.Integration.Examples.ConsoleHost
+{
+    /// <summary>
+    /// Does the Configuration Manager console's part for the pack's console extensions: each command opens one of them.
+    /// </summary>
+    internal static class Program
+    {
+        #region Commands
+        /// <summary>
+        /// The commands by name, with the usage line each one prints.
+        /// </summary>
+        private static readonly Dictionary<string, KeyValuePair<string, Func<string[], int>>> Commands =
+            new Dictionary<string, KeyValuePair<string, Func<string[], int>>>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "arraybuilder", new KeyValuePair<string, Func<string[], int>>("arraybuilder [rule.xml]   edit a RAID configuration rule in the Array Builder dialog", ArrayBuilderCommand.Run) },
+        };
+        #endregion
+
+        #region Methods
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            KeyValuePair<string, Func<string[], int>> command;
+            if (args.Length == 0 || !Commands.TryGetValue(args[0], out command))
+            {
+                Console.Error.WriteLine("usage: ConsoleHost <command> [arguments]");
+                foreach (KeyValuePair<string, Func<string[], int>> entry in Commands.Values)
+                {
+                    Console.Error.WriteLine("  " + entry.Key);
+                }
+
+                return 2;
+            }
+
+            return command.Value(args.Skip(1).ToArray());
+        }
+        #endregion
+    }
+}
