@@ -10,7 +10,6 @@ using Calranex.Integration.UI.Common;
 using Calranex.Integration.UI.Common.Command;
 using Calranex.Integration.UI.Common.ViewModel;
 using Calranex.Integration.ProfilesManager.Properties;
-using Microsoft.ConfigurationManagement.DialogFramework.Wizard;
 
 namespace Calranex.Integration.ProfilesManager.ViewModel
 {

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Calranex.Integration.UI.Common.Command;
 using Calranex.Integration.ProfileManager.Model;
 using System.Windows.Input;
-using Calranex.Integration.ConfigurationManagement;
 using Calranex.Integration.ProfilesManager.View;
 using System.Windows.Forms;
 using Calranex.Integration.Types;

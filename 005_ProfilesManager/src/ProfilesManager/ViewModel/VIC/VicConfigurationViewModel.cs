@@ -16,7 +16,6 @@ using Calranex.Integration.ProfileManager.Model;
 using Calranex.Integration.UI.Common.View.ConfigurationPools;
 using Calranex.Integration.UI.Common.ViewModel.ConfigurationPools;
 using System.ComponentModel;
-using Calranex.Integration.UI.Common.Utilities;
 
 namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 {

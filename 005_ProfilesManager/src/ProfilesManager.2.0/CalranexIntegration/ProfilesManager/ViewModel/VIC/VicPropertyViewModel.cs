@@ -364,7 +364,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                     }
                     else if (!this.IsPciOrderAny)
                     {
-                        if (!Utilities.ValidatePropertyValue("0-17", this.PciOrder, out Error))
+                        if (!Utilities.ValidatePropertyValue("0-17", this.PciOrder, ref Error))
                         {
                             Error = Resources.NotvalidValue;
                         }
@@ -435,7 +435,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                 case "uplinkFailbackTimeout":
                     if (this.IsVntagMode)
                     {
-                        if (!Utilities.ValidatePropertyValue("0-600", this.uplinkFailbackTimeout, out Error))
+                        if (!Utilities.ValidatePropertyValue("0-600", this.uplinkFailbackTimeout, ref Error))
                         {
                             Error = Resources.NotvalidValue;
                         }
