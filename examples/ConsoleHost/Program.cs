@@ -17,6 +17,7 @@ namespace Calranex.Integration.Examples.ConsoleHost
             new Dictionary<string, KeyValuePair<string, Func<string[], int>>>(StringComparer.OrdinalIgnoreCase)
         {
             { "arraybuilder", new KeyValuePair<string, Func<string[], int>>("arraybuilder [rule.xml]   edit a RAID configuration rule in the Array Builder dialog", ArrayBuilderCommand.Run) },
+            { "profiles", new KeyValuePair<string, Func<string[], int>>("profiles <site server> <resource id>   open the Profiles Manager for a device", ProfilesCommand.Run) },
         };
         #endregion
 
