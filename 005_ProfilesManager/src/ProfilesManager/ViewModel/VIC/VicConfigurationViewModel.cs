@@ -238,7 +238,9 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 
         void ResetToDefaults()
         {
-            ProfileXml = null;
+            ProfileData = null;
+            RetrieveXmlFile(false);
+            ProfileXml = _profileXml;
         }
 
         /// <summary>
@@ -956,7 +958,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 
             XmlNode node = null;
             string vHBAName = SelectedvHBA.Name;
-            node = ProfileXml.SelectSingleNode(string.Format("//{0}[@name='{1}']", "adaptorHostFcIf", vHBAName));
+            node = SelectedVicAdaptorNode.SelectSingleNode(string.Format("{0}[@name='{1}']", "adaptorHostFcIf", vHBAName));
             node.ParentNode.RemoveChild(node);
             _vhbas = null;
             OnPropertyChanged("vHBAs");
@@ -1641,7 +1643,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             MacPoolViewModel vm = new MacPoolViewModel(new ObservableCollection<string>(MacPoolsList.Select(d => d.Name)),ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
-            if (view.ShowDialog().HasValue && vm.IsOkToSave())
+            if (view.ShowDialog().HasValue && !string.IsNullOrEmpty(vm.ConfigPool.ID))
             {
                 MacPoolsList.Add(vm.ConfigPool);
                 SelectedvNicMacPool = vm.ConfigPool;
@@ -1659,7 +1661,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             MacPoolViewModel vm = new MacPoolViewModel(new ObservableCollection<string>(MacPoolsList.Select(d => d.Name)), ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
-            if (view.ShowDialog().HasValue && vm.IsOkToSave())
+            if (view.ShowDialog().HasValue && !string.IsNullOrEmpty(vm.ConfigPool.ID))
             {
                 MacPoolsList.Add(vm.ConfigPool);
                 SelectedvHbaMacPool = vm.ConfigPool;
@@ -1677,7 +1679,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WwnnPool, new ObservableCollection<string>(WwnPoolsList.Select(d => d.Name)), ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
-            if (view.ShowDialog().HasValue && vm.IsOkToSave())
+            if (view.ShowDialog().HasValue && !string.IsNullOrEmpty(vm.ConfigPool.ID))
             {
                 WwnPoolsList.Add(vm.ConfigPool);
                 SelectedWwnnPool = vm.ConfigPool;
@@ -1691,7 +1693,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             WwnWwpViewModel vm = new WwnWwpViewModel(ConfigurationPoolType.WwpnPool, new ObservableCollection<string>(WwpPoolsList.Select(d => d.Name)),ExecutionContextData.Instance.ConnectionManager);
             view.DataContext = vm;
             vm.CloseButtonHandler += view.Close;
-            if (view.ShowDialog().HasValue && vm.IsOkToSave())
+            if (view.ShowDialog().HasValue && !string.IsNullOrEmpty(vm.ConfigPool.ID))
             {
                 WwpPoolsList.Add(vm.ConfigPool);
                 SelectedWwpnPool = vm.ConfigPool;

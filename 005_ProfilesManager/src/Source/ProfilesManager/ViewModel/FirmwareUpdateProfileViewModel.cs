@@ -143,6 +143,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
                     }
                     else
                     {
+                        e.Result = "Unable to connect to the network share: " + uncAccessValidation.LastErrorMessage;
                         GARVILIAApplicationLogger.Instance.LogError("Unable to connect to the share Error code: " + uncAccessValidation.LastError + "Error Message: ", uncAccessValidation.LastErrorMessage);
                     }
                 }

@@ -670,7 +670,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 
             set
             {
-                this.SetVicPropertyAttributeValue("mac", "AUTO");
+                this.SetVicPropertyAttributeValue("mac", value.Trim());
                 this.OnPropertyChanged("MAC");
             }
         }

@@ -314,25 +314,25 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
             {
                 SnmpVersion = SnmpVersionList[0];
             }                             
-            if (inTrap.SnmpVersion.Equals("v1"))
+            if (outTrap.SnmpVersion.Equals("v1"))
             {
                 EnableInform = false;
                 EnableUser = false;
                 User = string.Empty;
             }
-            else if (inTrap.SnmpVersion.Equals("v2c"))
+            else if (outTrap.SnmpVersion.Equals("v2c"))
             {
                 EnableInform = true;
                 EnableUser = false;
                 User = string.Empty;
             }
-            else if (inTrap.SnmpVersion.Equals("v3"))
+            else if (outTrap.SnmpVersion.Equals("v3"))
             {
                 EnableInform = false;
                 EnableUser = true;
                 
             }
-            outTrap.TrapType = inTrap.TrapType;
+            outTrap.TrapType = inTrap.TrapType ?? "traps";
             outTrap.User = inTrap.User;
             outTrap.HostName = inTrap.HostName;
             outTrap.UserList = inTrap.UserList;
