@@ -20,8 +20,12 @@ namespace Calranex.Integration.Tests
     /// </summary>
     internal sealed class Controller : IDisposable
     {
-        public Controller(string address, int port = 0)
+        /// <summary>The loopback network of this test run (several runs may share the machine).</summary>
+        private static readonly string Network = "127.9." + new Random().Next(2, 250) + ".";
+
+        public Controller(int host, int port = 0)
         {
+            string address = Network + host;
             if (port == 0)
             {
                 TcpListener probe = new TcpListener(IPAddress.Parse(address), 0);
@@ -72,7 +76,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void ServerIdentityIsReadFromTheController()
         {
-            using (Controller controller = new Controller("127.9.0.1"))
+            using (Controller controller = new Controller(1))
             {
                 string error;
                 CalranexUCSServerInformation info = XMLAPIUtils.XMLAPIUtils.GetCalranexSystemInformation(controller.Address, controller.Credentials(), out error);
@@ -96,7 +100,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void ModelNamesAndMacAddressesFollowTheSeriesRules()
         {
-            using (Controller controller = new Controller("127.9.0.2"))
+            using (Controller controller = new Controller(2))
             {
                 // without LOM ports the adapter's external ports give the MACs
                 XmlElement lom = controller.Mo("sys/rack-unit-1/network-adapter-L");
@@ -121,7 +125,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void HardwareInventoryIsCollected()
         {
-            using (Controller controller = new Controller("127.9.0.3"))
+            using (Controller controller = new Controller(3))
             {
                 string error;
                 HardwareInventoryDetails inventory = XMLAPIUtils.XMLAPIUtils.GetHardwareInventory("server1", controller.Address, controller.Credentials(), out error);
@@ -144,7 +148,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void InventoryOfOlderFirmwareAndMissingUnits()
         {
-            using (Controller controller = new Controller("127.9.0.4"))
+            using (Controller controller = new Controller(4))
             {
                 // before 2.0(1a) memory comes from the rack unit and its DIMMs; a missing PSU is left out
                 controller.Mo("sys/rack-unit-1/mgmt/fw-system").SetAttribute("version", "1.5(4)");
@@ -163,7 +167,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void PowerStateAndPowerCycleChangeTheRackUnit()
         {
-            using (Controller controller = new Controller("127.9.0.5"))
+            using (Controller controller = new Controller(5))
             {
                 ImcHandle handle = XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials());
                 Assert.True(XMLAPIUtils.XMLAPIUtils.ChangePowerState(handle, "down"));
@@ -183,7 +187,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void FirstBootDeviceIsSet()
         {
-            using (Controller controller = new Controller("127.9.0.6"))
+            using (Controller controller = new Controller(6))
             {
                 ImcHandle handle = XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials());
                 Assert.True(XMLAPIUtils.XMLAPIUtils.SetFirstBootDevice(handle, XMLAPIUtils.XMLAPIUtils.DEVICE_LAN));
@@ -204,7 +208,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void CurrentSettingsAreExportedAsProfiles()
         {
-            using (Controller controller = new Controller("127.9.0.7"))
+            using (Controller controller = new Controller(7))
             {
                 XmlDocument bios = new XmlDocument();
                 bios.LoadXml(XMLAPIUtils.XMLAPIUtils.GetBIOSConfigurationProfileData(controller.Record()));
@@ -254,7 +258,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void ExportsFollowFirmwareAndPowerState()
         {
-            using (Controller controller = new Controller("127.9.0.8"))
+            using (Controller controller = new Controller(8))
             {
                 // before precision boot the profile gets legacy mode and the sample precision and security nodes
                 controller.Mo("sys/rack-unit-1/mgmt/fw-system").SetAttribute("version", "1.5(4)");
@@ -279,7 +283,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void IsoShareIsMountedAndUnmounted()
         {
-            using (Controller controller = new Controller("127.9.0.9"))
+            using (Controller controller = new Controller(9))
             {
                 ImcHandle handle = XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials());
                 ShareInformation share = new ShareInformation
@@ -309,11 +313,11 @@ namespace Calranex.Integration.Tests
         /// <summary>
         /// Runs one RAID step on its own controller (each step waits 30 s by design, so the steps run side by side).
         /// </summary>
-        private static Task<bool> Step(string address, Func<RAIDConfiguration, RaidControllerInformation, bool> step, Action<Controller> check)
+        private static Task<bool> Step(int host, Func<RAIDConfiguration, RaidControllerInformation, bool> step, Action<Controller> check)
         {
             return Task.Factory.StartNew(() =>
             {
-                using (Controller controller = new Controller(address, 443))
+                using (Controller controller = new Controller(host, 443))
                 {
                     // the program's session login makes the controller's certificate acceptable for the web calls
                     XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials()).Logout(null);
@@ -334,7 +338,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void RaidIsConfiguredThroughTheWebInterface()
         {
-            using (Controller controller = new Controller("127.9.1.1", 443))
+            using (Controller controller = new Controller(101, 443))
             {
                 XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials()).Logout(null);
                 RAIDConfiguration raid = new RAIDConfiguration(controller.Address, controller.Credentials());
@@ -360,8 +364,8 @@ namespace Calranex.Integration.Tests
             };
             Task<bool>[] steps =
             {
-                Step("127.9.1.2", (r, c) => r.ResetController(c), x => Assert.Null(x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-0"))),
-                Step("127.9.1.3", (r, c) =>
+                Step(102, (r, c) => r.ResetController(c), x => Assert.Null(x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-0"))),
+                Step(103, (r, c) =>
                 {
                     r.ClearForeignConfiguration(c);
                     return r.CreateVirtualDisk(new RAIDVirtualDiskInformation
@@ -376,17 +380,17 @@ namespace Calranex.Integration.Tests
                     Assert.Equal("570296 MB", vd.GetAttribute("size"));
                     Assert.Equal("Write Through", vd.GetAttribute("writePolicy"));
                 }),
-                Step("127.9.1.4", (r, c) => r.SetBootable(vd0(c)), x => Assert.Equal("true", x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-0").GetAttribute("bootDrive"))),
-                Step("127.9.1.8", (r, c) => r.InitializeVD(vd0(c)),
+                Step(104, (r, c) => r.SetBootable(vd0(c)), x => Assert.Equal("true", x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-0").GetAttribute("bootDrive"))),
+                Step(108, (r, c) => r.InitializeVD(vd0(c)),
                     x => Assert.Equal("Initialized", x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-0").GetAttribute("initialization"))),
-                Step("127.9.1.5", (r, c) => r.CreateDedicatedHotSpare(vd0(c)), x => Assert.Equal("Dedicated Hot Spare", DiskState(x, 3))),
-                Step("127.9.1.6", (r, c) =>
+                Step(105, (r, c) => r.CreateDedicatedHotSpare(vd0(c)), x => Assert.Equal("Dedicated Hot Spare", DiskState(x, 3))),
+                Step(106, (r, c) =>
                 {
                     c.GlobalHotSparesList = new List<PhysicalDiskInformation> { c.PhysicalDisks[3] };
                     return r.CreateGlobalHotSpare(c);
                 }, x => Assert.Equal("Global Hot Spare", DiskState(x, 4))),
                 // the controller refuses a disk that is in use, and the step fails without retrying
-                Step("127.9.1.7", (r, c) => r.CreateVirtualDisk(new RAIDVirtualDiskInformation
+                Step(107, (r, c) => r.CreateVirtualDisk(new RAIDVirtualDiskInformation
                 {
                     PCISlot = c.PCISlot, RAIDLevel = "1", VolumeName = "VirtualDisk_1", WritePolicy = "Write Back", PhysicalDisks = c.PhysicalDisks.Take(2).ToList()
                 }), x => Assert.Null(x.Mo("sys/rack-unit-1/board/storage-SAS-SLOT-HBA/vd-1"))),
@@ -401,9 +405,14 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void KvmConsoleIsLaunchedWithJavaWebStart()
         {
-            using (Controller controller = new Controller("127.9.0.10"))
+            using (Controller controller = new Controller(10))
             {
                 const string JavaWebStart = @"SOFTWARE\JavaSoft\Java Web Start";
+                if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+                {
+                    // this run's own registry (Mono keeps it in files)
+                    Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "registry-" + Guid.NewGuid().ToString("N")));
+                }
                 foreach (string old in Directory.GetFiles(Path.GetTempPath(), controller.Address + "-*.jnlp*"))
                 {
                     File.Delete(old);
