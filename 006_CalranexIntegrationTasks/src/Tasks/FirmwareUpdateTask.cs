@@ -48,7 +48,7 @@ namespace Calranex.Integration.Tasks
             try
             {
                 base.StatusMessage = Resources.LoggingInToGARVILIANow;
-                this.sessionHandle = XMLAPIUtils.XMLAPIUtils.Login(base.CIMCIP, base.GARVILIACredential);
+                this.sessionHandle = XMLAPIUtils.Login(base.CIMCIP, base.GARVILIACredential);
                 if (this.sessionHandle != null)
                 {
                     if ((this.sessionHandle.Version >= _VersionMeta.Version201a) && (this.sessionHandle.GetRackSeries() == RackSeries.M1))
@@ -469,7 +469,7 @@ namespace Calranex.Integration.Tasks
                 retryCount++;
                 if (Utilities.PingServer(CIMCIP))
                 {
-                    this.sessionHandle = XMLAPIUtils.XMLAPIUtils.Login(base.CIMCIP, base.GARVILIACredential);
+                    this.sessionHandle = XMLAPIUtils.Login(base.CIMCIP, base.GARVILIACredential);
                     if (this.sessionHandle != null && !string.IsNullOrEmpty(this.sessionHandle.Cookie))
                     {
                         return;

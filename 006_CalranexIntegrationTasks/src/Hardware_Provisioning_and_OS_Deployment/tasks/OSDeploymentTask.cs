@@ -76,7 +76,7 @@ namespace Calranex.Integration.Tasks
                     GARVILIAApplicationLogger.Instance.LogInfo("Firmware update is selected so launch the FW update task");
                     this.FirmwareUpdateTask.TaskId = this.TaskId;
                     this.FirmwareUpdateTask.RunConfigurationTask(data);
-                    if (this.FirmwareUpdateTask.Status == Types.TaskStatus.Failed)
+                    if (this.FirmwareUpdateTask.Status == Types.TaskStatus.Failed || this.FirmwareUpdateTask.Status == Types.TaskStatus.InCompleteWithErrors)
                     {
                         GARVILIAApplicationLogger.Instance.LogError(this.HostName, "Failed to Update Firmware on the system");
                         this.SetFailedStatus("Failed to Apply the Firmware Update profile on the system");
@@ -92,7 +92,7 @@ namespace Calranex.Integration.Tasks
                 {
                     GARVILIAApplicationLogger.Instance.LogInfo("RAID Config is selected so launch the RAID config task");
                     this.RAIDTask.RunConfigurationTask(data);
-                    if (this.RAIDTask.Status == Types.TaskStatus.Failed)
+                    if (this.RAIDTask.Status == Types.TaskStatus.Failed || this.RAIDTask.Status == Types.TaskStatus.PostConfigurationFailed)
                     {
                         GARVILIAApplicationLogger.Instance.LogError(this.HostName, "Failed to Configure RAID profile on the system");
                         this.SetFailedStatus("Failed to Configure RAID profile on the system");
@@ -113,7 +113,7 @@ namespace Calranex.Integration.Tasks
                         this.BiosConfigTask.SessionHandle = sessionHandle;
                         this.BiosConfigTask.KeepSessionActive = true;
                         this.BiosConfigTask.RunConfigurationTask(data);
-                        if (this.BiosConfigTask.Status == Types.TaskStatus.Failed)
+                        if (this.BiosConfigTask.Status == Types.TaskStatus.Failed || this.BiosConfigTask.Status == Types.TaskStatus.InCompleteWithErrors)
                         {
                             GARVILIAApplicationLogger.Instance.LogError(this.HostName, "Failed to Apply BIOS profile on the system");
                             this.SetFailedStatus("Failed to apply the BIOS Configuration Profile on the system");
@@ -129,7 +129,7 @@ namespace Calranex.Integration.Tasks
                         this.GarviliaConfigurationTask.SessionHandle = sessionHandle;
                         this.GarviliaConfigurationTask.KeepSessionActive = true;
                         this.GarviliaConfigurationTask.RunConfigurationTask(data);
-                        if (this.GarviliaConfigurationTask.Status == Types.TaskStatus.Failed)
+                        if (this.GarviliaConfigurationTask.Status == Types.TaskStatus.Failed || this.GarviliaConfigurationTask.Status == Types.TaskStatus.InCompleteWithErrors)
                         {
                             GARVILIAApplicationLogger.Instance.LogError(this.HostName, "Failed to Apply Calranex IMC configuration profile on the system");
                             this.SetFailedStatus("Failed to apply the Calranex IMC Configuration Profile on the system");

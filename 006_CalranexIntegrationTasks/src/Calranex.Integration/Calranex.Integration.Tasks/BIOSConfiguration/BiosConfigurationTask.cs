@@ -3689,7 +3689,7 @@ namespace Calranex.Integration.Tasks
 
                 foreach(XElement bootDeviceNode in lsbootDevPrecision.Elements())
                 {
-                    if (Enum.TryParse(bootDeviceNode.Attribute("type").Value, out EnumPrecisionBootDevice bootDevice))
+                    if (Enum.TryParse(bootDeviceNode.Attribute("type").Value, true, out EnumPrecisionBootDevice bootDevice))
                     {
                         switch (bootDevice)
                         {
@@ -3709,6 +3709,7 @@ namespace Calranex.Integration.Tasks
                                 }
                                 precisionBootOrderMo.AddChild(iscsimo);
                                 break;
+                            case EnumPrecisionBootDevice.PchStorage:
                             case EnumPrecisionBootDevice.nvme:
                                 ManagedObject pchstoragemo = this.ConfigureLsbootPchStorage(bootDeviceNode);
                                 if (pchstoragemo == null)
