@@ -7,6 +7,7 @@ namespace Calranex.Integration.Installer
     /// <summary>
     /// Runs the install actions of the integration pack, as the product's installer does:
     ///   Calranex.Integration.Installer mof &lt;MOF folder&gt; &lt;site code&gt; [&lt;log configuration file&gt;]
+    ///   Calranex.Integration.Installer components &lt;install configuration file&gt; [&lt;log folder&gt;]
     /// Each action is one entry of <see cref="Actions"/> (name → method taking the remaining arguments, returning the exit code).
     /// </summary>
     public static partial class Program
@@ -16,7 +17,8 @@ namespace Calranex.Integration.Installer
         /// </summary>
         private static readonly Dictionary<string, Func<string[], int>> Actions = new Dictionary<string, Func<string[], int>>(StringComparer.OrdinalIgnoreCase)
         {
-            { "mof", InstallMofFiles }
+            { "mof", InstallMofFiles },
+            { "components", InstallComponents }
         };
 
         public static int Main(string[] args)
@@ -26,6 +28,7 @@ namespace Calranex.Integration.Installer
             {
                 Console.Error.WriteLine("Usage: Calranex.Integration.Installer <action> <arguments>");
                 Console.Error.WriteLine("  mof <MOF folder> <site code> [<log configuration file>]   installs the product's classes into the site");
+                Console.Error.WriteLine("  components <install configuration file> [<log folder>]   installs or removes the kit's site objects and console files");
                 return 2;
             }
             string[] rest = new string[args.Length - 1];

@@ -110,17 +110,17 @@ namespace Calranex.ImcController
                         result.SetAttribute("outTokens", tokens);
                         break;
                     case "configResolveClass":
-                        AppendAll(result, "outConfigs", Descendants().Where(x => x.Name == method.GetAttribute("classId")), Hierarchical(method));
+                        AppendAll(result, "outConfigs", Descendants().Where(x => x.Name == method.GetAttribute("classId")), Hierarchical(method), true);
                         break;
                     case "configResolveDn":
                         XmlElement found = Find(method.GetAttribute("dn"));
-                        AppendAll(result, "outConfig", found == null ? new XmlElement[0] : new[] { found }, Hierarchical(method));
+                        AppendAll(result, "outConfig", found == null ? new XmlElement[0] : new[] { found }, Hierarchical(method), true);
                         break;
                     case "configResolveChildren":
                         XmlElement parent = Find(method.GetAttribute("inDn"));
                         string classId = method.GetAttribute("classId");
                         AppendAll(result, "outConfigs", parent == null ? new XmlElement[0] : parent.ChildNodes.OfType<XmlElement>()
-                            .Where(x => string.IsNullOrEmpty(classId) || x.Name == classId), Hierarchical(method));
+                            .Where(x => string.IsNullOrEmpty(classId) || x.Name == classId), Hierarchical(method), true);
                         break;
                     case "configConfMo":
                         XmlElement inConfig = method["inConfig"];
@@ -136,7 +136,7 @@ namespace Calranex.ImcController
                         {
                             return Fail(result, 103, error);
                         }
-                        AppendAll(result, "outConfig", changed == null ? new XmlElement[0] : new[] { changed }, Hierarchical(method));
+                        AppendAll(result, "outConfig", changed == null ? new XmlElement[0] : new[] { changed }, Hierarchical(method), false);
                         break;
                     default:
                         return Fail(result, 101, "Unknown method " + method.Name);
@@ -310,17 +310,21 @@ namespace Calranex.ImcController
         }
 
         /// <summary>
-        /// Appends copies of objects to a response container; a firmware update in progress completes when its status is read.
+        /// Appends copies of objects to a response container; a firmware update in progress completes when its status is read
+        /// (poll).
         /// </summary>
-        private void AppendAll(XmlElement result, string containerName, IEnumerable<XmlElement> elements, bool hierarchical)
+        private void AppendAll(XmlElement result, string containerName, IEnumerable<XmlElement> elements, bool hierarchical, bool poll)
         {
             XmlElement container = result.OwnerDocument.CreateElement(containerName);
             result.AppendChild(container);
             foreach (XmlElement element in elements)
             {
-                foreach (XmlElement status in element.SelectNodes("descendant-or-self::huuFirmwareUpdateStatus").OfType<XmlElement>())
+                if (poll)
                 {
-                    CompleteUpdate(status);
+                    foreach (XmlElement status in element.SelectNodes("descendant-or-self::huuFirmwareUpdateStatus").OfType<XmlElement>())
+                    {
+                        CompleteUpdate(status);
+                    }
                 }
                 XmlElement copy = (XmlElement)result.OwnerDocument.ImportNode(element, hierarchical);
                 foreach (XmlElement node in copy.SelectNodes("descendant-or-self::*").OfType<XmlElement>())

@@ -23,9 +23,13 @@ namespace Calranex.Integration.Tests
         /// <summary>The loopback network of this test run (several runs may share the machine).</summary>
         private static readonly string Network = "127.9." + new Random().Next(2, 250) + ".";
 
-        public Controller(int host, int port = 0)
+        /// <summary>A controller at a host number of this run's loopback network.</summary>
+        public Controller(int host, int port = 0) : this(Network + host, port)
         {
-            string address = Network + host;
+        }
+
+        public Controller(string address, int port = 0)
+        {
             if (port == 0)
             {
                 TcpListener probe = new TcpListener(IPAddress.Parse(address), 0);
@@ -280,17 +284,29 @@ namespace Calranex.Integration.Tests
 
     public class VirtualMediaTests
     {
+        private static ShareInformation Share(string fileName)
+        {
+            return new ShareInformation
+            {
+                SharePath = @"\\fileserver\deploy\" + fileName, ShareName = @"\\fileserver\deploy", FileName = fileName, UserName = "deploy", Password = "secret"
+            };
+        }
+
         [Fact]
         public void IsoShareIsMountedAndUnmounted()
         {
             using (Controller controller = new Controller(9))
+            using (Controller other = new Controller(11))
             {
-                ImcHandle handle = XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials());
-                ShareInformation share = new ShareInformation
+                // a mapping the controller cannot make fails the mount (each mount waits 20 s by design, so this one runs alongside)
+                Task<bool> refused = Task.Factory.StartNew(() =>
                 {
-                    SharePath = @"\\fileserver\deploy\boot.iso", ShareName = @"\\fileserver\deploy", FileName = "boot.iso", UserName = "deploy", Password = "secret"
-                };
-                Assert.True(XMLAPIUtils.XMLAPIUtils.MountVirtualMedia(handle, share));
+                    ImcHandle otherHandle = XMLAPIUtils.XMLAPIUtils.Login(other.Address, other.Credentials());
+                    return XMLAPIUtils.XMLAPIUtils.MountVirtualMedia(otherHandle, Share(string.Empty));
+                }, TaskCreationOptions.LongRunning);
+
+                ImcHandle handle = XMLAPIUtils.XMLAPIUtils.Login(controller.Address, controller.Credentials());
+                Assert.True(XMLAPIUtils.XMLAPIUtils.MountVirtualMedia(handle, Share("boot.iso")));
                 XmlElement map = controller.Mo("sys/svc-ext/vmedia-svc/vmmap-sccm");
                 Assert.Equal("//fileserver/deploy", map.GetAttribute("remoteShare"));
                 Assert.Equal("boot.iso", map.GetAttribute("remoteFile"));
@@ -299,11 +315,8 @@ namespace Calranex.Integration.Tests
 
                 Assert.True(XMLAPIUtils.XMLAPIUtils.UnMountVirtualMedia(handle));
                 Assert.Null(controller.Mo("sys/svc-ext/vmedia-svc/vmmap-sccm"));
-
-                // a mapping the controller cannot make fails the mount
-                share.FileName = string.Empty;
-                Assert.False(XMLAPIUtils.XMLAPIUtils.MountVirtualMedia(handle, share));
                 handle.Logout(null);
+                Assert.False(refused.Result);
             }
         }
     }

@@ -42,10 +42,11 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 throw new ArgumentException("RunExe: File name to run (" + exeName + ") was not found. Cannot continue.");
             }
 
-            // Backslash paths are mapped by MONO_IOMAP for file calls but not when a process is started
+            // Backslash paths are mapped by MONO_IOMAP for file calls but not when a process is started, and a program
+            // named without a folder is not looked for in the current directory there
             if (Path.DirectorySeparatorChar != '\\')
             {
-                exeName = exeName.Replace('\\', Path.DirectorySeparatorChar);
+                exeName = Path.GetFullPath(exeName.Replace('\\', Path.DirectorySeparatorChar));
                 workingDirectory = workingDirectory.Replace('\\', Path.DirectorySeparatorChar);
             }
 

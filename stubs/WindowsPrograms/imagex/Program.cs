@@ -1,7 +1,8 @@
 // Stand-in for imagex.exe of the Windows Automated Installation Kit: works on a stand-in WIM file, a zip archive that holds
 // the image description (wim.xml, the <WIM> block imagex /info prints) and the files of each image under "<index>/".
 // Commands: /info wim, /capture dir wim "name" [/arch:x86|amd64|ia64] [/version:6.1.7600], /mountrw wim index dir,
-// /unmount [/commit] dir, /export src index dest "name" [/boot].
+// /unmount [/commit] dir, /export src index dest "name" [/boot]. SYSTEMROOT is the name of the image's Windows folder as
+// captured (file names are case-sensitive here).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -134,7 +135,7 @@ namespace ImageX
                 int index = info.SelectNodes("/WIM/IMAGE").Count + 1;
                 XmlElement image = info.CreateElement("IMAGE");
                 image.SetAttribute("INDEX", index.ToString());
-                image.InnerXml = "<NAME></NAME><WINDOWS><ARCH>" + archCode + "</ARCH><SYSTEMROOT>" + systemRoot.ToUpperInvariant() + "</SYSTEMROOT><VERSION><MAJOR>"
+                image.InnerXml = "<NAME></NAME><WINDOWS><ARCH>" + archCode + "</ARCH><SYSTEMROOT>" + systemRoot + "</SYSTEMROOT><VERSION><MAJOR>"
                     + version[0] + "</MAJOR><MINOR>" + (version.Length > 1 ? version[1] : "0") + "</MINOR><BUILD>" + (version.Length > 2 ? version[2] : "0")
                     + "</BUILD><SPBUILD>" + (version.Length > 3 ? version[3] : "0") + "</SPBUILD></VERSION></WINDOWS>";
                 image["NAME"].InnerText = name;

@@ -106,7 +106,7 @@ namespace Reg
                         if (value.Value.StartsWith("dword:", StringComparison.OrdinalIgnoreCase))
                             target.SetValue(value.Key, Convert.ToInt32(value.Value.Substring(6), 16), RegistryValueKind.DWord);
                         else
-                            target.SetValue(value.Key, value.Value.Trim('"'));
+                            target.SetValue(value.Key, value.Value.Trim('"').Replace("\\\\", "\\").Replace("\\\"", "\""));
                     }
                 }
             }

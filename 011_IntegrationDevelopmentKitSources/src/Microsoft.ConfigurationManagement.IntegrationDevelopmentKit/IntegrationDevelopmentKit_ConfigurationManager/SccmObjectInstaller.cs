@@ -280,6 +280,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             {
                 return InstallerReturnValue.Error;
             }
+
+            // ------------------------------- Folders the objects above have left (uninstall) -----------------
+            if (folders != null && ProcessFolders(folders) != 0)
+            {
+                return InstallerReturnValue.Error;
+            }
             return InstallerReturnValue.Success;
         }
 

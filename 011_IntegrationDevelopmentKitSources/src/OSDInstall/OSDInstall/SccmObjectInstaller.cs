@@ -727,7 +727,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     }
 
                     // Check to see if this folder exists in the DB
-                    returnFolderId = IntegrationKitUtilities.GetROIntegerProperty(folder, "ContainerNodeID");
+                    returnFolderId = folder == null ? null : IntegrationKitUtilities.GetROIntegerProperty(folder, "ContainerNodeID");
                     if (returnFolderId == null)
                     {
                         WriteLog("Folder ID for parent driver name " + parentFolderName + " was not found!");
