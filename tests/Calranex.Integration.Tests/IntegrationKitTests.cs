@@ -25,7 +25,12 @@ namespace Calranex.Integration.Tests
         private readonly bool createdWbem;
         private readonly bool createdShare;
 
-        public KitSite()
+        public KitSite() : this("6.1.7600.16385")
+        {
+        }
+
+        /// <param name="waikVersion">The WAIK's version (its ComponentStudio key): 6.1 services images with dism, 6.0 with peimg.</param>
+        public KitSite(string waikVersion)
         {
             Root = Path.Combine(Path.GetTempPath(), "calranex-kit-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             Server = Dns.GetHostName();
@@ -60,7 +65,7 @@ namespace Calranex.Integration.Tests
                 "[HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\SMS\\Identification]\r\n\"Site Server\"=\"" + Server + "\"\r\n\"Site Code\"=\"CAL\"\r\n" +
                 "\"Installation Directory\"=\"" + win + "\\\\site\"\r\n\r\n" +
                 "[HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\SMS\\Setup]\r\n\"UI Installation Directory\"=\"" + win + "\\\\AdminUI\"\r\n\r\n" +
-                "[HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\ComponentStudio\\6.1.7600.16385]\r\n\"ServicingPath\"=\"" + win + "\\\\waik\\\\Tools\\\\Servicing\"\r\n");
+                "[HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\ComponentStudio\\" + waikVersion + "]\r\n\"ServicingPath\"=\"" + win + "\\\\waik\\\\Tools\\\\Servicing\"\r\n");
             Assert.Equal(0, Run(Path.Combine(Work, "reg.exe"), "import \"" + Path.Combine(Root, "site.reg") + "\""));
 
             createdWbem = !File.Exists("/wbem/mofcomp.exe");
@@ -341,10 +346,12 @@ namespace Calranex.Integration.Tests
             Environment.SetEnvironmentVariable("CONFIGMGR_STUB_DIR", site.Root);
         }
 
-        [Fact]
-        public void TheBootImageIsMadeFromTheWaikImageWithTheKitsFilesRegistryAndDriverInjected()
+        [Theory]
+        [InlineData("6.1.7600.16385")]
+        [InlineData("6.0.6001.18000")]
+        public void TheBootImageIsMadeFromTheWaikImageWithTheKitsFilesRegistryAndDriverInjected(string waikVersion)
         {
-            using (KitSite fresh = new KitSite())
+            using (KitSite fresh = new KitSite(waikVersion))
             {
                 fresh.Install("BootImage.xml");
                 IResultObject image = Single(fresh, "Select * From SMS_BootImagePackage Where Name = 'Calranex Boot Image (x64)'");
@@ -369,6 +376,7 @@ namespace Calranex.Integration.Tests
                     Assert.NotNull(archive.GetEntry("1/Windows/system32/DriverStore/FileRepository/calnic.inf/calnic.inf"));
                     Assert.NotNull(archive.GetEntry("1/Windows/servicing/Packages/WinPE-Scripting.mum"));
                     Assert.NotNull(archive.GetEntry("1/Windows/servicing/Packages/WinPE-WMI.mum"));
+                    Assert.Equal(waikVersion.StartsWith("6.0"), archive.GetEntry("1/Windows/servicing/prep.done") != null);
                 }
                 Assert.False(File.Exists(Path.Combine(fresh.Root, "site", "OSD", "boot", "Calranex", "x64", "temp.wim")));
             }
