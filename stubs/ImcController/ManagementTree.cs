@@ -76,73 +76,15 @@ namespace Calranex.ImcController
             result.SetAttribute("response", "yes");
             lock (_lock)
             {
-                string error = method.Name == "aaaLogin" ? null : CheckSession(method);
-                if (error != null)
+                try
                 {
-                    return Fail(result, 552, error);
+                    return Answer(method, result);
                 }
-                switch (method.Name)
+                catch (Exception exc)
                 {
-                    case "aaaLogin":
-                        if (!Authenticate(method.GetAttribute("inName"), method.GetAttribute("inPassword")))
-                        {
-                            return Fail(result, 551, "Authentication failed");
-                        }
-                        string cookie = NewToken();
-                        _sessions.Add(cookie);
-                        result.SetAttribute("outCookie", cookie);
-                        result.SetAttribute("outRefreshPeriod", "600");
-                        result.SetAttribute("outPriv", "admin");
-                        result.SetAttribute("outSessionId", _sessions.Count.ToString());
-                        result.SetAttribute("outVersion", Find("sys/rack-unit-1/mgmt/fw-system") != null
-                            ? Find("sys/rack-unit-1/mgmt/fw-system").GetAttribute("version") : string.Empty);
-                        break;
-                    case "aaaLogout":
-                        _sessions.Remove(method.GetAttribute("inCookie"));
-                        result.SetAttribute("outStatus", "success");
-                        break;
-                    case "aaaGetComputeAuthTokens":
-                        string tokens = NewToken() + "," + NewToken();
-                        foreach (string token in tokens.Split(','))
-                        {
-                            _tokens.Add(token);
-                        }
-                        result.SetAttribute("outTokens", tokens);
-                        break;
-                    case "configResolveClass":
-                        AppendAll(result, "outConfigs", Descendants().Where(x => x.Name == method.GetAttribute("classId")), Hierarchical(method), true);
-                        break;
-                    case "configResolveDn":
-                        XmlElement found = Find(method.GetAttribute("dn"));
-                        AppendAll(result, "outConfig", found == null ? new XmlElement[0] : new[] { found }, Hierarchical(method), true);
-                        break;
-                    case "configResolveChildren":
-                        XmlElement parent = Find(method.GetAttribute("inDn"));
-                        string classId = method.GetAttribute("classId");
-                        AppendAll(result, "outConfigs", parent == null ? new XmlElement[0] : parent.ChildNodes.OfType<XmlElement>()
-                            .Where(x => string.IsNullOrEmpty(classId) || x.Name == classId), Hierarchical(method), true);
-                        break;
-                    case "configConfMo":
-                        XmlElement inConfig = method["inConfig"];
-                        XmlElement mo = inConfig == null ? null : inConfig.ChildNodes.OfType<XmlElement>().FirstOrDefault();
-                        if (mo == null)
-                        {
-                            return Fail(result, 103, "The inConfig holds no object.");
-                        }
-                        string dn = string.IsNullOrEmpty(mo.GetAttribute("dn")) ? method.GetAttribute("dn") : mo.GetAttribute("dn");
-                        XmlElement changed;
-                        error = Apply(mo, dn, out changed);
-                        if (error != null)
-                        {
-                            return Fail(result, 103, error);
-                        }
-                        AppendAll(result, "outConfig", changed == null ? new XmlElement[0] : new[] { changed }, Hierarchical(method), false);
-                        break;
-                    default:
-                        return Fail(result, 101, "Unknown method " + method.Name);
+                    return Fail(result, 103, exc.Message);
                 }
             }
-            return response.OuterXml;
         }
 
         /// <summary>
@@ -195,6 +137,79 @@ namespace Calranex.ImcController
         #endregion
 
         #region Private methods
+
+        /// <summary>
+        /// Carries out a method and fills its response element.
+        /// </summary>
+        private string Answer(XmlElement method, XmlElement result)
+        {
+            string error = method.Name == "aaaLogin" ? null : CheckSession(method);
+            if (error != null)
+            {
+                return Fail(result, 552, error);
+            }
+            switch (method.Name)
+            {
+                case "aaaLogin":
+                    if (!Authenticate(method.GetAttribute("inName"), method.GetAttribute("inPassword")))
+                    {
+                        return Fail(result, 551, "Authentication failed");
+                    }
+                    string cookie = NewToken();
+                    _sessions.Add(cookie);
+                    result.SetAttribute("outCookie", cookie);
+                    result.SetAttribute("outRefreshPeriod", "600");
+                    result.SetAttribute("outPriv", "admin");
+                    result.SetAttribute("outSessionId", _sessions.Count.ToString());
+                    result.SetAttribute("outVersion", Find("sys/rack-unit-1/mgmt/fw-system") != null
+                        ? Find("sys/rack-unit-1/mgmt/fw-system").GetAttribute("version") : string.Empty);
+                    break;
+                case "aaaLogout":
+                    _sessions.Remove(method.GetAttribute("inCookie"));
+                    result.SetAttribute("outStatus", "success");
+                    break;
+                case "aaaGetComputeAuthTokens":
+                    string tokens = NewToken() + "," + NewToken();
+                    foreach (string token in tokens.Split(','))
+                    {
+                        _tokens.Add(token);
+                    }
+                    result.SetAttribute("outTokens", tokens);
+                    break;
+                case "configResolveClass":
+                    AppendAll(result, "outConfigs", Descendants().Where(x => x.Name == method.GetAttribute("classId")), Hierarchical(method), true);
+                    break;
+                case "configResolveDn":
+                    XmlElement found = Find(method.GetAttribute("dn"));
+                    AppendAll(result, "outConfig", found == null ? new XmlElement[0] : new[] { found }, Hierarchical(method), true);
+                    break;
+                case "configResolveChildren":
+                    XmlElement parent = Find(method.GetAttribute("inDn"));
+                    string classId = method.GetAttribute("classId");
+                    AppendAll(result, "outConfigs", parent == null ? new XmlElement[0] : parent.ChildNodes.OfType<XmlElement>()
+                        .Where(x => string.IsNullOrEmpty(classId) || x.Name == classId), Hierarchical(method), true);
+                    break;
+                case "configConfMo":
+                    XmlElement inConfig = method["inConfig"];
+                    XmlElement mo = inConfig == null ? null : inConfig.ChildNodes.OfType<XmlElement>().FirstOrDefault();
+                    if (mo == null)
+                    {
+                        return Fail(result, 103, "The inConfig holds no object.");
+                    }
+                    string dn = string.IsNullOrEmpty(mo.GetAttribute("dn")) ? method.GetAttribute("dn") : mo.GetAttribute("dn");
+                    XmlElement changed;
+                    error = Apply(mo, dn, out changed);
+                    if (error != null)
+                    {
+                        return Fail(result, 103, error);
+                    }
+                    AppendAll(result, "outConfig", changed == null ? new XmlElement[0] : new[] { changed }, Hierarchical(method), false);
+                    break;
+                default:
+                    return Fail(result, 101, "Unknown method " + method.Name);
+            }
+            return result.OwnerDocument.OuterXml;
+        }
 
         /// <summary>
         /// Creates, changes or deletes the object of a dn from an inConfig object, then its children; then lets the device react.
