@@ -156,9 +156,9 @@ namespace Calranex.Integration.Tests
         public void ProgramsRunWithTheirOutputAndExitCode()
         {
             string output;
-            Assert.Equal(0, Utilities.RunExe("/bin/sh", null, "-c \"echo compiled\"", 30, out output));
+            Assert.Equal(0, Utilities.RunExe("/bin/sh", null, "-c \"sleep 0.5; echo compiled\"", 30, out output));
             Assert.Contains("compiled", output);
-            Assert.Equal(3, Utilities.RunExe("/bin/sh", Path.GetTempPath(), "-c \"echo failed >&2; exit 3\"", 30, out output));
+            Assert.Equal(3, Utilities.RunExe("/bin/sh", Path.GetTempPath(), "-c \"sleep 0.5; echo failed >&2; exit 3\"", 30, out output));
             Assert.Contains("failed", output);
         }
 
