@@ -136,7 +136,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
             {
                 foreach (string property in ValidatedProperties)
                 {
-                    if (GetValidationError(property) != string.Empty)
+                    if (!string.IsNullOrEmpty(GetValidationError(property)))
                                return false;
                 }
 
