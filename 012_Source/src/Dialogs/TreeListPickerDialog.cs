@@ -8,6 +8,10 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
     /// </summary>
     public class TreeListPickerDialog : Form
     {
+        #region Members
+        private TreeNode selectedNode;
+        #endregion
+
         #region Controls
         private TreeView treeViewContents;
         private Button buttonOK;
@@ -32,18 +36,19 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
         }
 
         /// <summary>
-        /// The node the user picked.
+        /// The node the user picked (kept, as the list lets go of its selection when the dialog closes).
         /// </summary>
         public TreeNode SelectedNode
         {
-            get { return treeViewContents.SelectedNode; }
+            get { return selectedNode; }
         }
         #endregion
 
         #region Methods
         private void treeViewContents_AfterSelect(object sender, TreeViewEventArgs e)
         {
-            buttonOK.Enabled = treeViewContents.SelectedNode != null;
+            selectedNode = e.Node;
+            buttonOK.Enabled = selectedNode != null;
         }
 
         private void buttonOK_Click(object sender, EventArgs e)

@@ -1629,7 +1629,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
         {
             ArgumentNotNull(arrayNode, "arrayNode");
             
-            XmlNodeList disks = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNodeList(arrayNode, XPATH_ARRAY_HOT_SPARE_DISKS_NODELIST);
+            XmlNodeList disks = IntegrationDevelopmentKit.IntegrationKitUtilities.GetXmlNodeList(arrayNode, XPATH_HOT_SPARE_DISKS_NODELIST);
             if (disks == null || disks.Count == 0)
             {
                 return 0;
