@@ -13,7 +13,6 @@ using Calranex.Integration.Types;
 using Calranex.Integration.UI.Common.Properties;
 using Calranex.Integration.UI.Common.ViewModel;
 using Calranex.Integration.UI.Common.ViewModel.ConfigurationPools;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Xunit;
 
 namespace Calranex.Integration.Tests
