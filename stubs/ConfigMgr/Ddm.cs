@@ -35,14 +35,15 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             }
         }
 
-        /// <summary>Turns every DDR file of the inbox into site objects and removes the file.</summary>
-        public static void ProcessInbox(SiteStore site)
+        /// <summary>Turns every DDR file of the inbox into site objects and removes the file; true when there was one.</summary>
+        public static bool ProcessInbox(SiteStore site)
         {
             string inbox = InboxPath(site.ServerName, site.SiteCode);
             if (!Directory.Exists(inbox))
             {
-                return;
+                return false;
             }
+            bool processed = false;
             foreach (string file in Directory.GetFiles(inbox, "*.ddr").OrderBy(f => File.GetLastWriteTimeUtc(f)))
             {
                 try
@@ -57,7 +58,9 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                     File.Copy(file, Path.Combine(bad, Path.GetFileName(file)), true);
                     File.Delete(file);
                 }
+                processed = true;
             }
+            return processed;
         }
 
         private sealed class DdrProperty

@@ -685,9 +685,12 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             doc.Save(temp);
             if (File.Exists(FilePath))
             {
-                File.Delete(FilePath);
+                File.Replace(temp, FilePath, null);
             }
-            File.Move(temp, FilePath);
+            else
+            {
+                File.Move(temp, FilePath);
+            }
             FileInfo file = new FileInfo(FilePath);
             loadedWriteTime = file.LastWriteTimeUtc;
             loadedLength = file.Length;

@@ -195,9 +195,12 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         {
             WqlQuery parsed = Wql.Parse(query);
             SiteStore site = connection.RequireSite();
-            List<SiteInstance> rows = site.Write(s =>
+            List<SiteInstance> rows = site.Read(s =>
             {
-                Ddm.ProcessInbox(s);
+                if (Ddm.ProcessInbox(s))
+                {
+                    s.Save();
+                }
                 return parsed.Run(s).Select(i => i.Clone()).ToList();
             });
             return new WqlQueryResultsObject(rows.Select(r => (IResultObject)new WqlResultObject(connection, r)).ToList());
