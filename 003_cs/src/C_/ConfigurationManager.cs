@@ -1034,7 +1034,7 @@ namespace Calranex.Integration.ConfigurationManager
             }
             catch (Exception)
             {
-
+                isSuccessful = false;
             }
             return isSuccessful;
         }
@@ -2790,7 +2790,7 @@ namespace Calranex.Integration.ConfigurationManager
             IResultObject results;
             try
             {
-                query = string.Format("Select * From SMS_CalranexImcTaskStatus Where ServerID = '{0}' and (TaskStatus = 'Running' or TaskStatus = 'Waiting')", EscapeWqlValue(ServerId));
+                query = string.Format("Select * From SMS_CalranexImcTaskStatus Where ServerID = '{0}' and (TaskStatus = 'Running' or TaskStatus = 'Waiting' or TaskStatus = 'InProgress' or TaskStatus = 'ClaimedForConfiguration')", EscapeWqlValue(ServerId));
                 results = wqlConnection.QueryProcessor.ExecuteQuery(query);
                 if (results != null)
                 {
