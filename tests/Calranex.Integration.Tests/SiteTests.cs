@@ -430,6 +430,13 @@ namespace Calranex.Integration.Tests
             File.WriteAllText(Path.Combine(driverDir, "readme.inf"), "not a driver");
             Assert.Null(wrapper.ImportInfDriver(driverDir, "readme.inf", out error));
             Assert.Equal("The driver is invalid.", error);
+
+            // A package whose source folder is missing cannot take the drivers
+            DriverPackageInformation noSource = new DriverPackageInformation { PackageName = "none", PackageSourcePath = Path.Combine(driverDir, "missing"), Version = "1" };
+            Assert.False(wrapper.CreateDriverPackageAndImportDrivers(new List<DriverImportInformation>
+            {
+                new DriverImportInformation { DriverPath = driverDir, DriverName = "fnic.inf", BootImageIDList = new List<string>() }
+            }, noSource, out error));
         }
 
         [Fact]
