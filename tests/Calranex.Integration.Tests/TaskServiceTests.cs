@@ -411,7 +411,7 @@ namespace Calranex.Integration.Tests
         }
 
         [Fact]
-        public void OsDeploymentRunsItsSubTasksThenBootsFromTheNetworkOrStopsAtAFailedStep()
+        public void OsDeploymentRunsItsSubTasksThenBootsFromTheNetworkOrVirtualMediaAndStopsAtAFailedStep()
         {
             using (Controller controller = new Controller(156, 443))
             using (Controller failing = new Controller(157, 443))
@@ -435,18 +435,31 @@ namespace Calranex.Integration.Tests
                 Assert.Equal("1", Attribute(controller, "sys/rack-unit-1/boot-policy/lan-read-only", "order"));
                 Assert.Equal("1", Attribute(controller, RackUnit, "powerCycles"));
 
-                // a failed BIOS step stops the deployment before the boot order and the reset
+                // a virtual-media deployment: its profile names the boot image's share; a failed BIOS step stops it
+                // before the image is mounted and the server reset
                 string failingId = Import(failing, "FCH5007G7");
+                string bootImage = Utilities.Serialize(new ShareInformation
+                {
+                    SharePath = @"\\fileserver\deploy\boot.iso", ShareName = @"\\fileserver\deploy", FileName = "boot.iso", UserName = "deploy", Password = "secret"
+                });
                 string brokenBiosId = Queue(failingId, "BIOS Configuration", ConfigurationProfileType.BIOSRule, "<BIOS-Config><BootMode configuredBootMode=\"Legacy\" /></BIOS-Config>");
-                osdId = Queue(failingId, "Hardware Provisioning and OS Deployment", ConfigurationProfileType.Undefined, string.Empty, "1.0", brokenBiosId);
+                osdId = Queue(failingId, "Hardware Provisioning and OS Deployment", ConfigurationProfileType.Undefined, bootImage, "1.0", brokenBiosId);
 
                 status = Run(osdId);
 
                 Assert.Equal("InCompleteWithErrors", status.TaskStatus);
                 Assert.Equal("Failed to apply the BIOS Configuration Profile on the system", status.StatusMessage);
                 Assert.Equal("InCompleteWithErrors", Status(brokenBiosId).TaskStatus);
-                Assert.Equal("3", Attribute(failing, "sys/rack-unit-1/boot-policy/lan-read-only", "order"));
+                Assert.Null(failing.Mo("sys/svc-ext/vmedia-svc/vmmap-sccm"));
                 Assert.Equal(string.Empty, Attribute(failing, RackUnit, "powerCycles"));
+
+                status = Run(Queue(failingId, "Hardware Provisioning and OS Deployment", ConfigurationProfileType.Undefined, bootImage));
+
+                Assert.Equal("Success", status.TaskStatus);
+                Assert.Equal(new[] { "//fileserver/deploy", "boot.iso", "username=deploy,password=secret", "OK" }, new[] { "remoteShare", "remoteFile", "mountOptions", "mappingStatus" }
+                    .Select(x => Attribute(failing, "sys/svc-ext/vmedia-svc/vmmap-sccm", x)));
+                Assert.Equal("1", Attribute(failing, "sys/rack-unit-1/boot-policy/vm-read-only", "order"));
+                Assert.Equal("1", Attribute(failing, RackUnit, "powerCycles"));
             }
         }
 
