@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Calranex.Integration.Common;
 using Calranex.Integration.ConfigurationManager;
@@ -99,26 +100,11 @@ namespace Calranex.Integration.Proxy
             try
             {
                 ConfigMgrWrapper wrapper = new ConfigMgrWrapper(this.Connection);
-                lock (_lock)
-                {
-                    if (_runningTasks.ContainsKey(taskId ?? string.Empty))
-                    {
-                        response.Message = string.Format(Resources.TaskAlreadyRunning, taskId);
-                        return response;
-                    }
-                }
-
                 string error;
                 CalranexUCSTask task = this.CreateTask(wrapper, taskId, out error);
                 if (task == null)
                 {
                     response.Message = error;
-                    return response;
-                }
-
-                if (wrapper.IsTaskRunningOnServer(task.ResourceId))
-                {
-                    response.Message = string.Format(Resources.TaskAlreadyRunning, taskId);
                     return response;
                 }
 
@@ -140,13 +126,20 @@ namespace Calranex.Integration.Proxy
                     runningTask.ReportedTasks.AddRange(new CalranexUCSTask[] { osdTask.FirmwareUpdateTask, osdTask.RAIDTask, osdTask.BiosConfigTask, osdTask.GarviliaConfigurationTask, osdTask.VicConfigurationTask });
                     runningTask.ReportedTasks.RemoveAll(x => x == null);
                 }
-                runningTask.ReportedTasks.ForEach(x => x.PropertyChanged += runningTask.Reporter);
-
                 runningTask.Worker = new Thread(() => this.RunTask(runningTask)) { IsBackground = true, Name = taskId };
+
+                // One task at a time on a server: none started here, none running or in progress in the site
                 lock (_lock)
                 {
+                    if (_runningTasks.ContainsKey(taskId) || _runningTasks.Values.Any(x => x.Task.ResourceId == task.ResourceId)
+                        || wrapper.IsTaskRunningOnServer(task.ResourceId))
+                    {
+                        response.Message = string.Format(Resources.TaskAlreadyRunning, taskId);
+                        return response;
+                    }
                     _runningTasks[taskId] = runningTask;
                 }
+                runningTask.ReportedTasks.ForEach(x => x.PropertyChanged += runningTask.Reporter);
                 runningTask.Worker.Start();
 
                 GARVILIAApplicationLogger.Instance.LogInfo(task.HostName, string.Format(Resources.TaskStarted, taskId), task.TaskType);
