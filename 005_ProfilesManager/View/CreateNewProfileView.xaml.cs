@@ -54,27 +54,6 @@ namespace Calranex.Integration.ProfilesManager.View
         /// </summary>
         public string ProfileData { get; private set; }
 
-        /// <summary>
-        /// Reads the profile data of the given type from the server; an empty string when the server gives none.
-        /// </summary>
-        /// <param name="profileType">BIOS, IMC admin or VIC adapter profile type.</param>
-        /// <param name="server">The reference server.</param>
-        /// <returns>Profile XML.</returns>
-        internal static string ReadProfileFromServer(ConfigurationProfileType profileType, CalranexUCSServer server)
-        {
-            switch (profileType)
-            {
-                case ConfigurationProfileType.BIOSRule:
-                    return ControllerCalls.GetBIOSConfigurationProfileData(server);
-                case ConfigurationProfileType.GarviliaAdmin:
-                    return ControllerCalls.GetGarviliaConfigurationProfileData(server);
-                case ConfigurationProfileType.VicAdapter:
-                    return ControllerCalls.GetVicAdaptorConfigurationProfileData(server);
-                default:
-                    return string.Empty;
-            }
-        }
-
         private static bool CanReadFromServer(ConfigurationProfileType profileType)
         {
             return profileType == ConfigurationProfileType.BIOSRule
@@ -100,8 +79,7 @@ namespace Calranex.Integration.ProfilesManager.View
                 Mouse.OverrideCursor = Cursors.Wait;
                 try
                 {
-                    CalranexUCSServer server = ExecutionContextData.Instance.CMWrapper.GetSystemByResourceID(this.serverId);
-                    string profileData = server == null ? string.Empty : ReadProfileFromServer(this.SelectedProfileType, server);
+                    string profileData = ReferenceSystemProfile.Read(this.SelectedProfileType, this.serverId);
                     if (string.IsNullOrEmpty(profileData))
                     {
                         this.statusText.Text = "Unable to read the settings from the server. Check that the server is reachable and powered on.";
@@ -122,6 +100,38 @@ namespace Calranex.Integration.ProfilesManager.View
                 }
             }
             this.DialogResult = true;
+        }
+    }
+
+    /// <summary>
+    /// Reads a new profile's data from the server the Profiles Manager was opened for (the reference system).
+    /// </summary>
+    public static class ReferenceSystemProfile
+    {
+        /// <summary>
+        /// Reads the profile data of the given type from the server; an empty string when the server gives none.
+        /// </summary>
+        /// <param name="profileType">BIOS, IMC admin or VIC adapter profile type.</param>
+        /// <param name="serverId">Resource id of the reference server in the site.</param>
+        /// <returns>Profile XML.</returns>
+        public static string Read(ConfigurationProfileType profileType, string serverId)
+        {
+            CalranexUCSServer server = ExecutionContextData.Instance.CMWrapper.GetSystemByResourceID(serverId);
+            if (server == null)
+            {
+                return string.Empty;
+            }
+            switch (profileType)
+            {
+                case ConfigurationProfileType.BIOSRule:
+                    return ControllerCalls.GetBIOSConfigurationProfileData(server);
+                case ConfigurationProfileType.GarviliaAdmin:
+                    return ControllerCalls.GetGarviliaConfigurationProfileData(server);
+                case ConfigurationProfileType.VicAdapter:
+                    return ControllerCalls.GetVicAdaptorConfigurationProfileData(server);
+                default:
+                    return string.Empty;
+            }
         }
     }
 }

@@ -1644,7 +1644,7 @@ namespace Calranex.Integration.Common
 
         public static bool ValidatePropertyValue(UcsPropertyRestriction restriction, string input, out string error)
         {
-            error = string.Empty;
+            error = null;
             if (string.IsNullOrEmpty(input))
             {
                 error = "Value is Empty";

@@ -224,7 +224,7 @@ namespace Calranex.Integration.Types
     }
 
     /// <summary>
-    /// Types of precision boot device; the lower-case names are the ones the BIOS task reads.
+    /// Types of precision boot device; the lower-case names are the ones the BIOS task reads, LOCALHDD the controller's.
     /// </summary>
     public enum EnumPrecisionBootDevice
     {
@@ -245,6 +245,7 @@ namespace Calranex.Integration.Types
         sd = SDCARD,
         uefishell = UefiShell,
         usb = USB,
-        vmedia = Vmedia
+        vmedia = Vmedia,
+        LOCALHDD = HDD
     }
 }

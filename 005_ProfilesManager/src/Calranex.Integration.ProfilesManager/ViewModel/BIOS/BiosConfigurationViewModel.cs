@@ -3484,7 +3484,7 @@ public class BiosConfigurationViewModel : NotifyPropertyChanged, IDataErrorInfo
                 {
                     ++maxOrder;
                 }
-                EnumPrecisionBootDevice bootDevice = (EnumPrecisionBootDevice)Enum.Parse(typeof(EnumPrecisionBootDevice), SelectedPrecisionBootDevice.Type);
+                EnumPrecisionBootDevice bootDevice = (EnumPrecisionBootDevice)Enum.Parse(typeof(EnumPrecisionBootDevice), SelectedPrecisionBootDevice.Type, true);
                 XmlNode targetNode = GetPrecisionBootDeviceNode(SelectedPrecisionBootDevice.Name);
                 if (targetNode != null)
                 {
