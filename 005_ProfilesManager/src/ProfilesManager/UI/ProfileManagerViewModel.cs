@@ -411,7 +411,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
                 ArrayBuilderDialog.XmlConfigInfo = this.GetArrayBuilderXmlConfigInfo();
                 ArrayBuilderDialog.TextWasChanged = false;
 
-                ArrayBuilderDialog.RaidProfileNameList = this.GetProfileNamesByType(ConfigurationProfileType.RAIDRule);
+                ArrayBuilderDialog.RaidProfileNameList = this.GetProfileNamesByType(ConfigurationProfileType.RAIDRule, profile);
                 this.LaunchArrayBuilderDialog(ArrayBuilderDialog, profile);
             }
             catch (Exception ex)
@@ -476,13 +476,13 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
             }
         }
         
-        List<string> GetProfileNamesByType(ConfigurationProfileType profileType)
+        List<string> GetProfileNamesByType(ConfigurationProfileType profileType, CalranexConfigurationProfile editedProfile)
         {
             List<string> friendlyProilesNameList = new List<string>();
-            if (this.SelectedProfile != null && this.SelectedProfile.ProfileID != null)
+            if (editedProfile != null && editedProfile.ProfileID != null)
             {
                 friendlyProilesNameList = (from CalranexConfigurationProfile x in ConfigurationProfiles
-                                           where !(String.Equals(this.SelectedProfile.ProfileID, x.ProfileID))
+                                           where !(String.Equals(editedProfile.ProfileID, x.ProfileID))
                                             && x.ProfileType == profileType
                                            select x.ProfileName).ToList();
             }
