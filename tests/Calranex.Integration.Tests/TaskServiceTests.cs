@@ -453,6 +453,18 @@ namespace Calranex.Integration.Tests
                 Assert.Null(failing.Mo("sys/svc-ext/vmedia-svc/vmmap-sccm"));
                 Assert.Equal(string.Empty, Attribute(failing, RackUnit, "powerCycles"));
 
+                // so does a failed RAID step, before the steps after it
+                string brokenRaidId = Queue(failingId, "RAID Configuration", ConfigurationProfileType.RAIDRule, "<ArrayConfigurationRule />");
+                string nextBiosId = Queue(failingId, "BIOS Configuration", ConfigurationProfileType.BIOSRule, Profile("BiosProfile.xml").ToString());
+
+                status = Run(Queue(failingId, "Hardware Provisioning and OS Deployment", ConfigurationProfileType.Undefined, bootImage, "1.0", brokenRaidId + "," + nextBiosId));
+
+                Assert.Equal("InCompleteWithErrors", status.TaskStatus);
+                Assert.Equal("Failed to Configure RAID profile on the system", status.StatusMessage);
+                Assert.Equal("PostConfigurationFailed", Status(brokenRaidId).TaskStatus);
+                Assert.Null(Status(nextBiosId));
+                Assert.Equal(string.Empty, Attribute(failing, RackUnit, "powerCycles"));
+
                 status = Run(Queue(failingId, "Hardware Provisioning and OS Deployment", ConfigurationProfileType.Undefined, bootImage));
 
                 Assert.Equal("Success", status.TaskStatus);
