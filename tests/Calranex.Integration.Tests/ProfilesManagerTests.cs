@@ -218,6 +218,10 @@ namespace Calranex.Integration.Tests
             Assert.Equal("Rack adapter", unit.GetAttribute("description"));
             Assert.Equal("disabled", Attr(unit, "adaptorGenProfile", "fipMode"));
             Assert.Equal("enabled", Attr(vic.ProfileXml, "//adaptorUnit[@pciSlot='2']/adaptorGenProfile", "fipMode"));
+            AddVicAdaptorViewModel modifyAdaptor = new AddVicAdaptorViewModel(vic.ProfileXml, unit);
+            modifyAdaptor.pcislot = "5";
+            ((System.Windows.Input.ICommand)modifyAdaptor.cmdCancel).Execute(null);
+            Assert.Equal(new[] { "1", "2" }, vic.VicAdaptors.Select(a => a.PciSlot));
             VicAdaptorConfig adaptor = vic.VicAdaptors.Single(a => a.PciSlot == "1");
 
             // vNIC properties: a static MAC, the PCI order checked against the other interfaces

@@ -68,7 +68,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 
         void cancelProcess()
         {
-            if (Task.Equals("Modify"))
+            if (Task.Equals("Modify") && SelectedNode.ParentNode == null)
                 ProfileXml.FirstChild.AppendChild(SelectedNode);
         }
 
