@@ -23,6 +23,11 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
         private ObservableCollection<String> _poolNames = new ObservableCollection<string> ();
 
         /// <summary>
+        /// Type of the pool and of its items: MAC here, WWNN or WWPN in a derived editor.
+        /// </summary>
+        protected ConfigurationPoolType _poolType = ConfigurationPoolType.MacPool;
+
+        /// <summary>
         /// Used to get all the pool names in order to check for duplicates.
         /// </summary>
         public MacPoolViewModel (ObservableCollection<string> poolList, WqlConnectionManager connection)
@@ -128,7 +133,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
 
         public override CalranexConfigurationPool ConfigPool {
             get {
-                _configPool.PoolType = ConfigurationPoolType.MacPool;
+                _configPool.PoolType = _poolType;
                 _configPool.ExtraData = getTotalMacAddresses ();                
                 _configPool.PoolData = Utilities.Serialize (Pool);                               
                 _configPool.FreeItems = new List<string> ();                
@@ -137,7 +142,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                 {
                     for (int i = 0; i < Convert.ToInt32 (block.Size); i++)
                     {
-                        string item = Utilities.ConvertLongToMacWwnWwpValue (Utilities.ConvertMacWwnWwpValueToLong (block.From) + i, ConfigurationPoolType.MacPool);
+                        string item = Utilities.ConvertLongToMacWwnWwpValue (Utilities.ConvertMacWwnWwpValueToLong (block.From) + i, _poolType);
                         if (!_configPool.FreeItems.Contains (item))
                         {
                             _configPool.FreeItems.Add (item);
