@@ -135,7 +135,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
             get
             {
                 foreach (string property in ValidatedProperties)
-                    if (!string.IsNullOrEmpty (GetValidationError (property)))
+                    if (GetValidationError (property) != null)
                         return false;
                 return true;
             }
