@@ -5,7 +5,7 @@ using System.Linq;
 namespace Calranex.Integration.Examples.ConsoleHost
 {
     /// <summary>
-    /// Does the Configuration Manager console's part for the pack's console extensions: each command opens one of them.
+    /// Does the Configuration Manager console's part for the pack's console extensions: each command opens one of them or starts one of its jobs.
     /// </summary>
     internal static class Program
     {
@@ -18,6 +18,8 @@ namespace Calranex.Integration.Examples.ConsoleHost
         {
             { "arraybuilder", new KeyValuePair<string, Func<string[], int>>("arraybuilder [rule.xml]   edit a RAID configuration rule in the Array Builder dialog", ArrayBuilderCommand.Run) },
             { "profiles", new KeyValuePair<string, Func<string[], int>>("profiles <site server> <resource id>   open the Profiles Manager for a device", ProfilesCommand.Run) },
+            { "import", new KeyValuePair<string, Func<string[], int>>("import <site server> <user> <password> <controller address>...   import servers into the site through their controllers", ImportCommand.Run) },
+            { "kvm", new KeyValuePair<string, Func<string[], int>>("kvm <site server> <resource id> [64]   launch a server's KVM console (64: with the 64-bit Java)", KvmCommand.Run) },
         };
         #endregion
 
