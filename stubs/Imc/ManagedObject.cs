@@ -86,14 +86,6 @@ namespace Calranex.Imc
 
         #region Public methods
 
-        /// <summary>
-        /// The class id: the XML element name of the object.
-        /// </summary>
-        public string GetClassId()
-        {
-            return _classId;
-        }
-
         public void AddChild(ManagedObject child)
         {
             _children.Add(child);
@@ -107,11 +99,6 @@ namespace Calranex.Imc
         public IEnumerable<T> GetChild<T>() where T : ManagedObject
         {
             return _children.OfType<T>().ToList();
-        }
-
-        public int GetChildCount()
-        {
-            return _children.Count;
         }
 
         /// <summary>
@@ -132,12 +119,7 @@ namespace Calranex.Imc
 
         public string ToXml(WriteXmlOption option)
         {
-            StringBuilder builder = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(builder, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
-            {
-                WriteXml(writer, option);
-            }
-            return builder.ToString();
+            return XmlText(writer => WriteXml(writer, option));
         }
 
         /// <summary>
@@ -231,6 +213,19 @@ namespace Calranex.Imc
         #region Private methods
 
         /// <summary>
+        /// The XML fragment (without declaration) a writing produces: the text form of objects and containers.
+        /// </summary>
+        internal static string XmlText(Action<XmlWriter> write)
+        {
+            StringBuilder builder = new StringBuilder();
+            using (XmlWriter writer = XmlWriter.Create(builder, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
+            {
+                write(writer);
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
         /// The SDK's classes by class id.
         /// </summary>
         private static Dictionary<string, Type> Classes
@@ -279,11 +274,6 @@ namespace Calranex.Imc
             _children.Add(child);
         }
 
-        public IEnumerable<ManagedObject> GetChild()
-        {
-            return _children.ToList();
-        }
-
         public IEnumerable<T> GetChild<T>() where T : ManagedObject
         {
             return _children.OfType<T>().ToList();
@@ -318,12 +308,7 @@ namespace Calranex.Imc
 
         public string ToXml(WriteXmlOption option)
         {
-            StringBuilder builder = new StringBuilder();
-            using (XmlWriter writer = XmlWriter.Create(builder, new XmlWriterSettings { OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment }))
-            {
-                WriteXml(writer, option);
-            }
-            return builder.ToString();
+            return ManagedObject.XmlText(writer => WriteXml(writer, option));
         }
 
         internal void WriteXml(XmlWriter writer, WriteXmlOption option)

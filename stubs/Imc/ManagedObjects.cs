@@ -134,8 +134,6 @@ namespace Calranex.Imc
         public AdaptorEthCompQueueProfile() : base(ClassId)
         {
         }
-
-        public string Count { get { return GetValue("count"); } set { SetValue("count", value); } }
     }
 
     /// <summary>The adaptorEthGenProfile object.</summary>
@@ -179,14 +177,6 @@ namespace Calranex.Imc
         public AdaptorEthInterruptProfile() : base(ClassId)
         {
         }
-
-        public string Count { get { return GetValue("count"); } set { SetValue("count", value); } }
-
-        public string CoalescingTime { get { return GetValue("coalescingTime"); } set { SetValue("coalescingTime", value); } }
-
-        public string CoalescingType { get { return GetValue("coalescingType"); } set { SetValue("coalescingType", value); } }
-
-        public string Mode { get { return GetValue("mode"); } set { SetValue("mode", value); } }
     }
 
     /// <summary>The adaptorEthRecvQueueProfile object.</summary>
@@ -200,10 +190,6 @@ namespace Calranex.Imc
         public AdaptorEthRecvQueueProfile() : base(ClassId)
         {
         }
-
-        public string Count { get { return GetValue("count"); } set { SetValue("count", value); } }
-
-        public string RingSize { get { return GetValue("ringSize"); } set { SetValue("ringSize", value); } }
     }
 
     /// <summary>The adaptorEthUSNICProfile object.</summary>
@@ -225,26 +211,6 @@ namespace Calranex.Imc
         public AdaptorEthUSNICProfile() : base(ClassId)
         {
         }
-
-        public string UsnicCount { get { return GetValue("usnicCount"); } set { SetValue("usnicCount", value); } }
-
-        public string TransmitQueueCount { get { return GetValue("transmitQueueCount"); } set { SetValue("transmitQueueCount", value); } }
-
-        public string ReceiveQueueCount { get { return GetValue("receiveQueueCount"); } set { SetValue("receiveQueueCount", value); } }
-
-        public string CompletionQueueCount { get { return GetValue("completionQueueCount"); } set { SetValue("completionQueueCount", value); } }
-
-        public string TransmitQueueRingSize { get { return GetValue("transmitQueueRingSize"); } set { SetValue("transmitQueueRingSize", value); } }
-
-        public string ReceiveQueueRingSize { get { return GetValue("receiveQueueRingSize"); } set { SetValue("receiveQueueRingSize", value); } }
-
-        public string InterruptCount { get { return GetValue("interruptCount"); } set { SetValue("interruptCount", value); } }
-
-        public string CoalescingTime { get { return GetValue("coalescingTime"); } set { SetValue("coalescingTime", value); } }
-
-        public string CoalescingType { get { return GetValue("coalescingType"); } set { SetValue("coalescingType", value); } }
-
-        public string ClassOfService { get { return GetValue("classOfService"); } set { SetValue("classOfService", value); } }
     }
 
     /// <summary>The adaptorEthWorkQueueProfile object.</summary>
@@ -258,10 +224,6 @@ namespace Calranex.Imc
         public AdaptorEthWorkQueueProfile() : base(ClassId)
         {
         }
-
-        public string Count { get { return GetValue("count"); } set { SetValue("count", value); } }
-
-        public string RingSize { get { return GetValue("ringSize"); } set { SetValue("ringSize", value); } }
     }
 
     /// <summary>The adaptorExtEthIf object.</summary>
@@ -353,8 +315,6 @@ namespace Calranex.Imc
         public AdaptorHostEthIf() : base(ClassId)
         {
         }
-
-        public string Name { get { return GetValue("name"); } set { SetValue("name", value); } }
 
         public string Mac { get { return GetValue("mac"); } set { SetValue("mac", value); } }
 
@@ -711,18 +671,6 @@ namespace Calranex.Imc
         }
 
         public string Presence { get { return GetValue("presence"); } set { SetValue("presence", value); } }
-
-        public string EnabledStatus { get { return GetValue("enabledStatus"); } set { SetValue("enabledStatus", value); } }
-
-        public string ActiveStatus { get { return GetValue("activeStatus"); } set { SetValue("activeStatus", value); } }
-
-        public string Ownership { get { return GetValue("ownership"); } set { SetValue("ownership", value); } }
-
-        public string Model { get { return GetValue("model"); } set { SetValue("model", value); } }
-
-        public string Vendor { get { return GetValue("vendor"); } set { SetValue("vendor", value); } }
-
-        public string Version { get { return GetValue("version"); } set { SetValue("version", value); } }
     }
 
     /// <summary>The huuController object.</summary>
@@ -869,8 +817,6 @@ namespace Calranex.Imc
         public LsbootEfi() : base(ClassId)
         {
         }
-
-        public string Order { get { return GetValue("order"); } set { SetValue("order", value); } }
     }
 
     /// <summary>The lsbootHdd object.</summary>
@@ -1046,10 +992,6 @@ namespace Calranex.Imc
         public LsbootStorage() : base(ClassId)
         {
         }
-
-        public string Order { get { return GetValue("order"); } set { SetValue("order", value); } }
-
-        public string Access { get { return GetValue("access"); } set { SetValue("access", value); } }
     }
 
     /// <summary>The lsbootUefiShell object.</summary>
@@ -1169,17 +1111,7 @@ namespace Calranex.Imc
         {
         }
 
-        public string Id { get { return GetValue("id"); } set { SetValue("id", value); } }
-
         public string Location { get { return GetValue("location"); } set { SetValue("location", value); } }
-
-        public string Capacity { get { return GetValue("capacity"); } set { SetValue("capacity", value); } }
-
-        public string Speed { get { return GetValue("speed"); } set { SetValue("speed", value); } }
-
-        public string Type { get { return GetValue("type"); } set { SetValue("type", value); } }
-
-        public string Presence { get { return GetValue("presence"); } set { SetValue("presence", value); } }
     }
 
     /// <summary>The mgmtIf object.</summary>
@@ -1259,15 +1191,11 @@ namespace Calranex.Imc
         {
         }
 
-        public string Id { get { return GetValue("id"); } set { SetValue("id", value); } }
-
         public string SocketDesignation { get { return GetValue("socketDesignation"); } set { SetValue("socketDesignation", value); } }
 
         public string Presence { get { return GetValue("presence"); } set { SetValue("presence", value); } }
 
         public string Model { get { return GetValue("model"); } set { SetValue("model", value); } }
-
-        public string Vendor { get { return GetValue("vendor"); } set { SetValue("vendor", value); } }
 
         public string Cores { get { return GetValue("cores"); } set { SetValue("cores", value); } }
 
@@ -1284,8 +1212,6 @@ namespace Calranex.Imc
         public StorageController() : base(ClassId)
         {
         }
-
-        public string Id { get { return GetValue("id"); } set { SetValue("id", value); } }
 
         public string PciSlot { get { return GetValue("pciSlot"); } set { SetValue("pciSlot", value); } }
 

@@ -13,10 +13,14 @@ namespace Calranex.Imc
     /// </summary>
     public abstract class UcsRBase
     {
-        protected UcsRBase()
+        private readonly string _outputName;
+
+        /// <param name="outputName">The response element that holds the returned objects (null for a method that returns none)</param>
+        protected UcsRBase(string outputName)
         {
             ErrorDescr = string.Empty;
-            InvocationResult = string.Empty;
+            _outputName = outputName;
+            Output = new ConfigConfig(outputName);
         }
 
         /// <summary>0 when the method succeeded.</summary>
@@ -24,17 +28,16 @@ namespace Calranex.Imc
 
         public string ErrorDescr { get; internal set; }
 
-        public string InvocationResult { get; internal set; }
+        /// <summary>The returned objects.</summary>
+        protected ConfigConfig Output { get; private set; }
 
         /// <summary>
         /// Every returned object of the given class, at any depth.
         /// </summary>
         public IEnumerable<T> GetChild<T>() where T : ManagedObject
         {
-            return Outputs().SelectMany(x => x.Descendants()).OfType<T>().ToList();
+            return Output.Descendants().OfType<T>().ToList();
         }
-
-        internal abstract IEnumerable<ConfigConfig> Outputs();
 
         internal void Read(XmlElement response, int errorCode, string errorDescr)
         {
@@ -42,93 +45,61 @@ namespace Calranex.Imc
             ErrorDescr = errorDescr;
             if (response != null)
             {
-                InvocationResult = response.GetAttribute("invocationResult");
                 ReadOutputs(response);
             }
         }
 
         protected virtual void ReadOutputs(XmlElement response)
         {
+            Output = ConfigConfig.FromResponse(response[_outputName], _outputName);
         }
     }
 
     /// <summary>configResolveClass: the objects of one class.</summary>
     public class ConfigResolveClass : UcsRBase
     {
-        public ConfigResolveClass()
+        public ConfigResolveClass() : base("outConfigs")
         {
-            OutConfigs = new ConfigConfig("outConfigs");
         }
 
-        public ConfigConfig OutConfigs { get; private set; }
-
-        internal override IEnumerable<ConfigConfig> Outputs()
+        public ConfigConfig OutConfigs
         {
-            return new[] { OutConfigs };
+            get { return Output; }
+        }
+    }
+
+    /// <summary>A method that returns one object: configResolveDn and configConfMo.</summary>
+    public abstract class UcsROutConfig : UcsRBase
+    {
+        protected UcsROutConfig() : base("outConfig")
+        {
         }
 
-        protected override void ReadOutputs(XmlElement response)
+        public ConfigConfig OutConfig
         {
-            OutConfigs = ConfigConfig.FromResponse(response["outConfigs"], "outConfigs");
+            get { return Output; }
         }
     }
 
     /// <summary>configResolveDn: the object of one dn.</summary>
-    public class ConfigResolveDn : UcsRBase
+    public class ConfigResolveDn : UcsROutConfig
     {
-        public ConfigResolveDn()
-        {
-            OutConfig = new ConfigConfig("outConfig");
-        }
-
-        public ConfigConfig OutConfig { get; private set; }
-
-        internal override IEnumerable<ConfigConfig> Outputs()
-        {
-            return new[] { OutConfig };
-        }
-
-        protected override void ReadOutputs(XmlElement response)
-        {
-            OutConfig = ConfigConfig.FromResponse(response["outConfig"], "outConfig");
-        }
     }
 
     /// <summary>configConfMo: the object as configured.</summary>
-    public class ConfigConfMo : UcsRBase
+    public class ConfigConfMo : UcsROutConfig
     {
-        public ConfigConfMo()
-        {
-            OutConfig = new ConfigConfig("outConfig");
-        }
-
-        public ConfigConfig OutConfig { get; private set; }
-
-        internal override IEnumerable<ConfigConfig> Outputs()
-        {
-            return new[] { OutConfig };
-        }
-
-        protected override void ReadOutputs(XmlElement response)
-        {
-            OutConfig = ConfigConfig.FromResponse(response["outConfig"], "outConfig");
-        }
     }
 
     /// <summary>aaaGetComputeAuthTokens: two one-time tokens for the KVM console.</summary>
     public class AaaGetComputeAuthTokens : UcsRBase
     {
-        public AaaGetComputeAuthTokens()
+        public AaaGetComputeAuthTokens() : base(null)
         {
             OutTokens = new string[0];
         }
 
         public string[] OutTokens { get; private set; }
-
-        internal override IEnumerable<ConfigConfig> Outputs()
-        {
-            return new ConfigConfig[0];
-        }
 
         protected override void ReadOutputs(XmlElement response)
         {

@@ -49,12 +49,6 @@ namespace Calranex.Imc
             return new PropertyMeta(new SetRestriction(values));
         }
 
-        /// <summary>A property whose value matches a pattern, within a length.</summary>
-        public static PropertyMeta Text(string pattern, int? minLength, int? maxLength)
-        {
-            return new PropertyMeta(new UcsPropertyRestriction { Pattern = pattern, MinLength = minLength, MaxLength = maxLength });
-        }
-
         /// <summary>A numeric property within the given ranges ("min-max").</summary>
         public static PropertyMeta Ranges(params string[] ranges)
         {
