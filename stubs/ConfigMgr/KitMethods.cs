@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Security.Cryptography;
-using System.Text;
 using System.Xml;
 using Microsoft.ConfigurationManagement.ManagementProvider;
 using Microsoft.Win32;
@@ -98,44 +96,14 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
         [SiteMethod("SMS_Driver", "CreateFromOEM")]
         private static SiteInstance CreateFromOem(SiteMethodCall call)
         {
-            string driverPath = call.String("DriverPath");
             string oemFile = call.String("OEMFile");
-            string fullPath = LocalPath(driverPath, oemFile);
-            if (fullPath == null)
-            {
-                throw call.Fail("Cannot access " + Path.Combine(driverPath ?? string.Empty, oemFile ?? string.Empty), 2);
-            }
-            string text = File.ReadAllText(fullPath);
-            Dictionary<string, List<KeyValuePair<string, string>>> oem = ReadInf(text);
-            List<KeyValuePair<string, string>> scsi;
-            if (!oem.TryGetValue("SCSI", out scsi) || scsi.Count == 0)
-            {
-                throw call.Fail("The driver is invalid", 13);
-            }
+            string text;
+            Dictionary<string, List<KeyValuePair<string, string>>> oem = ReadDriverFile(call, oemFile, "SCSI", scsi => scsi.Count > 0, out text);
             List<object> drivers = new List<object>();
-            foreach (KeyValuePair<string, string> entry in scsi)
+            foreach (KeyValuePair<string, string> entry in oem["SCSI"])
             {
-                string uniqueId;
-                using (SHA1 sha = SHA1.Create())
-                {
-                    uniqueId = new Guid(sha.ComputeHash(Encoding.UTF8.GetBytes(entry.Key + "\n" + text)).Take(16).ToArray()).ToString();
-                }
-                if (call.Site.Stored("SMS_Driver").Any(d => string.Equals(d.GetString("CI_UniqueID"), uniqueId, StringComparison.OrdinalIgnoreCase)))
-                {
-                    throw call.Fail("The driver has already been imported", 183,
-                        "instance of SMS_ExtendedStatus\n{\n\tDescription = \"Driver already exists\";\n\tErrorCode = 183;\n\tObjectInfo = " + uniqueId + ";\n};");
-                }
-                string displayName = entry.Value.Trim().Trim('"');
-                SiteInstance driver = new SiteInstance("SMS_Driver");
-                driver.Set("CI_UniqueID", uniqueId, SiteValueType.String);
-                driver.Set("DriverINFFile", oemFile, SiteValueType.String);
+                SiteInstance driver = NewDriver(call, oemFile, entry.Key + "\n" + text, entry.Value.Trim().Trim('"'));
                 driver.Set("DriverClass", "SCSIAdapter", SiteValueType.String);
-                driver.Set("ContentSourcePath", driverPath, SiteValueType.String);
-                driver.Set("LocalizedDisplayName", displayName, SiteValueType.String);
-                driver.Set("IsEnabled", false, SiteValueType.Boolean);
-                driver.Set("CategoryInstance_UniqueIDs", new List<object>(), SiteValueType.String, true);
-                driver.Set("LocalizedInformation", new List<object>(), SiteValueType.Object, true);
-                driver.Set("SDMPackageXML", SdmPackageXml(uniqueId, displayName), SiteValueType.String);
                 drivers.Add(driver);
             }
             SiteInstance result = call.Out();

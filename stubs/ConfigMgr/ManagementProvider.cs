@@ -20,7 +20,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
         IResultObject Properties { get; }
         string StringValue { get; set; }
         int IntegerValue { get; set; }
-        long LongValue { get; set; }
         bool BooleanValue { get; set; }
         DateTime DateTimeValue { get; set; }
         object ObjectValue { get; set; }

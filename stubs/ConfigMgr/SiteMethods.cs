@@ -84,11 +84,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
             return SiteValues.ToStringValue(Get(name));
         }
 
-        public long Long(string name)
-        {
-            return SiteValues.ToLong(Get(name));
-        }
-
         public bool Bool(string name)
         {
             return SiteValues.ToBool(Get(name));
@@ -429,47 +424,17 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
         [SiteMethod("SMS_Driver", "CreateFromINF")]
         private static SiteInstance CreateFromInf(SiteMethodCall call)
         {
-            string driverPath = call.String("DriverPath");
             string infFile = call.String("INFFile");
-            string fullPath = LocalPath(driverPath, infFile);
-            if (fullPath == null)
-            {
-                throw call.Fail("Cannot access " + Path.Combine(driverPath ?? string.Empty, infFile ?? string.Empty), 2);
-            }
-            string text = File.ReadAllText(fullPath);
-            Dictionary<string, List<KeyValuePair<string, string>>> inf = ReadInf(text);
-            List<KeyValuePair<string, string>> version;
-            if (!inf.TryGetValue("Version", out version) || !version.Any(e => string.Equals(e.Key, "Signature", StringComparison.OrdinalIgnoreCase)))
-            {
-                throw call.Fail("The driver is invalid", 13);
-            }
-            string uniqueId;
-            using (SHA1 sha = SHA1.Create())
-            {
-                byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(text));
-                uniqueId = new Guid(hash.Take(16).ToArray()).ToString();
-            }
-            if (call.Site.Stored("SMS_Driver").Any(d => string.Equals(d.GetString("CI_UniqueID"), uniqueId, StringComparison.OrdinalIgnoreCase)))
-            {
-                throw call.Fail("The driver has already been imported", 183,
-                    "instance of SMS_ExtendedStatus\n{\n\tDescription = \"Driver already exists\";\n\tErrorCode = 183;\n\tObjectInfo = " + uniqueId + ";\n};");
-            }
+            string text;
+            Dictionary<string, List<KeyValuePair<string, string>>> inf = ReadDriverFile(call, infFile, "Version",
+                version => version.Any(e => string.Equals(e.Key, "Signature", StringComparison.OrdinalIgnoreCase)), out text);
+            SiteInstance driver = NewDriver(call, infFile, text, InfDeviceDescription(inf) ?? Path.GetFileNameWithoutExtension(infFile));
 
             string driverVersion = InfValue(inf, "Version", "DriverVer");
-            string displayName = InfDeviceDescription(inf) ?? Path.GetFileNameWithoutExtension(infFile);
-            SiteInstance driver = new SiteInstance("SMS_Driver");
-            driver.Set("CI_UniqueID", uniqueId, SiteValueType.String);
-            driver.Set("DriverINFFile", infFile, SiteValueType.String);
             driver.Set("DriverClass", InfValue(inf, "Version", "Class"), SiteValueType.String);
             driver.Set("DriverProvider", InfValue(inf, "Version", "Provider"), SiteValueType.String);
             driver.Set("DriverVersion", driverVersion == null ? null : driverVersion.Split(',').Last().Trim(), SiteValueType.String);
             driver.Set("DriverDate", driverVersion == null ? null : driverVersion.Split(',')[0].Trim(), SiteValueType.String);
-            driver.Set("ContentSourcePath", driverPath, SiteValueType.String);
-            driver.Set("LocalizedDisplayName", displayName, SiteValueType.String);
-            driver.Set("IsEnabled", false, SiteValueType.Boolean);
-            driver.Set("CategoryInstance_UniqueIDs", new List<object>(), SiteValueType.String, true);
-            driver.Set("LocalizedInformation", new List<object>(), SiteValueType.Object, true);
-            driver.Set("SDMPackageXML", SdmPackageXml(uniqueId, displayName), SiteValueType.String);
             SiteInstance result = call.Out();
             result.Set("Driver", driver, SiteValueType.Object);
             return result;
@@ -546,6 +511,58 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
                 category.Set("LocalizedCategoryInstanceName", localized.GetString("CategoryInstanceName"), SiteValueType.String);
             }
             return category;
+        }
+
+        /// <summary>
+        /// Reads a driver file (INF or txtsetup.oem) of the call's DriverPath: its text and its sections. Extended status 2
+        /// when the file cannot be read, 13 when it lacks the section a driver of its kind has, or that section is not valid.
+        /// </summary>
+        private static Dictionary<string, List<KeyValuePair<string, string>>> ReadDriverFile(SiteMethodCall call, string fileName, string section,
+            Func<List<KeyValuePair<string, string>>, bool> isValid, out string text)
+        {
+            string driverPath = call.String("DriverPath");
+            string fullPath = LocalPath(driverPath, fileName);
+            if (fullPath == null)
+            {
+                throw call.Fail("Cannot access " + Path.Combine(driverPath ?? string.Empty, fileName ?? string.Empty), 2);
+            }
+            text = File.ReadAllText(fullPath);
+            Dictionary<string, List<KeyValuePair<string, string>>> sections = ReadInf(text);
+            List<KeyValuePair<string, string>> entries;
+            if (!sections.TryGetValue(section, out entries) || !isValid(entries))
+            {
+                throw call.Fail("The driver is invalid", 13);
+            }
+            return sections;
+        }
+
+        /// <summary>
+        /// A new, unsaved SMS_Driver of a driver file of the call's DriverPath, disabled and without categories; its CI_UniqueID
+        /// comes from the driver's text. Extended status 183 (with "ObjectInfo = &lt;CI_UniqueID&gt;;") when that driver is
+        /// already imported.
+        /// </summary>
+        private static SiteInstance NewDriver(SiteMethodCall call, string fileName, string driverText, string displayName)
+        {
+            string uniqueId;
+            using (SHA1 sha = SHA1.Create())
+            {
+                uniqueId = new Guid(sha.ComputeHash(Encoding.UTF8.GetBytes(driverText)).Take(16).ToArray()).ToString();
+            }
+            if (call.Site.Stored("SMS_Driver").Any(d => string.Equals(d.GetString("CI_UniqueID"), uniqueId, StringComparison.OrdinalIgnoreCase)))
+            {
+                throw call.Fail("The driver has already been imported", 183,
+                    "instance of SMS_ExtendedStatus\n{\n\tDescription = \"Driver already exists\";\n\tErrorCode = 183;\n\tObjectInfo = " + uniqueId + ";\n};");
+            }
+            SiteInstance driver = new SiteInstance("SMS_Driver");
+            driver.Set("CI_UniqueID", uniqueId, SiteValueType.String);
+            driver.Set("DriverINFFile", fileName, SiteValueType.String);
+            driver.Set("ContentSourcePath", call.String("DriverPath"), SiteValueType.String);
+            driver.Set("LocalizedDisplayName", displayName, SiteValueType.String);
+            driver.Set("IsEnabled", false, SiteValueType.Boolean);
+            driver.Set("CategoryInstance_UniqueIDs", new List<object>(), SiteValueType.String, true);
+            driver.Set("LocalizedInformation", new List<object>(), SiteValueType.Object, true);
+            driver.Set("SDMPackageXML", SdmPackageXml(uniqueId, displayName), SiteValueType.String);
+            return driver;
         }
 
         /// <summary>The local file of a driver path and file name (backslashes and UNC paths as this machine maps them).</summary>

@@ -219,11 +219,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
             this.results = results;
         }
 
-        public int Count
-        {
-            get { return results.Count; }
-        }
-
         public override IEnumerator GetEnumerator()
         {
             return results.GetEnumerator();
@@ -239,7 +234,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         public virtual IResultObject Properties { get { return this; } }
         public virtual string StringValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual int IntegerValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-        public virtual long LongValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual bool BooleanValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual DateTime DateTimeValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual object ObjectValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
@@ -540,12 +534,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         {
             get { return (int)SiteValues.ToLong(RawValue); }
             set { Store((long)value, SiteValueType.Integer, false); }
-        }
-
-        public override long LongValue
-        {
-            get { return SiteValues.ToLong(RawValue); }
-            set { Store(value, SiteValueType.Long, false); }
         }
 
         public override bool BooleanValue
