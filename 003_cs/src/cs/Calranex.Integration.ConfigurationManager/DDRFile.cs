@@ -20,14 +20,9 @@ namespace Calranex.Integration.ConfigurationManager
         [Flags]
         public enum DDRPropertyFlagsEnum
         {
-            ADDPROP_NONE = 0x0,
-            ADDPROP_GUID = 0x2,
-            ADDPROP_GROUPING = 0x4,
             ADDPROP_KEY = 0x8,
             ADDPROP_ARRAY = 0x10,
-            ADDPROP_AGENT = 0x20,
-            ADDPROP_NAME = 0x44,
-            ADDPROP_NAME2 = 0x84
+            ADDPROP_NAME = 0x44
         }
         #endregion
 
