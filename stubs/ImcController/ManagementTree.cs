@@ -92,11 +92,7 @@ namespace Calranex.ImcController
         /// </summary>
         public bool Authenticate(string name, string password)
         {
-            lock (_lock)
-            {
-                return !string.IsNullOrEmpty(name) && Descendants().Any(x => x.Name == "aaaUser" && x.GetAttribute("name") == name
-                    && x.GetAttribute("pwd") == password && x.GetAttribute("accountStatus") != "inactive");
-            }
+            return User(name, password) != null;
         }
 
         /// <summary>
@@ -139,6 +135,18 @@ namespace Calranex.ImcController
         #region Private methods
 
         /// <summary>
+        /// The active local user of the name and password, or null.
+        /// </summary>
+        private XmlElement User(string name, string password)
+        {
+            lock (_lock)
+            {
+                return string.IsNullOrEmpty(name) ? null : Descendants().FirstOrDefault(x => x.Name == "aaaUser" && x.GetAttribute("name") == name
+                    && x.GetAttribute("pwd") == password && x.GetAttribute("accountStatus") != "inactive");
+            }
+        }
+
+        /// <summary>
         /// Carries out a method and fills its response element.
         /// </summary>
         private string Answer(XmlElement method, XmlElement result)
@@ -151,7 +159,8 @@ namespace Calranex.ImcController
             switch (method.Name)
             {
                 case "aaaLogin":
-                    if (!Authenticate(method.GetAttribute("inName"), method.GetAttribute("inPassword")))
+                    XmlElement user = User(method.GetAttribute("inName"), method.GetAttribute("inPassword"));
+                    if (user == null)
                     {
                         return Fail(result, 551, "Authentication failed");
                     }
@@ -159,7 +168,7 @@ namespace Calranex.ImcController
                     _sessions.Add(cookie);
                     result.SetAttribute("outCookie", cookie);
                     result.SetAttribute("outRefreshPeriod", "600");
-                    result.SetAttribute("outPriv", "admin");
+                    result.SetAttribute("outPriv", user.GetAttribute("priv"));
                     result.SetAttribute("outSessionId", _sessions.Count.ToString());
                     result.SetAttribute("outVersion", Find("sys/rack-unit-1/mgmt/fw-system") != null
                         ? Find("sys/rack-unit-1/mgmt/fw-system").GetAttribute("version") : string.Empty);
