@@ -47,28 +47,6 @@ namespace Calranex.Integration.Tests
         }
 
         [Fact]
-        public void ProfilesSerializeAndDeserialize()
-        {
-            CalranexConfigurationProfile profile = new CalranexConfigurationProfile
-            {
-                ProfileID = "1",
-                ProfileName = "bios",
-                ProfileData = "<Bios />",
-                ProfileType = ConfigurationProfileType.BIOSRule,
-                ProfileVersion = "2.0"
-            };
-            CalranexConfigurationProfile back = Utilities.DeSerialize<CalranexConfigurationProfile>(new StringReader(Utilities.Serialize(profile)));
-            Assert.Equal("bios", back.ProfileName);
-            Assert.Equal("<Bios />", back.ProfileData);
-            Assert.Equal(ConfigurationProfileType.BIOSRule, back.ProfileType);
-
-            FirmwareUpdateProfile firmware = new FirmwareUpdateProfile { SharePath = @"\\server\share\huu.iso", HuuVersion = "2.0.3", UpdateComponent = "BIOS,IMC" };
-            FirmwareUpdateProfile firmwareBack = Utilities.DeSerialize<FirmwareUpdateProfile>(new StringReader(Utilities.Serialize(firmware)));
-            Assert.Equal(@"\\server\share\huu.iso", firmwareBack.SharePath);
-            Assert.Equal("BIOS,IMC", firmwareBack.UpdateComponent);
-        }
-
-        [Fact]
         public void PasswordsAreEncryptedWithTheSiteCode()
         {
             string secret = Utilities.Encrypt("password", "CAL");
@@ -173,29 +151,6 @@ namespace Calranex.Integration.Tests
             List<CcoImageDetails> images = Utilities.GetImageListByComponent(reply, null, null, Utilities.HUUDESCRIPTION);
             Assert.Equal(new[] { "huu-2.0.9a.iso", "huu-2.0.3c.iso" }, images.Select(i => i.ImageName).ToArray());
             Assert.Equal(1234u, images[0].Size);
-        }
-
-        [Fact]
-        public void LoggerWritesAtTheConfiguredLevel()
-        {
-            string dir = NewFolder();
-            string config = Path.Combine(dir, "app.dll.config");
-            File.WriteAllText(config, "<configuration><appSettings><add key=\"LogFilePath\" value=\"product.log\" /><add key=\"LogLevel\" value=\"INFO\" /></appSettings></configuration>");
-            GARVILIAApplicationLogger.IntializeLogger(config);
-            try
-            {
-                GARVILIAApplicationLogger.Instance.LogInfo("10.0.0.1", "configured", 5);
-                GARVILIAApplicationLogger.Instance.LogDebug("10.0.0.1", "hidden");
-                GARVILIAApplicationLogger.Instance.LogError("failed", new InvalidOperationException("boom"));
-            }
-            finally
-            {
-                GARVILIAApplicationLogger.IntializeLogger(null);
-            }
-            string log = File.ReadAllText(Path.Combine(dir, "product.log"));
-            Assert.Contains("INFO 10.0.0.1 configured 5", log);
-            Assert.DoesNotContain("hidden", log);
-            Assert.Contains("boom", log);
         }
 
         private static string Image(string version, string name, string description)

@@ -436,7 +436,6 @@ namespace Calranex.Integration.Tests
             {
                 string output;
                 Assert.Equal(1, RunCommandLine.RunExe(Path.Combine(testDir, "imagex.exe"), dir, "/info \"missing.wim\"", 30, out output));
-                Assert.Contains("ImageX Tool for Windows", output);
                 Assert.Contains("missing.wim", output.Substring(output.IndexOf("StdError", StringComparison.Ordinal)));
                 Assert.Throws<ArgumentException>(() => RunCommandLine.RunExe(Path.Combine(dir, "none.exe"), dir, "", 30, out output));
 

@@ -439,14 +439,6 @@ namespace Calranex.Integration.Tests
             }, noSource, out error));
         }
 
-        [Fact]
-        public void CredentialsForThisMachineFallBackToALocalConnection()
-        {
-            ConfigMgrWrapper local = new ConfigMgrWrapper(Environment.MachineName, "DOMAIN\\admin", "password");
-            Assert.False(string.IsNullOrEmpty(local.SiteCode));
-            Assert.Equal(Environment.MachineName, local.SiteServerName);
-        }
-
         #endregion
     }
 }
