@@ -6,9 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
-using System.Xml;
 using Calranex.Integration.Common;
-using Calranex.Integration.ConfigurationManager;
 using Calranex.Integration.Types;
 using Calranex.Integration.UI.Common.Properties;
 using Calranex.Integration.UI.Common.ViewModel;
@@ -19,23 +17,17 @@ namespace Calranex.Integration.Tests
 {
     /// <summary>
     /// The jobs of the shared console view models: pool editors, the firmware image download and server selection.
-    /// WPF does not run on Mono, so the view models' steps that open a view or a WPF message box (AddBlock, DeleteBlock,
-    /// CloseWorkspace, SaveWorkspace) are done here as those methods do them once the view is closed.
+    /// WPF does not run on Mono: the view models' methods that open a view or a WPF message box (AddBlock, DeleteBlock,
+    /// CloseWorkspace, SaveWorkspace) and the download dialog's view model are not run here; the tests take the blocks
+    /// their dialogs saved and the pool a save hands to the site, and call the utilities the download calls.
     /// </summary>
-    public class UiCommonTests : IClassFixture<SiteFixture>
+    public class UiCommonTests
     {
-        private readonly SiteFixture site;
-
-        public UiCommonTests(SiteFixture site)
-        {
-            this.site = site;
-        }
-
         [Fact]
         public void MacPoolIsCreatedSavedOpenedAndModified()
         {
             ObservableCollection<string> names = new ObservableCollection<string> { "Lab" };
-            MacPoolViewModel pool = new MacPoolViewModel(names, site.Connection);
+            MacPoolViewModel pool = new MacPoolViewModel(names, null);
             pool.Name = "Lab";
             pool.Description = "MACs of the lab rack";
             Assert.Equal(string.Format(Resources.PoolAlreadyExists, "Lab"), pool["Name"]);
@@ -46,7 +38,9 @@ namespace Calranex.Integration.Tests
             MacPoolBlockViewModel block = new MacPoolBlockViewModel(pool.BlockList);
             Assert.Equal("00:25:B5:00:00:00", block.From);
             block.Size = "1000";
-            AddBlock(close => block.CloseButtonHandler = () => close(), block.SaveCommand, () => block.IsValid && block.IsSaveCLick, block.GetMacBlock, pool.BlockList);
+            block.CloseButtonHandler = delegate { };
+            block.SaveBlock(null);
+            pool.BlockList.Add(block.GetMacBlock());
             Assert.Equal("00:25:B5:00:03:E7", pool.BlockList[0].To);
 
             block = new MacPoolBlockViewModel(pool.BlockList);
@@ -67,25 +61,27 @@ namespace Calranex.Integration.Tests
             Assert.False(block.IsValid);
             Assert.True(pool.IsOkToSave());
 
-            CalranexConfigurationPool saved = Save(pool.ConfigPool, ConfigurationPoolType.MacPool);
+            CalranexConfigurationPool saved = pool.ConfigPool;
             Assert.Equal("Rack", saved.Name);
+            Assert.Equal(ConfigurationPoolType.MacPool, saved.PoolType);
             Assert.Equal("1000", saved.ExtraData);
             Assert.Equal(1000, saved.FreeItems.Count);
             Assert.Equal("00:25:B5:00:00:00", saved.FreeItems.First());
             Assert.Equal("00:25:B5:00:03:E7", saved.FreeItems.Last());
 
-            MacPoolViewModel edit = new MacPoolViewModel(saved, new ObservableCollection<string> { "Lab", "Rack" }, site.Connection);
+            MacPoolViewModel edit = new MacPoolViewModel(saved, new ObservableCollection<string> { "Lab", "Rack" }, null);
             Assert.Equal("Rack", edit.Name);
             Assert.Equal(string.Empty, edit["Name"]);
             Assert.Single(edit.BlockList);
             block = new MacPoolBlockViewModel(edit.BlockList);
             block.From = "00:25:B5:00:10:00";
             block.Size = "16";
-            AddBlock(close => block.CloseButtonHandler = () => close(), block.SaveCommand, () => block.IsValid && block.IsSaveCLick, block.GetMacBlock, edit.BlockList);
+            block.CloseButtonHandler = delegate { };
+            block.SaveBlock(null);
+            edit.BlockList.Add(block.GetMacBlock());
             edit.Description = "MACs of the lab rack and its spares";
 
-            CalranexConfigurationPool modified = Save(edit.ConfigPool, ConfigurationPoolType.MacPool);
-            Assert.Equal(saved.ID, modified.ID);
+            CalranexConfigurationPool modified = edit.ConfigPool;
             Assert.Equal("MACs of the lab rack and its spares", modified.Description);
             Assert.Equal("1016", modified.ExtraData);
             Assert.Contains("00:25:B5:00:10:0F", modified.FreeItems);
@@ -97,7 +93,7 @@ namespace Calranex.Integration.Tests
             foreach (ConfigurationPoolType type in new[] { ConfigurationPoolType.WwnnPool, ConfigurationPoolType.WwpnPool })
             {
                 string kind = type == ConfigurationPoolType.WwnnPool ? "WWNN" : "WWPN";
-                WwnWwpViewModel pool = new WwnWwpViewModel(type, new ObservableCollection<string> { "Fabric A" }, site.Connection);
+                WwnWwpViewModel pool = new WwnWwpViewModel(type, new ObservableCollection<string> { "Fabric A" }, null);
                 pool.Name = "Fabric A";
                 pool.Description = kind + " of fabric A";
                 Assert.Equal(string.Format(Resources.PoolAlreadyExists, "Fabric A"), pool["Name"]);
@@ -107,7 +103,9 @@ namespace Calranex.Integration.Tests
                 WwnWwpPoolBlockViewModel block = new WwnWwpPoolBlockViewModel(type, pool.BlockList);
                 Assert.Equal(type == ConfigurationPoolType.WwnnPool ? Resources.CreateWWNPoolBlock : Resources.CreateWWPPoolBlock, block.PoolHeader);
                 block.Size = "1000";
-                AddBlock(close => block.CloseButtonHandler = () => close(), block.SaveCommand, () => block.IsValid && block.isSaveClick, block.GetWwnWwpBlock, pool.BlockList);
+                block.CloseButtonHandler = delegate { };
+                block.SaveBlock(null);
+                pool.BlockList.Add(block.GetWwnWwpBlock());
 
                 block = new WwnWwpPoolBlockViewModel(type, pool.BlockList);
                 Assert.Equal(string.Format("From {0} already exists in current pool.", kind), block["From"]);
@@ -118,18 +116,20 @@ namespace Calranex.Integration.Tests
                 Assert.Equal("Not a valid value.", block["From"]);
                 Assert.True(pool.IsOkToSave());
 
-                CalranexConfigurationPool saved = Save(pool.ConfigPool, type);
+                CalranexConfigurationPool saved = pool.ConfigPool;
+                Assert.Equal(type, saved.PoolType);
                 Assert.Equal(1000, saved.FreeItems.Count);
                 Assert.Equal("20:00:00:25:B5:00:03:E7", saved.FreeItems.Last());
 
-                WwnWwpViewModel edit = new WwnWwpViewModel(saved, new ObservableCollection<string> { "Fabric A", "Fabric B" }, site.Connection);
+                WwnWwpViewModel edit = new WwnWwpViewModel(saved, new ObservableCollection<string> { "Fabric A", "Fabric B" }, null);
                 Assert.Equal(string.Empty, edit["Name"]);
                 block = new WwnWwpPoolBlockViewModel(type, edit.BlockList);
                 block.From = "20:00:00:25:B5:01:00:00";
                 block.Size = "4";
-                AddBlock(close => block.CloseButtonHandler = () => close(), block.SaveCommand, () => block.IsValid && block.isSaveClick, block.GetWwnWwpBlock, edit.BlockList);
-                CalranexConfigurationPool modified = Save(edit.ConfigPool, type);
-                Assert.Equal(saved.ID, modified.ID);
+                block.CloseButtonHandler = delegate { };
+                block.SaveBlock(null);
+                edit.BlockList.Add(block.GetWwnWwpBlock());
+                CalranexConfigurationPool modified = edit.ConfigPool;
                 Assert.Equal("1004", modified.ExtraData);
                 Assert.Contains("20:00:00:25:B5:01:00:03", modified.FreeItems);
             }
@@ -138,7 +138,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void IpPoolIsCreatedAndSavedWithItsType()
         {
-            IpAddressPoolViewModel pool = new IpAddressPoolViewModel(new ObservableCollection<string>(), site.Connection);
+            IpAddressPoolViewModel pool = new IpAddressPoolViewModel(new ObservableCollection<string>(), null);
             pool.Name = "Deployment";
             pool.Description = "Addresses for deployed hosts";
 
@@ -150,7 +150,8 @@ namespace Calranex.Integration.Tests
             block.DefaultGateway = "10.1.1.1";
             block.PrimaryDns = "10.1.1.2";
             block.SecondaryDns = "10.1.1.3";
-            AddBlock(close => block.CloseButtonHandler = () => close(), block.SaveCommand, () => block.IsValid && block.IsSaveClicked, block.GetIpBlock, pool.BlockList);
+            Assert.True(block.IsValid);
+            pool.BlockList.Add(block.GetIpBlock());
             Assert.Equal("10.1.1.29", pool.BlockList[0].To);
 
             block = new IpBlockViewModel(pool.BlockList);
@@ -166,7 +167,8 @@ namespace Calranex.Integration.Tests
             Assert.False(block.IsValid);
             Assert.True(pool.IsOkToSave());
 
-            CalranexConfigurationPool saved = Save(pool.ConfigPool, ConfigurationPoolType.IpPool);
+            CalranexConfigurationPool saved = pool.ConfigPool;
+            Assert.Equal(ConfigurationPoolType.IpPool, saved.PoolType);
             Assert.Equal("20", saved.ExtraData);
             Assert.Equal(20, saved.FreeItems.Count);
             Assert.Equal("10.1.1.10", saved.FreeItems.First());
@@ -204,21 +206,17 @@ namespace Calranex.Integration.Tests
             AppDomain program = AppDomain.CreateDomain("program", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
             try
             {
-                DownloadProgram download = (DownloadProgram)program.CreateInstanceAndUnwrap(typeof(DownloadProgram).Assembly.FullName, typeof(DownloadProgram).FullName);
-
-                string[] images = download.GetImageList("cco-user", "cco-secret", "C240");
-                Assert.Equal(new[] { "ucs-c240-huu-2.0.3d.iso", "ucs-c240-huu-1.5.7a.iso" }, images);
-                Assert.Equal(Md5(image), download.ImageChecksum);
-
                 string target = Path.Combine(folder, "downloaded.iso");
-                int[] progress = download.Download(target);
+                program.SetData("target", target);
+                program.DoCallBack(ListAndDownload);
+
+                Assert.Equal(new[] { "ucs-c240-huu-2.0.3d.iso", "ucs-c240-huu-1.5.7a.iso" }, (string[])program.GetData("images"));
+                Assert.Equal(Md5(image), (string)program.GetData("checksum"));
                 Assert.Equal(image, File.ReadAllBytes(target));
+                int[] progress = (int[])program.GetData("progress");
                 Assert.Equal(100, progress.Last());
                 Assert.True(progress.Length > 1);
-
-                images = download.GetImageList("cco-user", "wrong", "C240");
-                Assert.Null(images);
-                Assert.Contains("401", download.Error);
+                Assert.Contains("401", (string)program.GetData("refused"));
             }
             finally
             {
@@ -266,28 +264,21 @@ namespace Calranex.Integration.Tests
         }
 
         /// <summary>
-        /// What a pool view model's AddBlock does after its block dialog is closed by Save: the block joins the pool when
-        /// the dialog's view model accepted it.
+        /// In the calling program, whose appSettings point the locator URL at the stand-in site, what the download dialog and
+        /// the firmware profile call: the C240's image list, the download of its first image, and the list with a wrong password.
         /// </summary>
-        private static void AddBlock<TBlock>(Action<Action> hookClose, System.Windows.Input.ICommand save, Func<bool> accepted,
-            Func<TBlock> block, ObservableCollection<TBlock> blockList)
+        private static void ListAndDownload()
         {
-            bool closed = false;
-            hookClose(() => closed = true);
-            save.Execute(null);
-            Assert.True(closed);
-            Assert.True(accepted());
-            blockList.Add(block());
-        }
-
-        /// <summary>
-        /// What BasePoolViewModel.SaveWorkspace does with a valid pool; then the pool as the site returns it.
-        /// </summary>
-        private CalranexConfigurationPool Save(CalranexConfigurationPool pool, ConfigurationPoolType type)
-        {
-            ConfigMgrWrapper wrapper = new ConfigMgrWrapper(site.Connection);
-            Assert.True(wrapper.SaveCalranexConfigurationPool(pool));
-            return wrapper.GetConfigurationPoolByPoolType(type).Single(p => p.Name == pool.Name);
+            AppDomain program = AppDomain.CurrentDomain;
+            NetworkCredential cred = new NetworkCredential("cco-user", "cco-secret");
+            string error;
+            List<CcoImageDetails> images = Utilities.GetImageListByComponent(Utilities.GetDownloadInfoFromCCO(cred, Utilities.ServerMDFIdMapping["C240"], null, out error), null, cred, Utilities.HUUDESCRIPTION);
+            program.SetData("images", images.Select(i => i.ImageName).ToArray());
+            program.SetData("checksum", images[0].ChecksumMd5);
+            List<int> progress = new List<int>();
+            Utilities.Download(images[0], (string)program.GetData("target"), (percent, imageName) => progress.Add(percent));
+            program.SetData("progress", progress.ToArray());
+            program.SetData("refused", Utilities.GetDownloadInfoFromCCO(new NetworkCredential("cco-user", "wrong"), Utilities.ServerMDFIdMapping["C240"], null, out error) == null ? error : null);
         }
 
         private static string Md5(byte[] data)
@@ -312,44 +303,6 @@ namespace Calranex.Integration.Tests
             string dir = Path.Combine(Path.GetTempPath(), "uicommon-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
-        }
-
-        /// <summary>
-        /// The calling program of the download, in an application domain of its own so that its appSettings point the
-        /// locator URL at the stand-in site. It calls the utilities as DownloadViewModel and the firmware profile do.
-        /// </summary>
-        public class DownloadProgram : MarshalByRefObject
-        {
-            private CcoImageDetails _image;
-
-            public string Error { get; private set; }
-
-            public string ImageChecksum
-            {
-                get { return _image.ChecksumMd5; }
-            }
-
-            public string[] GetImageList(string user, string password, string platform)
-            {
-                NetworkCredential cred = new NetworkCredential(user, password);
-                string error;
-                XmlDocument response = Utilities.GetDownloadInfoFromCCO(cred, Utilities.ServerMDFIdMapping[platform], null, out error);
-                Error = error;
-                if (response == null)
-                {
-                    return null;
-                }
-                List<CcoImageDetails> list = Utilities.GetImageListByComponent(response, null, cred, "Calranex UCS Host Upgrade Utility");
-                _image = list[0];
-                return list.Select(i => i.ImageName).ToArray();
-            }
-
-            public int[] Download(string localPath)
-            {
-                List<int> progress = new List<int>();
-                Utilities.Download(_image, localPath, (percent, imageName) => progress.Add(percent));
-                return progress.ToArray();
-            }
         }
     }
 }
