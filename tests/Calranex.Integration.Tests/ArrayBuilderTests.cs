@@ -525,43 +525,58 @@ namespace Calranex.Integration.Tests
         {
             Result result = new Result();
             Exception failure = null;
+            RunOnUiThread(() =>
+            {
+                using (ArrayBuilderDialog dialog = new ArrayBuilderDialog())
+                using (Session session = new Session(dialog))
+                {
+                    dialog.XmlConfigInfo = config ?? VendorFile();
+                    dialog.StringContent = rule;
+                    dialog.TextWasChanged = false;
+                    dialog.RaidProfileNameList = new List<string> { "Existing rule" };
+                    dialog.Shown += (sender, e) => dialog.BeginInvoke(new Action(() =>
+                    {
+                        try
+                        {
+                            script(session);
+                            session.CheckAnswered();
+                        }
+                        catch (Exception ex)
+                        {
+                            failure = ex;
+                            session.Close();
+                        }
+                    }));
+                    result.DialogResult = dialog.ShowDialog();
+                    if (failure != null)
+                    {
+                        throw new Exception("Array Builder session failed", failure);
+                    }
+                    session.CheckAnswered();
+                    if (result.DialogResult == DialogResult.OK)
+                    {
+                        result.Xml = dialog.StringContent;
+                        result.RuleName = dialog.RuleName;
+                        result.Version = dialog.Version;
+                    }
+                }
+            });
+            return result;
+        }
+
+        /// <summary>Runs the action on a UI thread of its own, as the console runs its dialogs; its failure fails the test.</summary>
+        internal static void RunOnUiThread(Action action)
+        {
+            Exception failure = null;
             Thread ui = new Thread(() =>
             {
                 try
                 {
-                    using (ArrayBuilderDialog dialog = new ArrayBuilderDialog())
-                    using (Session session = new Session(dialog))
-                    {
-                        dialog.XmlConfigInfo = config ?? VendorFile();
-                        dialog.StringContent = rule;
-                        dialog.TextWasChanged = false;
-                        dialog.RaidProfileNameList = new List<string> { "Existing rule" };
-                        dialog.Shown += (sender, e) => dialog.BeginInvoke(new Action(() =>
-                        {
-                            try
-                            {
-                                script(session);
-                                session.CheckAnswered();
-                            }
-                            catch (Exception ex)
-                            {
-                                failure = ex;
-                                session.Close();
-                            }
-                        }));
-                        result.DialogResult = dialog.ShowDialog();
-                        session.CheckAnswered();
-                        if (result.DialogResult == DialogResult.OK)
-                        {
-                            result.Xml = dialog.StringContent;
-                            result.RuleName = dialog.RuleName;
-                            result.Version = dialog.Version;
-                        }
-                    }
+                    action();
                 }
                 catch (Exception ex)
                 {
-                    failure = failure ?? ex;
+                    failure = ex;
                 }
             });
             ui.IsBackground = true;
@@ -570,10 +585,8 @@ namespace Calranex.Integration.Tests
             Assert.True(ui.Join(TimeSpan.FromSeconds(120)), "the dialog did not close");
             if (failure != null)
             {
-                throw new Exception("Array Builder session failed", failure);
+                throw new Exception("UI thread failed", failure);
             }
-
-            return result;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Calranex.Integration.Common;
@@ -18,6 +17,7 @@ using Calranex.Integration.ProfilesManager.ViewModel.VIC;
 using Calranex.Integration.Types;
 using Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder;
 using Xunit;
+using static Calranex.Integration.Tests.ArrayBuilderTests;
 
 namespace Calranex.Integration.Tests
 {
@@ -592,30 +592,6 @@ namespace Calranex.Integration.Tests
         private static string Resource(string name)
         {
             return new ResourceManager("Calranex.Integration.ProfilesManager.Properties.Resources", typeof(ProfileManagerViewModel).Assembly).GetString(name);
-        }
-
-        private static void RunOnUiThread(Action action)
-        {
-            Exception failure = null;
-            Thread ui = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
-            });
-            ui.IsBackground = true;
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(TimeSpan.FromSeconds(120)), "the dialog did not close");
-            if (failure != null)
-            {
-                throw new Exception("UI thread failed", failure);
-            }
         }
 
         /// <summary>
