@@ -551,21 +551,7 @@ namespace Calranex.Integration.Tests
         /// <summary>A server discovered with its controller at the stand-in's address and port.</summary>
         private string ImportServer(Controller controller, string serial)
         {
-            Assert.True(site.Wrapper.ImportMachineEntry(new CalranexUCSServerInformation
-            {
-                SerialTag = serial,
-                SMBIOSGUID = Guid.NewGuid().ToString().ToUpperInvariant(),
-                MACAddresses = new List<string> { "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":01", "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":02" },
-                FormFactor = "Rack",
-                Model = "UCSC-C240-M3S",
-                Name = "host-" + serial,
-                UserName = "admin",
-                Password = "password",
-                IsSecure = true,
-                Port = controller.Port.ToString(),
-                GARVILIAInformation = new GARVILIAInterface { IPAddress = controller.Address, SubnetMask = "255.0.0.0", MACAddress = "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":01" }
-            }));
-            return site.Wrapper.GetResourceIDFromNetbiosName(serial);
+            return site.Import(serial, "UCSC-C240-M3S", controller.Address, controller.Port.ToString());
         }
 
         /// <summary>The default VIC profile with its adapter in slot 1 and a copy of it in slot 2.</summary>

@@ -15,7 +15,7 @@ namespace Calranex.Integration.Tests
     /// <summary>
     /// A stand-in site server of its own (store in a temp folder, DDM inbox under /&lt;server&gt;) with the product's classes installed.
     /// </summary>
-    public sealed class SiteFixture : IDisposable
+    public class SiteFixture : IDisposable
     {
         public SiteFixture()
         {
@@ -51,7 +51,24 @@ namespace Calranex.Integration.Tests
             return connection;
         }
 
-        public void Dispose()
+        /// <summary>
+        /// Imports a server into the site as discovery does, its controller at the given address and port with the
+        /// stand-in's credentials, and two MACs made of its serial unless others are given; returns its resource id.
+        /// </summary>
+        public string Import(string serial, string model, string ip, string port = "443", params string[] macs)
+        {
+            string mac = "00:25:B5:" + serial.Substring(serial.Length - 2) + ":00:0";
+            macs = macs.Length > 0 ? macs : new[] { mac + "1", mac + "2" };
+            Assert.True(Wrapper.ImportMachineEntry(new CalranexUCSServerInformation
+            {
+                SerialTag = serial, SMBIOSGUID = Guid.NewGuid().ToString().ToUpperInvariant(), MACAddresses = macs.ToList(), FormFactor = "Rack",
+                Model = model, Name = "host-" + serial, UserName = "admin", Password = "password", IsSecure = true, Port = port,
+                GARVILIAInformation = new GARVILIAInterface { IPAddress = ip, SubnetMask = "255.255.255.0", MACAddress = macs[0] }
+            }));
+            return Wrapper.GetResourceIDFromNetbiosName(serial);
+        }
+
+        public virtual void Dispose()
         {
             try
             {
@@ -76,30 +93,6 @@ namespace Calranex.Integration.Tests
             wrapper = site.Wrapper;
         }
 
-        private static CalranexUCSServerInformation ServerInfo(string serial, string model, string ip, params string[] macs)
-        {
-            return new CalranexUCSServerInformation
-            {
-                SerialTag = serial,
-                SMBIOSGUID = Guid.NewGuid().ToString().ToUpperInvariant(),
-                MACAddresses = macs.ToList(),
-                FormFactor = "Rack",
-                Model = model,
-                Name = "host-" + serial,
-                UserName = "admin",
-                Password = "secret-" + serial,
-                IsSecure = true,
-                Port = "443",
-                GARVILIAInformation = new GARVILIAInterface { IPAddress = ip, SubnetMask = "255.255.255.0", MACAddress = macs[0] }
-            };
-        }
-
-        private string Import(string serial, string model, string ip)
-        {
-            Assert.True(wrapper.ImportMachineEntry(ServerInfo(serial, model, ip, "00:25:B5:" + serial.Substring(serial.Length - 2) + ":00:01", "00:25:B5:" + serial.Substring(serial.Length - 2) + ":00:02")));
-            return wrapper.GetResourceIDFromNetbiosName(serial);
-        }
-
         private List<IResultObject> Query(string wql)
         {
             return site.Connection.QueryProcessor.ExecuteQuery(wql).Cast<IResultObject>().ToList();
@@ -110,14 +103,11 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void ImportingADiscoveredServerCreatesItsSystemImcRecordAndCollections()
         {
-            CalranexUCSServerInformation info = ServerInfo("FCH1001A1", "UCSC-C220-M3S", "127.0.0.21", "00:25:B5:01:00:01", "00:25:B5:01:00:02");
+            string resourceId = site.Import("FCH1001A1", "UCSC-C220-M3S", "127.0.0.21");
 
-            Assert.True(wrapper.ImportMachineEntry(info));
-
-            string resourceId = wrapper.GetResourceIDFromNetbiosName("FCH1001A1");
             Assert.False(string.IsNullOrEmpty(resourceId));
             IResultObject system = Query("Select * From SMS_R_System Where NetbiosName='FCH1001A1'").Single();
-            Assert.Equal(new[] { "00:25:B5:01:00:01", "00:25:B5:01:00:02" }, system["MACAddresses"].StringArrayValue);
+            Assert.Equal(new[] { "00:25:B5:A1:00:01", "00:25:B5:A1:00:02" }, system["MACAddresses"].StringArrayValue);
             Dictionary<string, string> imc = wrapper.GetGARVILIAPropertyList(resourceId);
             Assert.Equal("FCH1001A1", imc["SerialNumber"]);
             Assert.Equal("127.0.0.21", imc["IPAddress"]);
@@ -132,7 +122,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void AServerIsReadBackWithItsDecryptedCredentialsAndItsCollectionsAndModels()
         {
-            string resourceId = Import("FCH2002B2", "UCSC-C240-M4S", "127.0.0.22");
+            string resourceId = site.Import("FCH2002B2", "UCSC-C240-M4S", "127.0.0.22");
 
             CalranexUCSServer server = wrapper.GetSystemByResourceID(resourceId);
 
@@ -141,7 +131,7 @@ namespace Calranex.Integration.Tests
             Assert.Equal("127.0.0.22", server.IPAddress);
             Assert.Equal("UCSC-C240-M4S", server.Model);
             Assert.Equal("admin", server.Credentials.UserName);
-            Assert.Equal("secret-FCH2002B2", server.Credentials.Password);
+            Assert.Equal("password", server.Credentials.Password);
             Assert.True(server.Credentials.IsSecure);
             Assert.Equal(443, server.Credentials.PortNumber);
             Assert.Equal("host-FCH2002B2", wrapper.GetSystemByResourceID(resourceId, "host-FCH2002B2").Name);
@@ -153,7 +143,7 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void MachineVariablesOfAServerAreRead()
         {
-            string resourceId = Import("FCH3003C3", "UCSC-C220-M4S", "127.0.0.23");
+            string resourceId = site.Import("FCH3003C3", "UCSC-C220-M4S", "127.0.0.23");
             // The administrator sets the machine's variables in the console
             IResultObject settings = site.Connection.CreateInstance("SMS_MachineSettings");
             settings["ResourceID"].IntegerValue = int.Parse(resourceId);
@@ -179,13 +169,13 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void TheImcRecordFollowsAnIpAddressChange()
         {
-            string resourceId = Import("FCH4004D4", "UCSC-C220-M3S", "127.0.0.24");
+            string resourceId = site.Import("FCH4004D4", "UCSC-C220-M3S", "127.0.0.24");
 
             Assert.True(wrapper.UpdateGarviliaIpAddress("127.0.0.124", "255.255.0.0", resourceId));
 
             CalranexUCSServer server = wrapper.GetSystemByResourceID(resourceId);
             Assert.Equal("127.0.0.124", server.IPAddress);
-            Assert.Equal("secret-FCH4004D4", server.Credentials.Password);
+            Assert.Equal("password", server.Credentials.Password);
             Assert.Equal("255.255.0.0", wrapper.GetGARVILIAPropertyList(resourceId)["IPSubnets"]);
             Assert.Single(Query("Select * From SMS_R_GARVILIA Where SerialNumber = 'FCH4004D4'"));
         }
@@ -386,13 +376,13 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void TheUtilityContextGivesTheServerOfTheSelectedResourceOnTheCurrentConnection()
         {
-            string resourceId = Import("FCH5005E5", "UCSC-C220-M4S", "127.0.0.25");
+            string resourceId = site.Import("FCH5005E5", "UCSC-C220-M4S", "127.0.0.25");
             ExecutionContextData context = ExecutionContextData.Instance;
 
             context.SetConnectionManager(site.Connection);
             context.ResourceID = resourceId;
             Assert.Equal("FCH5005E5", context.Server.SerialTag);
-            Assert.Equal("secret-FCH5005E5", context.Server.Credentials.Password);
+            Assert.Equal("password", context.Server.Credentials.Password);
 
             // Another site server does not know the resource
             context.SetConnectionManager(site.Connect(site.ServerName + "-other"));
@@ -406,13 +396,12 @@ namespace Calranex.Integration.Tests
         [Fact]
         public void ReImportingAServerKeepsOneImcRecordAndAOneMacServerGetsOnlyItsSystem()
         {
-            string resourceId = Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.26");
-            Assert.Equal(resourceId, Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.36"));
+            string resourceId = site.Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.26");
+            Assert.Equal(resourceId, site.Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.36"));
             Assert.Single(Query("Select * From SMS_R_GARVILIA Where ServerID = '" + resourceId + "'"));
             Assert.Equal("127.0.0.36", wrapper.GetSystemByResourceID(resourceId).IPAddress);
 
-            Assert.True(wrapper.ImportMachineEntry(ServerInfo("FCH7007G7", "UCSC-C220-M4S", "127.0.0.27", "00:25:B5:77:00:01")));
-            Assert.Null(wrapper.GetSystemByResourceID(wrapper.GetResourceIDFromNetbiosName("FCH7007G7")));
+            Assert.Null(wrapper.GetSystemByResourceID(site.Import("FCH7007G7", "UCSC-C220-M4S", "127.0.0.27", "443", "00:25:B5:77:00:01")));
         }
 
         [Fact]

@@ -14,7 +14,6 @@ using Calranex.Integration.ConfigurationManager;
 using Calranex.Integration.TasksLibrary;
 using Calranex.Integration.Types;
 using Microsoft.ConfigurationManagement.ManagementProvider;
-using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 using Xunit;
 
 namespace Calranex.Integration.Tests
@@ -23,27 +22,13 @@ namespace Calranex.Integration.Tests
     /// The task service as it is run: its program, started with a configuration that names a stand-in site of its own,
     /// and a WCF client. The controllers are stand-ins on port 443 (the web calls carry no port).
     /// </summary>
-    public sealed class TaskServiceFixture : IDisposable
+    public sealed class TaskServiceFixture : SiteFixture
     {
         private readonly Process service;
         private readonly ChannelFactory<IImcTaskService> factory;
 
         public TaskServiceFixture()
         {
-            StoreDir = Path.Combine(Path.GetTempPath(), "calranex-tasks-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            Directory.CreateDirectory(StoreDir);
-            Environment.SetEnvironmentVariable("CONFIGMGR_STUB_DIR", StoreDir);
-            ServerName = Path.GetFileName(StoreDir);
-            Connection = new WqlConnectionManager(new SmsNamedValuesDictionary());
-            Connection.Connect(ServerName);
-            SiteCode = Connection.NamedValueDictionary["ConnectedSiteCode"].ToString();
-            string mof = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MOF", "CalranexIntegration.mof"))
-                .Replace("REPLACESITECODE", SiteCode).Replace("\\\\\\\\.\\\\", "\\\\\\\\" + ServerName + "\\\\");
-            string mofPath = Path.Combine(StoreDir, "site.mof");
-            File.WriteAllText(mofPath, mof);
-            Assert.Equal(0, MofCompiler.Compile(mofPath, TextWriter.Null));
-            Wrapper = new ConfigMgrWrapper(Connection);
-
             // The service's configuration: a free port, this site server and a log of its own
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Calranex.Integration.TasksLibrary.exe");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -76,23 +61,13 @@ namespace Calranex.Integration.Tests
             Service = factory.CreateChannel();
         }
 
-        public string StoreDir { get; private set; }
-
-        public string ServerName { get; private set; }
-
-        public string SiteCode { get; private set; }
-
         public string Address { get; private set; }
 
         public string LogFile { get; private set; }
 
-        public WqlConnectionManager Connection { get; private set; }
-
-        public ConfigMgrWrapper Wrapper { get; private set; }
-
         public IImcTaskService Service { get; private set; }
 
-        public void Dispose()
+        public override void Dispose()
         {
             factory.Abort();
             if (!service.HasExited)
@@ -100,14 +75,7 @@ namespace Calranex.Integration.Tests
                 service.Kill();
                 service.WaitForExit(10000);
             }
-            try
-            {
-                Directory.Delete(StoreDir, true);
-                Directory.Delete("/" + ServerName, true);
-            }
-            catch (IOException)
-            {
-            }
+            base.Dispose();
         }
     }
 
@@ -128,15 +96,7 @@ namespace Calranex.Integration.Tests
         /// <summary>Imports the server of a controller into the site, as discovery does; returns its resource id.</summary>
         private string Import(Controller controller, string serial)
         {
-            string mac = "00:25:B5:" + serial.Substring(serial.Length - 2) + ":00:";
-            CalranexUCSServerInformation info = new CalranexUCSServerInformation
-            {
-                SerialTag = serial, SMBIOSGUID = Guid.NewGuid().ToString().ToUpperInvariant(), MACAddresses = new List<string> { mac + "01", mac + "02" },
-                FormFactor = "Rack", Model = "UCSC-C240-M3S", Name = serial, UserName = "admin", Password = "password", IsSecure = true, Port = "443",
-                GARVILIAInformation = new GARVILIAInterface { IPAddress = controller.Address, SubnetMask = "255.255.255.0", MACAddress = mac + "01" }
-            };
-            Assert.True(wrapper.ImportMachineEntry(info));
-            return wrapper.GetResourceIDFromNetbiosName(serial);
+            return site.Import(serial, "UCSC-C240-M3S", controller.Address);
         }
 
         /// <summary>Queues a configuration task for a server in the site, as the console does.</summary>
