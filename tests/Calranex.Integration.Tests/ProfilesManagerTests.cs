@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
-using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 using Calranex.Integration.Common;
@@ -18,6 +17,7 @@ using Calranex.Integration.ProfilesManager.ViewModel.VIC;
 using Calranex.Integration.Types;
 using Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder;
 using Xunit;
+using static Calranex.Integration.Tests.ArrayBuilderTests;
 
 namespace Calranex.Integration.Tests
 {
@@ -551,21 +551,7 @@ namespace Calranex.Integration.Tests
         /// <summary>A server discovered with its controller at the stand-in's address and port.</summary>
         private string ImportServer(Controller controller, string serial)
         {
-            Assert.True(site.Wrapper.ImportMachineEntry(new CalranexUCSServerInformation
-            {
-                SerialTag = serial,
-                SMBIOSGUID = Guid.NewGuid().ToString().ToUpperInvariant(),
-                MACAddresses = new List<string> { "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":01", "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":02" },
-                FormFactor = "Rack",
-                Model = "UCSC-C240-M3S",
-                Name = "host-" + serial,
-                UserName = "admin",
-                Password = "password",
-                IsSecure = true,
-                Port = controller.Port.ToString(),
-                GARVILIAInformation = new GARVILIAInterface { IPAddress = controller.Address, SubnetMask = "255.0.0.0", MACAddress = "00:25:B5:31:" + serial.Substring(serial.Length - 2) + ":01" }
-            }));
-            return site.Wrapper.GetResourceIDFromNetbiosName(serial);
+            return site.Import(serial, "UCSC-C240-M3S", controller.Address, controller.Port.ToString());
         }
 
         /// <summary>The default VIC profile with its adapter in slot 1 and a copy of it in slot 2.</summary>
@@ -592,30 +578,6 @@ namespace Calranex.Integration.Tests
         private static string Resource(string name)
         {
             return new ResourceManager("Calranex.Integration.ProfilesManager.Properties.Resources", typeof(ProfileManagerViewModel).Assembly).GetString(name);
-        }
-
-        private static void RunOnUiThread(Action action)
-        {
-            Exception failure = null;
-            Thread ui = new Thread(() =>
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception ex)
-                {
-                    failure = ex;
-                }
-            });
-            ui.IsBackground = true;
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            Assert.True(ui.Join(TimeSpan.FromSeconds(120)), "the dialog did not close");
-            if (failure != null)
-            {
-                throw new Exception("UI thread failed", failure);
-            }
         }
 
         /// <summary>
