@@ -25,7 +25,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider
         object ObjectValue { get; set; }
         object[] ObjectArrayValue { get; set; }
         string[] StringArrayValue { get; set; }
-        int[] IntegerArrayValue { get; set; }
         bool IsArray { get; }
         PropertyDataType DataType { get; }
         Dictionary<string, string> PropertyList { get; }

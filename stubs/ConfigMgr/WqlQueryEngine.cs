@@ -239,7 +239,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         public virtual object ObjectValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual object[] ObjectArrayValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual string[] StringArrayValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
-        public virtual int[] IntegerArrayValue { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
         public virtual bool IsArray { get { return false; } }
         public virtual PropertyDataType DataType { get { return new PropertyDataType(ManagementClassPropertyDescription.TypeOfData.TypeUnknown, "Unknown"); } }
         public virtual Dictionary<string, string> PropertyList { get { throw new NotSupportedException(); } }
@@ -582,12 +581,6 @@ namespace Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine
         {
             get { return ArrayValue.Select(SiteValues.ToStringValue).ToArray(); }
             set { Store((value ?? new string[0]).Cast<object>().ToList(), SiteValueType.String, true); }
-        }
-
-        public override int[] IntegerArrayValue
-        {
-            get { return ArrayValue.Select(v => (int)SiteValues.ToLong(v)).ToArray(); }
-            set { Store((value ?? new int[0]).Select(v => (object)(long)v).ToList(), SiteValueType.Integer, true); }
         }
 
         public override bool IsArray

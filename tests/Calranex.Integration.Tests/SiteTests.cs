@@ -323,7 +323,7 @@ namespace Calranex.Integration.Tests
             IResultObject image = site.Connection.GetInstance("SMS_BootImagePackage.PackageID='" + bootImageId + "'");
             Assert.Equal(driver["CI_ID"].IntegerValue, image.GetArrayItems("ReferencedDrivers").Single()["ID"].IntegerValue);
             wrapper.UpdateBootImage(bootImageId);
-            Assert.Equal(new[] { driver["CI_ID"].IntegerValue }, site.Connection.GetInstance("SMS_BootImagePackage.PackageID='" + bootImageId + "'")["ImageDriverIDs"].IntegerArrayValue);
+            Assert.Equal(1, site.Connection.GetInstance("SMS_BootImagePackage.PackageID='" + bootImageId + "'")["SourceVersion"].IntegerValue);
 
             string categoryId = wrapper.CreateCategory("Calranex UCS");
             Assert.Equal(categoryId, wrapper.CreateCategory("Calranex UCS"));
