@@ -353,6 +353,7 @@ namespace Calranex.Integration.Tests
                 Assert.Equal("1", vd.GetAttribute("raidLevel"));
                 Assert.Equal("[1.2]", vd.GetAttribute("drives"));
                 Assert.Equal("VirtualDisk_0", vd.GetAttribute("name"));
+                Assert.Equal("100000 MB", vd.GetAttribute("size"));
                 Assert.Equal("Initialized", vd.GetAttribute("initialization"));
                 Assert.Equal("Unconfigured Good", Attribute(controller, "sys/rack-unit-1/board/storage-SAS-SLOT-HBA/pd-6", "pdStatus"));
             }

@@ -472,7 +472,7 @@ namespace Calranex.Integration.XMLAPIUtils
                 {
                     //Create Virtual drive.
                     var vdmaxSize = GetVDMaxSize(vd);
-                    var vdmaxSize_str = vdmaxSize.ToString();
+                    var vdmaxSize_str = string.IsNullOrEmpty(vd.Size) ? vdmaxSize.ToString() : vd.Size;
                     uri = string.Format("https://{0}/data?set=virtualDriveOperation(controller\\:{1},virtual-drive\\:-1,operation\\:create-drive,raid-level\\:{2},physical-drives\\:{3},name\\:{4},size\\:{5} MB,write-policy\\:{6})", CIMCIP, vd.PCISlot, vd.RAIDLevel, raidDrives, vd.VolumeName, vdmaxSize_str, vd.WritePolicy);
                 }
                 //Execute command.
