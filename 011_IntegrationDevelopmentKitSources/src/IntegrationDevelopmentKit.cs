@@ -156,7 +156,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         }
                     }
                 }
-                return null;
+                return instance;
             }
             catch (SmsQueryException e)
             {

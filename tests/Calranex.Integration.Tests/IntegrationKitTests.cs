@@ -315,6 +315,7 @@ namespace Calranex.Integration.Tests
                 List<string> before = fresh.Objects();
                 string help = File.ReadAllText(fresh.HelpFile);
                 fresh.Install("Install.xml");
+                fresh.Install("Install.xml");
                 Assert.NotEmpty(fresh.Objects());
 
                 fresh.Install("Uninstall.xml");
