@@ -235,6 +235,13 @@ namespace Calranex.Integration.Tests
             string mof = File.ReadAllText(Path.Combine(site.Root, "site", "Calranex", "Mof", "CalranexIntegration.mof"));
             Assert.Contains("site_CAL", mof);
             Assert.DoesNotContain("REPLACESITECODE", mof);
+
+            // a configuration with two MOF files compiles both
+            File.WriteAllText(Path.Combine(site.Root, "site", "Calranex", "Mof", "Second.mof"), @"#pragma namespace(""\\\\.\\root\\sms\\site_CAL"") class SMS_CalranexSecondMof { [key] string Name; };");
+            string mofEntry = "<ImportMofFile FileName=\"{0}\" Action=\"Create\"><Path IsRelative=\"true\" RelativeTo=\"ConfigMgrLocalInstallDir\">\\Calranex\\Mof</Path></ImportMofFile>";
+            File.WriteAllText(Path.Combine(site.Root, "TwoMofs.xml"), "<InstallConfiguration>" + string.Format(mofEntry, "CalranexIntegration.mof") + string.Format(mofEntry, "Second.mof") + "</InstallConfiguration>");
+            site.Install(Path.Combine(site.Root, "TwoMofs.xml"));
+            Assert.True(site.Connection.IsQueryValid("Select * From SMS_CalranexSecondMof"));
         }
 
         [Fact]

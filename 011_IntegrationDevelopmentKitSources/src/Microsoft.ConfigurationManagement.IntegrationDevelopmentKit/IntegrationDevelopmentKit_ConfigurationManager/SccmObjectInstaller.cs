@@ -515,7 +515,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                                     if (File.Exists(goodDir + fileInfo.Name))
                                     {
                                         WriteLog("MOF file successfully auto-compiled from " + mofDir + ".");
-                                        return InstallerReturnValue.Success;
+                                        continue;
                                     }
                                     if (File.Exists(badDir + fileInfo.Name))
                                     {
@@ -563,7 +563,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                                 return(InstallerReturnValue.Error);
                             }
                             WriteLog("Successfully compiled the MOF file");
-                            return InstallerReturnValue.Success;
+                            continue;
                         }
                     }
                     /* ----- REMOVE MOF -----------*/
