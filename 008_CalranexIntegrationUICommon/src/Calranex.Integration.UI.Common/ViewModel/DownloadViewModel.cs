@@ -407,11 +407,12 @@ namespace Calranex.Integration.UI.Common.ViewModel
                     System.Windows.Forms.MessageBox.Show(s, Resources.DownloadDetails, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
+                string componentName = ComponentName;
                 if (PlatformSelected.Contains("E1"))
                 {
-                    ComponentName = "Host Upgrade Utility for upgrading the E-series firmwares including GARVILIA, BIOS, LOM (Broadcom), LSI controller, PCI-e card.";
+                    componentName = "Host Upgrade Utility for upgrading the E-series firmwares including GARVILIA, BIOS, LOM (Broadcom), LSI controller, PCI-e card.";
                 }
-                DownloadList = Utilities.GetImageListByComponent(this.XmlResponse, Proxy, cred, ComponentName);
+                DownloadList = Utilities.GetImageListByComponent(this.XmlResponse, Proxy, cred, componentName);
                 CloseButtonHandler();
             }
             catch (Exception ex)
