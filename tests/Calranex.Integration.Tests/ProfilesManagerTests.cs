@@ -496,6 +496,8 @@ namespace Calranex.Integration.Tests
                 CalranexConfigurationProfile sample = manager.ConfigurationProfiles.Single(p => p.ProfileName != "Database RAID");
                 manager.SelectedProfile = sample;
                 manager.SelectedProfileIndex = manager.ConfigurationProfiles.IndexOf(sample);
+                List<string> changed = new List<string>();
+                sample.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
                 List<string> otherNames = null;
                 string shownRule = null;
@@ -526,6 +528,7 @@ namespace Calranex.Integration.Tests
 
                 Assert.Equal("Sample RAID 1 Configuration", shownRule);
                 Assert.Equal(new[] { "Database RAID" }, otherNames);
+                Assert.Contains("ProfileName", changed);
                 CalranexConfigurationProfile saved = site.Wrapper.GetCalranexConfigurationProfileList().Single(p => p.ProfileID == sample.ProfileID);
                 Assert.Equal("Web RAID 1", saved.ProfileName);
                 Assert.Equal("1.0", saved.ProfileVersion);

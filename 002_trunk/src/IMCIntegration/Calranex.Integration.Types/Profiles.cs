@@ -23,17 +23,45 @@ namespace Calranex.Integration.Types
     /// <summary>
     /// A configuration profile kept in the site.
     /// </summary>
-    public class CalranexConfigurationProfile
+    public class CalranexConfigurationProfile : NotifyPropertyChanged
     {
+        private string _profileName;
+        private ConfigurationProfileType _profileType;
+        private string _profileVersion;
+
         public string ProfileID { get; set; }
 
-        public string ProfileName { get; set; }
+        public string ProfileName
+        {
+            get { return _profileName; }
+            set
+            {
+                _profileName = value;
+                OnPropertyChanged("ProfileName");
+            }
+        }
 
         public string ProfileData { get; set; }
 
-        public ConfigurationProfileType ProfileType { get; set; }
+        public ConfigurationProfileType ProfileType
+        {
+            get { return _profileType; }
+            set
+            {
+                _profileType = value;
+                OnPropertyChanged("ProfileType");
+            }
+        }
 
-        public string ProfileVersion { get; set; }
+        public string ProfileVersion
+        {
+            get { return _profileVersion; }
+            set
+            {
+                _profileVersion = value;
+                OnPropertyChanged("ProfileVersion");
+            }
+        }
 
         public string ProfileExtraData { get; set; }
 
