@@ -186,7 +186,10 @@ namespace Calranex.Integration.Tests
 
                 // Moved up, disabled
                 bios.BootDevices = add.LstPrecisionBootDevices;
+                List<string> changed = new List<string>();
+                bios.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 bios.SelectedPrecisionBootDevice = bios.BootDevices.Single(d => d.Name == "SanBoot");
+                Assert.Contains("SelectedPrecisionBootDevice", changed);
                 bios.MoveUpCmd.Execute(null);
                 Assert.Equal("3", san.GetAttribute("order"));
                 Assert.Equal("4", Attr(precision, "lsbootVMedia", "order"));

@@ -3344,7 +3344,7 @@ public class BiosConfigurationViewModel : NotifyPropertyChanged, IDataErrorInfo
             {
                 _selectedPrecisionBootDevice = value;
                 EnableDisableMovingButtons();
-                OnPropertyChanged("SelectedBootDevice");
+                OnPropertyChanged("SelectedPrecisionBootDevice");
                 OnPropertyChanged("IsDeviceSelected");
             }
         }
