@@ -466,6 +466,8 @@ namespace Calranex.Integration.Tests
             object page = Activator.CreateInstance(pageType, true);
             Action<string, object> set = (name, value) => pageType.GetProperty(name).SetValue(page, value);
             Func<string, object> get = name => pageType.GetProperty(name).GetValue(page);
+            List<string> changed = new List<string>();
+            ((System.ComponentModel.INotifyPropertyChanged)page).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
             set("ComponentList", new List<UI.Common.ViewModel.CheckedListItem<DeviceComponent>>
             {
@@ -473,6 +475,7 @@ namespace Calranex.Integration.Tests
                 new UI.Common.ViewModel.CheckedListItem<DeviceComponent>(new DeviceComponent { Name = "GARVILIA", Version = "2.0(3d)" }, true)
             });
             Assert.Equal("2.0(3d)", get("HuuVersion"));
+            Assert.Contains("HuuVersion", changed);
             Assert.Equal("All", get("UpdateList"));
 
             System.ComponentModel.IDataErrorInfo errors = (System.ComponentModel.IDataErrorInfo)page;

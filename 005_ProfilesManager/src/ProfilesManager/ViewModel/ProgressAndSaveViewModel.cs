@@ -24,6 +24,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
 
         String _profileName = string.Empty;
         String _UpdateList = "All";
+        List<CheckedListItem<DeviceComponent>> _componentList;
 
         public String ProgressControlVisibility
         {
@@ -72,8 +73,13 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
 
         public List<CheckedListItem<DeviceComponent>> ComponentList
         {
-            get;
-            set;
+            get { return _componentList; }
+            set
+            {
+                _componentList = value;
+                OnPropertyChanged("ComponentList");
+                OnPropertyChanged("HuuVersion");
+            }
         }
 
         public String UpdateList
