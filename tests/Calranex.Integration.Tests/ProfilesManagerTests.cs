@@ -186,7 +186,10 @@ namespace Calranex.Integration.Tests
 
                 // Moved up, disabled
                 bios.BootDevices = add.LstPrecisionBootDevices;
+                List<string> changed = new List<string>();
+                bios.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 bios.SelectedPrecisionBootDevice = bios.BootDevices.Single(d => d.Name == "SanBoot");
+                Assert.Contains("SelectedPrecisionBootDevice", changed);
                 bios.MoveUpCmd.Execute(null);
                 Assert.Equal("3", san.GetAttribute("order"));
                 Assert.Equal("4", Attr(precision, "lsbootVMedia", "order"));
@@ -463,6 +466,8 @@ namespace Calranex.Integration.Tests
             object page = Activator.CreateInstance(pageType, true);
             Action<string, object> set = (name, value) => pageType.GetProperty(name).SetValue(page, value);
             Func<string, object> get = name => pageType.GetProperty(name).GetValue(page);
+            List<string> changed = new List<string>();
+            ((System.ComponentModel.INotifyPropertyChanged)page).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
             set("ComponentList", new List<UI.Common.ViewModel.CheckedListItem<DeviceComponent>>
             {
@@ -470,6 +475,7 @@ namespace Calranex.Integration.Tests
                 new UI.Common.ViewModel.CheckedListItem<DeviceComponent>(new DeviceComponent { Name = "GARVILIA", Version = "2.0(3d)" }, true)
             });
             Assert.Equal("2.0(3d)", get("HuuVersion"));
+            Assert.Contains("HuuVersion", changed);
             Assert.Equal("All", get("UpdateList"));
 
             System.ComponentModel.IDataErrorInfo errors = (System.ComponentModel.IDataErrorInfo)page;
@@ -496,6 +502,8 @@ namespace Calranex.Integration.Tests
                 CalranexConfigurationProfile sample = manager.ConfigurationProfiles.Single(p => p.ProfileName != "Database RAID");
                 manager.SelectedProfile = sample;
                 manager.SelectedProfileIndex = manager.ConfigurationProfiles.IndexOf(sample);
+                List<string> changed = new List<string>();
+                sample.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
                 List<string> otherNames = null;
                 string shownRule = null;
@@ -526,6 +534,7 @@ namespace Calranex.Integration.Tests
 
                 Assert.Equal("Sample RAID 1 Configuration", shownRule);
                 Assert.Equal(new[] { "Database RAID" }, otherNames);
+                Assert.Contains("ProfileName", changed);
                 CalranexConfigurationProfile saved = site.Wrapper.GetCalranexConfigurationProfileList().Single(p => p.ProfileID == sample.ProfileID);
                 Assert.Equal("Web RAID 1", saved.ProfileName);
                 Assert.Equal("1.0", saved.ProfileVersion);
