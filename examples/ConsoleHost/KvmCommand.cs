@@ -21,10 +21,9 @@ namespace Calranex.Integration.Examples.ConsoleHost
                 return 2;
             }
 
-            WqlConnectionManager connection = new WqlConnectionManager();
-            if (!connection.Connect(args[0]))
+            WqlConnectionManager connection = Program.Connect(args[0]);
+            if (connection == null)
             {
-                Console.Error.WriteLine("Unable to connect to the site server " + args[0]);
                 return 1;
             }
 

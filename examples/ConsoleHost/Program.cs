@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.ConfigurationManagement.ManagementProvider.WqlQueryEngine;
 
 namespace Calranex.Integration.Examples.ConsoleHost
 {
@@ -40,6 +41,21 @@ namespace Calranex.Integration.Examples.ConsoleHost
             }
 
             return command.Value(args.Skip(1).ToArray());
+        }
+
+        /// <summary>
+        /// Connects to the SMS provider of a site server as the console does; null, with the reason written, when it cannot.
+        /// </summary>
+        internal static WqlConnectionManager Connect(string siteServer)
+        {
+            WqlConnectionManager connection = new WqlConnectionManager();
+            if (!connection.Connect(siteServer))
+            {
+                Console.Error.WriteLine("Unable to connect to the site server " + siteServer);
+                return null;
+            }
+
+            return connection;
         }
         #endregion
     }
