@@ -4,10 +4,6 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
     {
         #region Windows Form Designer generated code
 
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
         private void InitializeComponent()
         {
             this.radioButtonExactSize = new System.Windows.Forms.RadioButton();
