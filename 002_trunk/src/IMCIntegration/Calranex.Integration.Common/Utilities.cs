@@ -206,7 +206,7 @@ namespace Calranex.Integration.Common
             {
                 if (uncAddress[0].Equals('\\'))
                 {
-                    if (uncAddress[1].Equals('\\'))
+                    if (uncAddress.Length > 1 && uncAddress[1].Equals('\\'))
                     {
                         uncAddress = uncAddress.Trim();
 
@@ -472,8 +472,8 @@ namespace Calranex.Integration.Common
                             {
                                 if (!string.IsNullOrEmpty(ValidateIPAddress(ipAddr)))
                                 {
-                                    unresolvedIPAddresses = null;
-                                    break;
+                                    validationResult = "CSV file contains invalid IP addresses. Select a valid CSV file";
+                                    return null;
                                 }
                                 else
                                 {
@@ -813,7 +813,7 @@ namespace Calranex.Integration.Common
                     outputThread.Start(process.StandardOutput);
                     errorThread.Start(process.StandardError);
                 }
-                bool isExited = process.WaitForExit(timeoutSeconds * 1000);
+                bool isExited = timeoutSeconds > 0 ? process.WaitForExit(timeoutSeconds * 1000) : process.WaitForExit(Timeout.Infinite);
                 if (isExited && !bWindowedMode)
                 {
                     outputThread.Join();
@@ -1241,7 +1241,7 @@ namespace Calranex.Integration.Common
                     {
                         entry.Extract(tempPath, ExtractExistingFileAction.OverwriteSilently);
 
-                        string driverInfoFile = Path.Combine(tempPath, DRIVERFILENAME);
+                        string driverInfoFile = Path.Combine(tempPath, entry.FileName);
 
                         if (File.Exists(driverInfoFile))
                         {
