@@ -243,6 +243,9 @@ namespace Calranex.Integration.Tests
             CalranexConfigurationPool afterReturn = wrapper.GetConfigurationPool(pool.ID);
             Assert.Equal(new[] { taken[0] }, afterReturn.UsedItems);
             Assert.Equal(new[] { taken[1], taken[2] }, afterReturn.FreeItems);
+            // an item marked used without being taken, as the IMC task marks the controller's new address, is free no more
+            Assert.True(wrapper.UpdateUsedItemsinPool(new List<string> { taken[1] }, new List<string>(), pool.ID));
+            Assert.Equal(new[] { taken[2] }, wrapper.GetConfigurationPool(pool.ID).FreeItems);
 
             Assert.True(wrapper.DeleteConfigurationPool(pool.ID));
             Assert.Null(wrapper.GetConfigurationPool(pool.ID));
@@ -394,14 +397,14 @@ namespace Calranex.Integration.Tests
         #region Rules and error paths
 
         [Fact]
-        public void ReImportingAServerKeepsOneImcRecordAndAOneMacServerGetsOnlyItsSystem()
+        public void ReImportingAServerKeepsOneImcRecordAndAOneMacServerGetsItsImcRecordToo()
         {
             string resourceId = site.Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.26");
             Assert.Equal(resourceId, site.Import("FCH6006F6", "UCSC-C220-M4S", "127.0.0.36"));
             Assert.Single(Query("Select * From SMS_R_GARVILIA Where ServerID = '" + resourceId + "'"));
             Assert.Equal("127.0.0.36", wrapper.GetSystemByResourceID(resourceId).IPAddress);
 
-            Assert.Null(wrapper.GetSystemByResourceID(site.Import("FCH7007G7", "UCSC-C220-M4S", "127.0.0.27", "443", "00:25:B5:77:00:01")));
+            Assert.Equal("127.0.0.27", wrapper.GetSystemByResourceID(site.Import("FCH7007G7", "UCSC-C220-M4S", "127.0.0.27", "443", "00:25:B5:77:00:01")).IPAddress);
         }
 
         [Fact]

@@ -50,7 +50,6 @@ namespace Calranex.Integration.ConfigurationManager
         private const int WBEM_E_LOCAL_CREDENTIALS = unchecked((int)0x80041064);
         private static object lockObj = new object();
         private static object getFreeItemsLock = new object();
-        private static object updateFreeItemsLock = new object();
         private static object updateTaskStatusLock = new object();
 
         private enum DriverImportStatusCode : long
@@ -220,9 +219,9 @@ namespace Calranex.Integration.ConfigurationManager
                     IResultObject outboundParams = wqlConnection.ExecuteMethod("SMS_Site", "ImportMachineEntry", inboundVariables);
                     string resourceID = outboundParams["ResourceId"].StringValue;
 
-                    if (serverInformation.MACAddresses.Count > 1)
+                    if (serverInformation.MACAddresses.Count > 0)
                     {
-                        string errorString = UpdateSystemMACAddressUsingDDR(serverInformation.SMBIOSGUID, serverInformation.SerialTag, serverInformation.MACAddresses.ToArray());
+                        string errorString = serverInformation.MACAddresses.Count > 1 ? UpdateSystemMACAddressUsingDDR(serverInformation.SMBIOSGUID, serverInformation.SerialTag, serverInformation.MACAddresses.ToArray()) : string.Empty;
                         // If no error has occured then only proceed with collection and GARVILIA class creation since these two are dependent on the DDR and might result in 
                         //duplicate class or corruption.
                         if (string.IsNullOrEmpty(errorString))
@@ -939,6 +938,8 @@ namespace Calranex.Integration.ConfigurationManager
             catch (Exception ex)
             {
                 GARVILIAApplicationLogger.Instance.LogError("Exception while Importing Driver", ex);
+                errorString = ex.Message;
+                desiredDriver = null;
             }
             return desiredDriver;
         }
@@ -2397,7 +2398,10 @@ namespace Calranex.Integration.ConfigurationManager
                     }
                     configPool.UsedItems.AddRange(freeIPs);
                     configPool.FreeItems.RemoveRange(0, itemsCount);
-                    SaveCalranexConfigurationPool(configPool);
+                    if (!SaveCalranexConfigurationPool(configPool))
+                    {
+                        resultList = null;
+                    }
                 }
             }
             catch (SmsException ex)
@@ -2423,7 +2427,7 @@ namespace Calranex.Integration.ConfigurationManager
             bool lockTaken = false;
             try
             {
-                Monitor.Enter(updateFreeItemsLock, ref lockTaken);
+                Monitor.Enter(getFreeItemsLock, ref lockTaken);
                 IResultObject configPoolObj = null;
                 configPoolObj = GetConfigurationPoolObject(pool.PoolId);
                 if (configPoolObj != null)
@@ -2437,7 +2441,7 @@ namespace Calranex.Integration.ConfigurationManager
                     string[] freeItems = configPoolObj["FreeItems"].StringArrayValue;
                     if (freeItems != null)
                     {
-                        configPoolObj["FreeItems"].StringArrayValue = freeItems.Union(pool.FreeItems).ToArray();
+                        configPoolObj["FreeItems"].StringArrayValue = freeItems.Union(pool.FreeItems).Except(pool.UsedItems).ToArray();
                     }
                     configPoolObj.Put();
                 }
@@ -2454,7 +2458,7 @@ namespace Calranex.Integration.ConfigurationManager
             {
                 if (lockTaken)
                 {
-                    Monitor.Exit(updateFreeItemsLock);
+                    Monitor.Exit(getFreeItemsLock);
                 }
             }
             return true;
