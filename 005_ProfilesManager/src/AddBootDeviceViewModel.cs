@@ -896,7 +896,11 @@ private void CloseWindow(object parameter)
                 if (currentorder >= newOrder)
                 {
                     node.Attributes["order"].Value = (currentorder + 1).ToString();
-                    LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault().Order = currentorder + 1;
+                    PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
+                    if (device != null)
+                    {
+                        device.Order = currentorder + 1;
+                    }
                 }
             }
         }
@@ -915,7 +919,11 @@ private void CloseWindow(object parameter)
                             if (currentorder >= newOrder && currentorder <= oldOrder)
                             {
                                 node.Attributes["order"].Value = (currentorder + 1).ToString();
-                                LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault().Order = currentorder + 1;
+                                PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
+                                if (device != null)
+                                {
+                                    device.Order = currentorder + 1;
+                                }
                             }
                         }
                         else
@@ -934,7 +942,11 @@ private void CloseWindow(object parameter)
                             if (currentorder <= newOrder && currentorder >= oldOrder)
                             {
                                 node.Attributes["order"].Value = (currentorder - 1).ToString();
-                                LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault().Order = currentorder - 1;
+                                PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
+                                if (device != null)
+                                {
+                                    device.Order = currentorder - 1;
+                                }
                             }
                         }
                         else
