@@ -223,6 +223,10 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             else
             {
                 NodeProperty = VicAdaptorNode.SelectSingleNode(string.Format("adaptorHostEthIf[@name='{0}']", this.VicName)).CloneNode(true);
+                if (ModelProperty.Equals("clone"))
+                {
+                    NodeProperty.Attributes["status"].Value = "created";
+                }
             }
 
             this.OnPropertyChanged("IsNameVisible");
