@@ -164,7 +164,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel
                     };
                 }
                 DownloadDialog dialog = new DownloadDialog(DownloadVM);
-                if (dialog.ShowDialog().HasValue)
+                if (dialog.ShowDialog() == true)
                 {
                     if (DownloadVM.DownloadList != null)
                     {

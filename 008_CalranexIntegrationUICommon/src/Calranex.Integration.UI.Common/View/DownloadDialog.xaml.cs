@@ -13,23 +13,31 @@ namespace Calranex.Integration.UI.Common
         private readonly DownloadViewModel _viewModel;
 
         /// <summary>
-        /// Creates the dialog over the given view model; the view model closes it once the list is fetched.
+        /// Creates the dialog over the given view model; the view model closes it, as accepted, once the list is fetched.
         /// </summary>
         public DownloadDialog(DownloadViewModel viewModel)
         {
             InitializeComponent();
             _viewModel = viewModel;
             DataContext = viewModel;
-            viewModel.CloseButtonHandler += Close;
+            viewModel.CloseButtonHandler += Accept;
             viewModel.PropertyChanged += ViewModel_PropertyChanged;
             Closed += (sender, e) =>
             {
-                viewModel.CloseButtonHandler -= Close;
+                viewModel.CloseButtonHandler -= Accept;
                 viewModel.PropertyChanged -= ViewModel_PropertyChanged;
             };
             PasswordBox.Password = viewModel.Password ?? string.Empty;
             ProxyPasswordBox.Password = viewModel.ProxyPassword ?? string.Empty;
             string error = viewModel["Password"] + viewModel["ProxyPassword"];
+        }
+
+        /// <summary>
+        /// The list is fetched: the dialog closes as accepted.
+        /// </summary>
+        private void Accept()
+        {
+            DialogResult = true;
         }
 
         /// <summary>
