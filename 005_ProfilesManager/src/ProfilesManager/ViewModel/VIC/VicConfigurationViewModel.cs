@@ -289,8 +289,15 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                             FipMode = node.SelectSingleNode("adaptorGenProfile") == null ? "disabled" : node.SelectSingleNode("adaptorGenProfile").Attributes["fipMode"].Value.ToString()
                         });
                     }
-                    selectedVicAdaptor = _lstvicadaptors[0];
-                    selectedVicAdaptorIdx = 0;
+                    VicAdaptorConfig keep = _selectedvic == null ? null : _lstvicadaptors.FirstOrDefault(x => x.UniqueID == _selectedvic.UniqueID);
+                    if (keep != null && SelectedVicAdaptorNode == ProfileXml.SelectSingleNode(string.Format("//adaptorUnit[@uniqueIndex='{0}']", keep.UniqueID)))
+                    {
+                        _selectedvic = keep;
+                        OnPropertyChanged("selectedVicAdaptor");
+                    }
+                    else
+                        selectedVicAdaptor = keep ?? _lstvicadaptors[0];
+                    selectedVicAdaptorIdx = _lstvicadaptors.IndexOf(_selectedvic);
                 }
 
                 return _lstvicadaptors;
@@ -530,7 +537,8 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                             vc.UplinkFailover = string.IsNullOrEmpty(GetVicAttributeValue("uplinkFailover", "adaptorHostEthIf/adaptorEthGenProfile", vNicName)) ? "N/A" : GetVicAttributeValue("uplinkFailover", "adaptorHostEthIf/adaptorEthGenProfile", vNicName);
                         }
                     }
-                    SelectedvNIC = _vnics[0];//first eth0
+                    if (SelectedvNIC == null || !_vnics.Contains(SelectedvNIC))
+                        SelectedvNIC = _vnics[0];//first eth0
                 }
                 else
                 {
