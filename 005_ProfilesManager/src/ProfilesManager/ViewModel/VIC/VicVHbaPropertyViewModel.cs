@@ -351,7 +351,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
                     {
                         Error = string.Format(Resources.CannotBeEmpty, PropertyName);
                     }
-                    else if (ModelProperty != "show" && VicAdaptorNode.SelectSingleNode(string.Format("adaptorHostFcIf[@name='{0}'] | adaptorHostEthIf[@name='{0}']", this.Name)) != null)
+                    else if (ModelProperty != "show" && IsNameUsed(this.Name))
                     {
                         Error = string.Format("{0} Already Exists", PropertyName);
                     }
@@ -417,6 +417,21 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             {
                 string owner = ((XmlAttribute)order).OwnerElement.ParentNode.Attributes["name"].Value;
                 if (order.Value == pciOrder && !(ModelProperty == "show" && owner == VHbaName))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Tells whether a vNIC or vHBA of the adapter has this name.
+        /// </summary>
+        private bool IsNameUsed(string name)
+        {
+            foreach (XmlNode node in VicAdaptorNode.SelectNodes("adaptorHostFcIf | adaptorHostEthIf"))
+            {
+                if (node.Attributes["name"] != null && node.Attributes["name"].Value == name)
                 {
                     return true;
                 }
