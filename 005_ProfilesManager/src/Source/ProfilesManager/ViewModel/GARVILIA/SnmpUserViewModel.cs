@@ -477,7 +477,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
 
         public void Cancel()
         {
-            GetCloneObject(this._selectedSnmpUser, this._oldSnmpUser);
+            GetCloneObject(this._oldSnmpUser, this._selectedSnmpUser);
         }
 
         private bool ConvertAuthTypeToBool(string authType)
