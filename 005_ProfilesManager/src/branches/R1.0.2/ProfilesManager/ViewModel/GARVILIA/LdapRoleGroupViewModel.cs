@@ -206,7 +206,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
         }
         public void Cancel()
         {
-            GetCloneObject(_selectedLdapRoleGroup, _oldLdapRoleGroup);
+            GetCloneObject(_oldLdapRoleGroup, _selectedLdapRoleGroup);
         }
         #endregion
 
