@@ -288,7 +288,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
         }
         public void Cancel()
         {
-            GetCloneObject(_selectedLocalUser, _oldLocalUser);
+            GetCloneObject(_oldLocalUser, _selectedLocalUser);
         }
         #endregion
 
