@@ -374,7 +374,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.GARVILIA
 
         public void Cancel()
         {
-            GetCloneObject(_selectedSnmpTrap, _oldSnmpTrap);
+            GetCloneObject(_oldSnmpTrap, _selectedSnmpTrap);
         }
         #endregion
         
