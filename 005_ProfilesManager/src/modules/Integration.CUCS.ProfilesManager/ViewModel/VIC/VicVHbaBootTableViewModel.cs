@@ -132,7 +132,12 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
             newbtNode.Attributes.Append(ProfileXml.CreateAttribute("bootLun"));
             newbtNode.Attributes.Append(ProfileXml.CreateAttribute("rn"));
             XmlNodeList tempNodes = _selectedVicAdaptorNode.SelectNodes(string.Format("adaptorHostFcIf[@name='{0}']//adaptorFcBootTable", _vicName));
-            newbtNode.Attributes["index"].Value = System.Convert.ToString(tempNodes.Count);
+            int newIndex = 0;
+            while (tempNodes.Cast<XmlNode>().Any(n => n.Attributes["index"] != null && n.Attributes["index"].Value == System.Convert.ToString(newIndex)))
+            {
+                newIndex++;
+            }
+            newbtNode.Attributes["index"].Value = System.Convert.ToString(newIndex);
             VicVHbaBootTableEntryViewModel customWindowVM = new VicVHbaBootTableEntryViewModel(ref newbtNode, "Add");
             VicVHbaBootTableEntryView entryDialog = new VicVHbaBootTableEntryView();
             entryDialog.DataContext = customWindowVM;
