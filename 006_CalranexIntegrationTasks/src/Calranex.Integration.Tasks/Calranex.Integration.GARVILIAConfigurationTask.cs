@@ -590,7 +590,7 @@ namespace Calranex.Integration.Tasks
                     trap.Port = snmpTrap.Port;
                 }
 
-                snmpTrap.Status = "removed";
+                trap.Status = "removed";
             }
             return trap;
         }
