@@ -184,8 +184,23 @@ namespace Calranex.Integration.Tasks
                                                         this.SetFailedStatus(Resources.FailedToApplyTheBIOSConfigurationSettingsF);
                                                     }
                                                 }
+                                                else
+                                                {
+                                                    GARVILIAApplicationLogger.Instance.LogError(HostName, "Failed to build the Precision Boot Order settings from profile.");
+                                                    isError = true;
+                                                }
+                                            }
+                                            else
+                                            {
+                                                GARVILIAApplicationLogger.Instance.LogError(HostName, "Error while deleting the existing Precision Boot Order devices.");
+                                                this.LogError(configMo);
                                             }
                                         }
+                                    }
+                                    else
+                                    {
+                                        GARVILIAApplicationLogger.Instance.LogError(HostName, "Failed to get the current Precision Boot Order settings. Details." + crc.ErrorDescr);
+                                        isError = true;
                                     }
                                 }
                                 else
