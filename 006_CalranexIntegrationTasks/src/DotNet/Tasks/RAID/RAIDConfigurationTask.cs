@@ -593,6 +593,8 @@ namespace Calranex.Integration.Tasks
                     GARVILIAApplicationLogger.Instance.LogInfo(HostName, "Controller ID = " + selectedControllerId);
                     GARVILIAApplicationLogger.Instance.LogInfo(HostName, "Total disks on the controller = " + iDiskCount);
 
+                    bruleMatched = false;
+
                     for (int iCount = 0; iCount < controllerRuleNodeList.Count; iCount++)
                     {
                         string sMatchType = GetNodeAttributeValue(controllerRuleNodeList[iCount], "ControllerMatch");
