@@ -278,7 +278,7 @@ namespace Calranex.Integration.Tasks
                 HuuFirmwareUpdateStatus huuUpdater = confResolveClassFirmwareUpgradeStatus.OutConfigs.GetChild<HuuFirmwareUpdateStatus>().FirstOrDefault();
                 if (huuUpdater != null && !huuUpdater.OverallStatus.ToLower().Contains("error") && huuUpdater.OverallStatus.ToLower().Contains("successful"))
                 {
-                    IEnumerable<HuuUpdateComponentStatus> child = ((UcsRBase)confResolveClassFirmwareUpgradeStatus).GetChild<HuuUpdateComponentStatus>();
+                    IEnumerable<HuuUpdateComponentStatus> child = huuUpdater.GetChild<HuuUpdateComponentStatus>();
                     bool flag = false;
                     foreach (HuuUpdateComponentStatus status2 in child)
                     {
@@ -318,7 +318,7 @@ namespace Calranex.Integration.Tasks
                     HuuFirmwareUpdateStatus huuUpdater = huuFirmwareUpdater.GetChild<HuuFirmwareUpdateStatus>().FirstOrDefault();
                     if (huuUpdater != null)
                     {
-                        if (!huuUpdater.OverallStatus.ToLower().Contains("error") || !huuUpdater.OverallStatus.ToLower().Equals("str"))
+                        if (!huuUpdater.OverallStatus.ToLower().Contains("error") && !huuUpdater.OverallStatus.ToLower().Equals("str"))
                         {
                             base.StatusMessage = huuUpdater.OverallStatus;
                         }
@@ -410,12 +410,12 @@ namespace Calranex.Integration.Tasks
                 else
                 {
                     GARVILIAApplicationLogger.Instance.LogError(this.HostName, "Getting status of FW update failed \nError Code: " + confResolveClassUpdateStatus.ErrorCode + "\nError Description: " + confResolveClassUpdateStatus.ErrorDescr);
-                    if (string.Compare(confResolveClassUpdateStatus.ErrorDescr, "Authorization required", true) == 0 || string.Compare(confResolveClassUpdateStatus.ErrorDescr, "Unable to connect to the remote server", true) == 0 || string.Compare(confResolveClassUpdateStatus.ErrorDescr, "The attribute 'cookie' is required but missing.", true) == 0 || !string.IsNullOrEmpty(this.sessionHandle.Cookie))
+                    if (string.Compare(confResolveClassUpdateStatus.ErrorDescr, "Authorization required", true) == 0 || string.Compare(confResolveClassUpdateStatus.ErrorDescr, "Unable to connect to the remote server", true) == 0 || string.Compare(confResolveClassUpdateStatus.ErrorDescr, "The attribute 'cookie' is required but missing.", true) == 0 || string.IsNullOrEmpty(this.sessionHandle.Cookie))
                     {
                         this.WaitTillGARVILIAReboot();
-                        if (this.sessionHandle != null)
+                        if (this.sessionHandle != null && !string.IsNullOrEmpty(this.sessionHandle.Cookie))
                         {
-                            this.GetFWUpdateStatus(out updateComplete);
+                            retryFWUpdateStatus = this.GetFWUpdateStatus(out updateComplete);
                         }
                     }
                     else
