@@ -728,6 +728,7 @@ namespace Calranex.Integration.Tasks
             }
             catch (Exception e)
             {
+                this.isError = true;
                 GARVILIAApplicationLogger.Instance.LogError(HostName, "Error while updating the Pool data to WMI " + e.Message);
                 GARVILIAApplicationLogger.Instance.LogError(HostName, e);
             }
@@ -875,7 +876,7 @@ namespace Calranex.Integration.Tasks
                         case "bootLun":
                             adaptorFcBootTable.BootLun = GetNumericValue(attribute.Value);
                             break;
-                        case "order":
+                        case "index":
                             adaptorFcBootTable.Index = GetNumericValue(attribute.Value);
                             break;
                         case "targetWwpn":

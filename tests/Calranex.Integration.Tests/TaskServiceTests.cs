@@ -361,7 +361,7 @@ namespace Calranex.Integration.Tests
                 Assert.Equal("00:25:B5:AA:10:02", Attribute(controller, adaptor + "host-eth-eth1", "mac"));
                 Assert.Equal(new[] { "20:00:00:25:B5:AA:20:01", "AUTO" }, new[] { "wwnn", "wwpn" }.Select(controller.Mo(adaptor + "host-fc-fc0").GetAttribute));
                 Assert.Equal("AUTO", Attribute(controller, adaptor + "host-fc-fc0/general", "mac"));
-                Assert.Equal("20:00:00:25:B5:AA:00:01", Attribute(controller, adaptor + "host-fc-fc0/fcboot-table-entry-0", "targetWwpn"));
+                Assert.Equal(new[] { "1", "20:00:00:25:B5:AA:00:01" }, new[] { "index", "targetWwpn" }.Select(controller.Mo(adaptor + "host-fc-fc0/fcboot-table-entry-1").GetAttribute));
 
                 // the pools of the site keep what the adapter took
                 CalranexConfigurationPool macs = wrapper.GetConfigurationPool(macPool.ID);
