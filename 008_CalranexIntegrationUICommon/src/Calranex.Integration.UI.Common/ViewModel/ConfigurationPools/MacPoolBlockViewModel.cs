@@ -181,7 +181,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                         {
                             if (size <= 0 || size > 1000)
                                 error = "Value out of range. Value must be between 1-1000.";
-                            if (itemAlreadyExistsinPool (Utilities.ConvertLongToMacWwnWwpValue (Utilities.ConvertMacWwnWwpValueToLong (From) + Convert.ToInt32 (Size) - 1, ConfigurationPoolType.MacPool)))
+                            if (rangeOverlapsPool (Utilities.ConvertMacWwnWwpValueToLong (From), Utilities.ConvertMacWwnWwpValueToLong (From) + size - 1))
                                 error = "Mac Addresses already exists in current pool.";
                         }
                     }
@@ -207,6 +207,16 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
             }
 
             return ret;
+        }
+
+        private bool rangeOverlapsPool (long start, long end)
+        {
+            foreach (CommonPoolBlock block in BlockList)
+            {
+                if (start <= Utilities.ConvertMacWwnWwpValueToLong (block.To) && end >= Utilities.ConvertMacWwnWwpValueToLong (block.From))
+                    return true;
+            }
+            return false;
         }
 
         private bool CanSaveProperties (object obj)
