@@ -178,7 +178,10 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                             error = "Value out of range. Value must be between 1-1000.";
                         }
 
-                        if (itemAlreadyExistsinPool(Utilities.ConvertLongToMacWwnWwpValue(Utilities.ConvertMacWwnWwpValueToLong(this.From) + Convert.ToInt32(Size) - 1, this._pooltype)))
+                        long rangeStart = Utilities.ConvertMacWwnWwpValueToLong(this.From);
+                        long rangeEnd = rangeStart + Convert.ToInt32(Size) - 1;
+                        if (itemAlreadyExistsinPool(Utilities.ConvertLongToMacWwnWwpValue(rangeEnd, this._pooltype))
+                            || this.BlockList.Any(pb => Utilities.ConvertMacWwnWwpValueToLong(pb.From) >= rangeStart && Utilities.ConvertMacWwnWwpValueToLong(pb.From) <= rangeEnd))
                         {
                             error = String.Format("{0} already exists in current pool.", _pooltype == ConfigurationPoolType.WwnnPool ? "WWNN" : "WWPN");
                         }
