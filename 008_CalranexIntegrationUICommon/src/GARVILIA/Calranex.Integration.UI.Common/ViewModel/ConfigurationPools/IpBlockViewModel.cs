@@ -307,7 +307,7 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
             if (BlockList.Count <= 0)
                 return false;
 
-            List<string> existingIpAddresses = new List<string>();
+            bool overlaps = false;
 
             uint startIp = 0, endIp = 0;
             if (!string.IsNullOrEmpty(from) && !string.IsNullOrEmpty(size))
@@ -318,15 +318,15 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
                 foreach (IpPoolBlock block in BlockList)
                 {
                     string[] split = block.From.Split('-');
-                    uint internalStartIp = Convert.ToUInt32(split[0].Split('.')[3]);
+                    uint internalStartIp = IpHelpers.ParseIp(split[0].Replace(" ", ""));
                     uint internalEndIp = internalStartIp + Convert.ToUInt32(block.Size) - 1;
-                    IpAddressRange ipR = new IpAddressRange(IpAddressType.V4, block.From + "-" + internalEndIp);
 
-                    existingIpAddresses.AddRange(ipR.Hosts.ToList<string>());
+                    if (startIp <= internalEndIp && internalStartIp <= endIp)
+                        overlaps = true;
                 }
             }
 
-            return (existingIpAddresses.Contains(from.Replace(" ","")) || existingIpAddresses.Contains(IpHelpers.ToIpString(endIp)));
+            return overlaps;
         }
 
 
