@@ -145,7 +145,6 @@ namespace Calranex.Integration.XMLAPIUtils
                     responseData.Load(reader);
                     reader.Close();
                     getResponse.Close();
-                    response.Close();
                     if (responseData != null)
                     {
                         GARVILIAApplicationLogger.Instance.LogInfo(CIMCIP, "Response from the command:", responseData.OuterXml);
@@ -235,8 +234,9 @@ namespace Calranex.Integration.XMLAPIUtils
                     lstcontrollerInformation.Add(newController);
                 }
             }
-            catch
+            catch (Exception exception)
             {
+                GARVILIAApplicationLogger.Instance.LogError(CIMCIP, "Exception in method", exception);
             }
             return lstcontrollerInformation;
         }
@@ -326,8 +326,9 @@ namespace Calranex.Integration.XMLAPIUtils
                     lstallDrivesInformation.Add(physicalDriveInformation);
                 }
             }
-            catch
+            catch (Exception exception)
             {
+                GARVILIAApplicationLogger.Instance.LogError(CIMCIP, "Exception in method", exception);
             }
             return lstallDrivesInformation;
         }
