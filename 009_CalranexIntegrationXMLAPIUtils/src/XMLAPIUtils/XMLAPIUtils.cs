@@ -1038,10 +1038,13 @@ namespace Calranex.Integration.XMLAPIUtils
 
                         var bios = doc.SelectSingleNode("//biosSettings");
 
-                        foreach (XmlNode node in bios.ChildNodes)
+                        if (bios != null)
                         {
-                            node.Attributes["dn"].Value = string.Format("{0}/{1}",
-                                bios.Attributes["dn"].Value, node.Attributes["rn"].Value);
+                            foreach (XmlNode node in bios.ChildNodes)
+                            {
+                                node.Attributes["dn"].Value = string.Format("{0}/{1}",
+                                    bios.Attributes["dn"].Value, node.Attributes["rn"].Value);
+                            }
                         }
 
                         var bootNode = doc.SelectSingleNode("//lsbootDef");
