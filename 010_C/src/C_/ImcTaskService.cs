@@ -14,11 +14,20 @@ namespace Calranex.Integration.TasksLibrary
     public class ImcTaskService : IImcTaskService
     {
         string _configMgrAdminUIPath;
+        private static readonly object _resolveLock = new object();
+        private static bool _resolveSubscribed;
 
         public ImcTaskService()
         {
             AppDomain currentDomain = AppDomain.CurrentDomain;
-            currentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+            lock (_resolveLock)
+            {
+                if (!_resolveSubscribed)
+                {
+                    currentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    _resolveSubscribed = true;
+                }
+            }
         }
 
         public TaskResponse StartTask(string TaskId)
