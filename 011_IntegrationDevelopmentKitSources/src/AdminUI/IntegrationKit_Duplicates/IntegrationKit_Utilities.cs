@@ -1332,7 +1332,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
         /// <returns>XSD format string</returns>
         public static string GetXsdDateTime(DateTime date)
         {
-            return date.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.CurrentCulture);
+            return date.ToString("yyyy-MM-ddTHH:mm:sszzz", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -1376,6 +1376,11 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     }
                 }
                 catch (System.Xml.XmlException e)
+                {
+                    LogException(LogFile, e);
+                    return false;
+                }
+                catch (System.Data.InvalidExpressionException e)
                 {
                     LogException(LogFile, e);
                     return false;
