@@ -54,6 +54,8 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             Process processToLaunch = new Process();
             string stdErr = string.Empty;
+            System.Text.StringBuilder outBuilder = new System.Text.StringBuilder();
+            System.Text.StringBuilder errBuilder = new System.Text.StringBuilder();
 
             try
             {
@@ -85,15 +87,27 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 if (!showProcessWindow)
                 {
-                    stdOutput += processToLaunch.StandardOutput.ReadToEnd();
-                    stdErr += processToLaunch.StandardError.ReadToEnd();
+                    processToLaunch.OutputDataReceived += (s, e) => { if (e.Data != null) lock (outBuilder) outBuilder.AppendLine(e.Data); };
+                    processToLaunch.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (errBuilder) errBuilder.AppendLine(e.Data); };
+                    processToLaunch.BeginOutputReadLine();
+                    processToLaunch.BeginErrorReadLine();
                 }
 
-                bool exited = processToLaunch.WaitForExit(timeoutSeconds * 1000);
+                bool exited = processToLaunch.WaitForExit(timeoutSeconds > 0 ? timeoutSeconds * 1000 : -1);
                 if (!exited || !processToLaunch.HasExited)
                 {
                     stdOutput += "\nRunExe: Program exceeded the extended timeout allowed. Killing the process.\n";
                     processToLaunch.Kill();
+                }
+                else if (!showProcessWindow)
+                {
+                    processToLaunch.WaitForExit();
+                }
+
+                if (!showProcessWindow)
+                {
+                    lock (outBuilder) stdOutput += outBuilder.ToString();
+                    lock (errBuilder) stdErr += errBuilder.ToString();
                 }
 
                 var exitCode = processToLaunch.ExitCode;
@@ -154,7 +168,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             try
             {
                 string commandInterpreter = Path.Combine(Environment.SystemDirectory, "cmd.exe");
-                return (RunExe(commandInterpreter, workingDirectory, "/c " + fileName + " " + argsLine, timeoutSeconds, out stdOutput));
+                return (RunExe(commandInterpreter, workingDirectory, "/c \"\"" + fileName + "\" " + argsLine + "\"", timeoutSeconds, out stdOutput));
             }
             catch (Exception)
             {

@@ -1,4 +1,4 @@
-// Stand-in for cmd.exe: "cmd /c file.bat args" runs a batch file line by line. It knows the commands a batch file of this
+// Stand-in for cmd.exe: "cmd /c file.bat args" (or "cmd /c ""file.bat" args"") runs a batch file line by line. It knows the commands a batch file of this
 // product's kind uses (@echo off, echo, rem, set, mkdir/md, copy, del, exit /b n, %1..%9, %name%); any other line runs
 // the program it names with the rest of the line as arguments. The exit code is that of the last command or of exit /b.
 using System;
@@ -18,6 +18,21 @@ namespace Cmd
             {
                 Console.Error.WriteLine("Usage: cmd /c file.bat [arguments]");
                 return 1;
+            }
+            // "cmd /c ""file" args"", the quoting of a path with spaces, arrives here as one argument: the file is its longest leading part that exists
+            if (args.Length == 2 && !File.Exists(Shared.LocalPath(args[1])))
+            {
+                string[] words = args[1].Split(' ');
+                for (int n = words.Length - 1; n > 0; n--)
+                {
+                    if (File.Exists(Shared.LocalPath(String.Join(" ", words, 0, n))))
+                    {
+                        var split = new List<string> { args[0], String.Join(" ", words, 0, n) };
+                        split.AddRange(new ArraySegment<string>(words, n, words.Length - n));
+                        args = split.ToArray();
+                        break;
+                    }
+                }
             }
             string batch = Shared.LocalPath(args[1]);
             if (!File.Exists(batch))
