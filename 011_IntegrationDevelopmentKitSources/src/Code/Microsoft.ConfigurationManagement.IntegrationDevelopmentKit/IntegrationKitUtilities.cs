@@ -41,12 +41,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
         /// <summary>
         /// The integration content item is supported on WinPE.
         /// </summary>
-        public const string SUPPORTED_OS_WINPE = "FullOS";
+        public const string SUPPORTED_OS_WINPE = "WinPE";
 
         /// <summary>
         /// The integration content item is supported on full OS.
         /// </summary>
-        public const string SUPPORTED_OS_FULL_OS = "WinPE";
+        public const string SUPPORTED_OS_FULL_OS = "FullOS";
 
         private static StreamWriter logFile = null;
         private static bool debugEnabled = false;
