@@ -433,12 +433,13 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             }
             else
             {
-                IResultObject parentFolder = GetFolderByName(connection, parentFolderName, objectType, null);
-                if (null == parentFolder)
+                int? compareParentID = GetROIntegerProperty(compareFolder, "ParentContainerNodeID");
+                if (!compareParentID.HasValue || compareParentID.Value == 0 ||
+                    string.Compare(GetConsoleFolderName(connection, compareParentID.Value), parentFolderName, StringComparison.CurrentCultureIgnoreCase) != 0)
                 {
                     return false;
                 }
-                parentFolderID = GetROIntegerProperty(parentFolder, "ContainerNodeID");
+                parentFolderID = compareParentID;
             }
 
             string compareFolderName = GetROStringProperty(compareFolder, "Name");
