@@ -280,7 +280,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     if (String.IsNullOrEmpty(driverCategoryDisplayName))
                     {
                         WriteLog("Category ID listed for the driver was found but could not extract the name. Skipping.");
-                        return InstallerReturnValue.Success;
+                        continue;
                     }
 
                 }
@@ -313,7 +313,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         WriteLog("Successfully deleted the category.");
                     }
                     
-                    return InstallerReturnValue.Success;
+                    continue;
                 }
                 else if (String.Compare(action, "Update", StringComparison.OrdinalIgnoreCase) == 0)
                 {
@@ -350,20 +350,20 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (packageInXML == null)
                 {
                     WriteLog("Driver Package Xml Name (ID) listed for the driver was not a named package in this XML. Skipping.");
-                    break;
+                    continue;
                 }
                 string packageDisplayName = IntegrationKitUtilities.GetXmlNodeValue(packageInXML, "./Name");
                 if (String.IsNullOrEmpty(packageDisplayName))
                 {
                     WriteLog("Unabl;e to determine display name of the driver package. Skipping.");
-                    break;
+                    continue;
                 }
 
                 IResultObject packageObject = IntegrationKitUtilities.GetPackageByName(Connection, packageDisplayName, IntegrationKitUtilities.PackageType.DriverPackage, null);
                 if (packageObject == null)
                 {
                     WriteLog("GetPackageByName returned null. Driver Package could not be found (not fatal). Skipping this package.");
-                    break;
+                    continue;
                 }
 
                 WriteLog("Driver Package was found.");
@@ -402,7 +402,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         WriteLog("Removed driver from package. ");
                     }
 
-                    return InstallerReturnValue.Success;
+                    continue;
                 }
                 else if (String.Compare(action, "Update", StringComparison.OrdinalIgnoreCase) == 0)
                 {
@@ -440,7 +440,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (String.IsNullOrEmpty(packageID))
                 {
                     WriteLog("ERROR: Package name in XML (BootImageID) was empty!");
-                    break;
+                    continue;
                 }
                 
                 XmlNode packageInXML = LookupObjectFromXmlLog(NodeType.BootImagePackage, packageID);
@@ -456,7 +456,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     if (String.IsNullOrEmpty(bootImagePackageDisplayName))
                     {
                         WriteLog("Unable to determine display name of the boot image package. Skipping.");
-                        break;
+                        continue;
                     }
                 }
                  
@@ -464,7 +464,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (packageObject == null)
                 {
                     WriteLog("GetPackageByName returned null. Boot Image Package could not be found (not fatal). Skipping this package.");
-                    break;
+                    continue;
                 }
 
                 WriteLog("Boot Image Package was found.\n");
@@ -506,7 +506,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         WriteLog("Removed driver from boot image package. ");
                     }
 
-                    return InstallerReturnValue.Success;
+                    continue;
                 }
                 else if (String.Compare(action, "Update", StringComparison.OrdinalIgnoreCase) == 0)
                 {
