@@ -26,7 +26,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 }
 
                 // format the string that gets printed to the log
-                message = string.Format(CultureInfo.CurrentCulture, DateTime.Now.ToString() + " :: " + message);
+                message = string.Format(CultureInfo.CurrentCulture, "{0} :: {1}", DateTime.Now.ToString(), message);
                 LogString.AppendLine(message);
                 SaveLogToFile(LOGFILENAME_Fullpath, message + "\n", FileMode.Append);
             }
@@ -54,7 +54,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 }
 
 
-                string newmessage = string.Format(CultureInfo.CurrentCulture, DateTime.Now.ToString() + " :: " + message + "\n");
+                string newmessage = string.Format(CultureInfo.CurrentCulture, "{0} :: {1}\n", DateTime.Now.ToString(), message);
 
                 LogString.AppendLine("================================================================================[ ERROR ]=================");
                 LogString.AppendLine(newmessage);
