@@ -186,6 +186,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 IResultObject rObj = ExecuteNullableQuery(connection, wql); 
 
+                if (null == rObj)
+                {
+                    LogLine(LogFile, "Category not found in master list\n", DebugEnabled);
+                    return 1;
+                }
+
                 ArrayList updatedIds = new ArrayList(driver["CategoryInstance_UniqueIDs"].StringArrayValue);
 
                 foreach (IResultObject category in rObj)
