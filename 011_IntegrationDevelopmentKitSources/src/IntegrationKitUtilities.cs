@@ -77,6 +77,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                                 string cellvalue = dataGrid.Rows[i].Cells[0].Value.ToString().Trim();
                                 if(cellvalue != null)
                                 {
+                                    if(String.Compare(cellvalue, varName.Trim(), StringComparison.Ordinal) == 0) return true;
                                     dataRow.Add(cellvalue);
                                 }
                                 else
@@ -385,7 +386,16 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     throw;
                 }
 
-                string theHash = Convert.ToBase64String(sha1.ComputeHash(fileStream));
+                string theHash;
+                try
+                {
+                    theHash = Convert.ToBase64String(sha1.ComputeHash(fileStream));
+                }
+                finally
+                {
+                    fileStream.Dispose();
+                    sha1.Dispose();
+                }
 
                 return theHash;
             }
