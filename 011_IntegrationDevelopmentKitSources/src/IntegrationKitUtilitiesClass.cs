@@ -95,9 +95,9 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     RetCode = RegEnumKeyEx(hKey, Index, SubKey, ref SubKeyLength, 0, Class, ref ClassLength, out LastWriteTime);
                     if (RetCode == ERROR_SUCCESS)
                     {
-                        // Success, only one subkey was found, add it
+                        // Success, the first subkey was found, add it
                         LogLine(LogFile, "GetRegistrySubKeys: RegEnumKeyEx return code is ERROR_SUCCESS (" + RetCode + ")", DebugEnabled);
-                        LogLine(LogFile, "GetRegistrySubKeys: Only one subkey found.", DebugEnabled);
+                        LogLine(LogFile, "GetRegistrySubKeys: First subkey found.", DebugEnabled);
                         if (SubKeyLength > 0)
                         {
                             KeyToAdd = SubKey.ToString();
@@ -111,49 +111,54 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         {
                             LogLine(LogFile, "GetRegistrySubKeys: ERROR - Subkey found but length returned was 0", DebugEnabled);
                         }
+
+                        // Query for the item at the next index
+                        SubKeyLength = 255;
+                        ClassLength = 260;
+                        Index++;
+                        RetCode = RegEnumKeyEx(hKey, Index, SubKey, ref SubKeyLength, 0, Class, ref ClassLength, out LastWriteTime);
                     }
-                    else
+
+                    // Loop through with inner function until end of subkeys
+                    while (RetCode == ERROR_SUCCESS || RetCode == ERROR_MORE_DATA)
                     {
-                        // More than one subkey, loop through with inner function until end of subkeys
-                        while (RetCode == ERROR_MORE_DATA)
+                        LogLine(LogFile, "GetRegistrySubKeys: RegEnumKeyEx return code is ERROR_SUCCESS or ERROR_MORE_DATA (" + RetCode + ")", DebugEnabled);
+                        LogLine(LogFile, "GetRegistrySubKeys: Current Index: " + Index, DebugEnabled);
+
+                        // Add the subkey to the list
+                        if (SubKeyLength > 0)
                         {
-                            LogLine(LogFile, "GetRegistrySubKeys: RegEnumKeyEx return code is ERROR_MORE_DATA (" + RetCode + ")", DebugEnabled);
-                            LogLine(LogFile, "GetRegistrySubKeys: Current Index: " + Index, DebugEnabled);
+                            KeyToAdd = SubKey.ToString();
+                            LogLine(LogFile, "GetRegistrySubKeys: Adding subkey to list : " + KeyToAdd, DebugEnabled);
+                            subkeys.Add(KeyToAdd);
 
-                            // Add the subkey to the list
-                            if (SubKeyLength > 0)
-                            {
-                                KeyToAdd = SubKey.ToString();
-                                LogLine(LogFile, "GetRegistrySubKeys: Adding subkey to list : " + KeyToAdd, DebugEnabled);
-                                subkeys.Add(KeyToAdd);
-
-                                // Debug
-                                LogLine(LogFile, "GetRegistrySubKeys: Subkeys list contains " + subkeys.Count + " values.", DebugEnabled);
-                            }
-                            else
-                            {
-                                LogLine(LogFile, "GetRegistrySubKeys: Subkey found but length returned was 0", DebugEnabled);
-                            }
-
-                            // Query for the item at the next index to see if once exists
-                            // Reset the subkeylength and increment the index
-                            SubKeyLength = 255;
-                            Index++;
-
-                            LogLine(LogFile, "GetRegistrySubKeys: Querying for additional subkeys", DebugEnabled);
-
-                            RetCode = RegEnumKeyEx(hKey, Index, SubKey, ref SubKeyLength, 0, Class, ref ClassLength, out LastWriteTime);
-                        }
-
-                        // Did it return the correct value? -- Report status
-                        if (RetCode == ERROR_NO_MORE_ITEMS)
-                        {
-                            LogLine(LogFile, "GetRegistrySubKeys: Return code was ERROR_NO_MORE_ITEMS (" + RetCode + ")", DebugEnabled);
+                            // Debug
+                            LogLine(LogFile, "GetRegistrySubKeys: Subkeys list contains " + subkeys.Count + " values.", DebugEnabled);
                         }
                         else
                         {
-                            LogLine(LogFile, "GetRegistrySubKeys: ERROR: Return code at end of loop = " + RetCode, DebugEnabled);
+                            LogLine(LogFile, "GetRegistrySubKeys: Subkey found but length returned was 0", DebugEnabled);
                         }
+
+                        // Query for the item at the next index to see if once exists
+                        // Reset the subkeylength and increment the index
+                        SubKeyLength = 255;
+                        ClassLength = 260;
+                        Index++;
+
+                        LogLine(LogFile, "GetRegistrySubKeys: Querying for additional subkeys", DebugEnabled);
+
+                        RetCode = RegEnumKeyEx(hKey, Index, SubKey, ref SubKeyLength, 0, Class, ref ClassLength, out LastWriteTime);
+                    }
+
+                    // Did it return the correct value? -- Report status
+                    if (RetCode == ERROR_NO_MORE_ITEMS)
+                    {
+                        LogLine(LogFile, "GetRegistrySubKeys: Return code was ERROR_NO_MORE_ITEMS (" + RetCode + ")", DebugEnabled);
+                    }
+                    else
+                    {
+                        LogLine(LogFile, "GetRegistrySubKeys: ERROR: Return code at end of loop = " + RetCode, DebugEnabled);
                     }
                     LogLine(LogFile, "GetRegistrySubKeys: Done reading subkeys", DebugEnabled);
 
