@@ -163,7 +163,10 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 }
 
                 logReturn = LogString.ToString();
-                SaveLogToFile(XMLLOGFILENAME, InstalledComponentsXml.OuterXml, FileMode.Create);
+                if (InstalledComponentsXml != null)
+                {
+                    SaveLogToFile(XMLLOGFILENAME, InstalledComponentsXml.OuterXml, FileMode.Create);
+                }
                 DumpSecondaryLog();
                 return retVal;
             }
@@ -185,7 +188,10 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 WriteLog ("================================================================================[ ERROR ]=================\n\n");
 
                 logReturn = LogString.ToString();
-                SaveLogToFile(XMLLOGFILENAME, InstalledComponentsXml.OuterXml, FileMode.Create);
+                if (InstalledComponentsXml != null)
+                {
+                    SaveLogToFile(XMLLOGFILENAME, InstalledComponentsXml.OuterXml, FileMode.Create);
+                }
                 DumpSecondaryLog();
                 return 3;
             }
