@@ -98,11 +98,13 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     if (String.IsNullOrEmpty(importSourceFile))
                     {
                         WriteLog("UpdateRegistryInWim: Invalid source file or error when parsing: " + importSourceFile);
+                        RunCommandLine.RunExe(regCommandLine, "", "unload \"" + hiveName + "\\hiv\"", 5000, out reg_output);
                         return InstallerReturnValue.Error;
                     }
                     if (!System.IO.File.Exists(importSourceFile))
                     {
                         WriteLog("UpdateRegistryInWim: Source file not found: " + importSourceFile);
+                        RunCommandLine.RunExe(regCommandLine, "", "unload \"" + hiveName + "\\hiv\"", 5000, out reg_output);
                         return InstallerReturnValue.Error;
                     }
 
@@ -116,6 +118,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     if (reg_return_val != 0)
                     {
                         WriteLog("UpdateRegistryInWim: An error occurred importing the registry file");
+                        RunCommandLine.RunExe(regCommandLine, "", "unload \"" + hiveName + "\\hiv\"", 5000, out reg_output);
                         return InstallerReturnValue.InvalidParameter;
                     }
 
