@@ -450,7 +450,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 parameters.Add("Architecture", architecture);
                 parameters.Add("ImageIndex", imageIndex);
-                parameters.Add("ExportImagePath", dirInfo.FullName);
+                parameters.Add("ExportImagePath", exportImagePath);
 
                 LogLine(IntegrationKitUtilities.LogFile, "Architecture:    " + architecture, IntegrationKitUtilities.DebugEnabled);
                 LogLine(IntegrationKitUtilities.LogFile, "ImageIndex:      " + imageIndex, IntegrationKitUtilities.DebugEnabled);
