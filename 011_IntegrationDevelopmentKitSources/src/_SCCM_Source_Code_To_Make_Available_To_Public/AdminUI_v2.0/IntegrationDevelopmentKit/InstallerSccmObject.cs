@@ -676,6 +676,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             }
 
             // refresh the image package in config mgr
+            objectInstanceID = IntegrationKitUtilities.GetROStringProperty(bootImagePkg, "PackageID");
             if (!string.IsNullOrEmpty(objectInstanceID))
             {
                 WriteLog("ProcessBootImageInjection: Refreshing the image package in ConfigMgr.");
