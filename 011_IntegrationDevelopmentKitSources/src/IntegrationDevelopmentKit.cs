@@ -139,7 +139,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         if (error == 183)
                         {
                             LogLine(LogFile, "Driver already exists...but could not retrieve the existing driver. Trying again to get a driver to return.", DebugEnabled);
-                            string query = "Select * From SMS_Driver Where DriverINFFile='" + FixWmiQueryString(name) + "'";
+                            string query = "Select * From SMS_Driver Where DriverINFFile='" + name.Replace("'", "''") + "'";
                             LogLine(LogFile, "Running query: " + query, DebugEnabled);
                             IResultObject result = ExecuteNullableQuery(connection, query);
                             if (result != null)
@@ -212,7 +212,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             try
             {
-                string searchText = "Select * From SMS_Driver Where DriverINFFile='" + FixWmiQueryString(fileName) + "'";
+                string searchText = "Select * From SMS_Driver Where DriverINFFile='" + fileName.Replace("'", "''") + "'";
                 LogLine(LogFile, "Running query: " + searchText, DebugEnabled);
                 IResultObject instance = null;
 
@@ -284,7 +284,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             try
             {
-                string searchText = "Select * From SMS_Driver Where DriverINFFile='" + FixWmiQueryString(sourceInf.Name) + "'";
+                string searchText = "Select * From SMS_Driver Where DriverINFFile='" + sourceInf.Name.Replace("'", "''") + "'";
                 LogLine(LogFile, "Running query: " + searchText, DebugEnabled);
                 IResultObject instance = null;
 
@@ -652,7 +652,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         "connection", Properties.Resources.Error_InvalidParameter);
                 }
                 string searchText = "SELECT * From SMS_CategoryInstance WHERE CategoryTypeName = 'DriverCategories' AND LocalizedCategoryInstanceName = '" +
-                                    FixWmiQueryString(categoryName) + "'";
+                                    categoryName.Replace("'", "''") + "'";
 
                 IResultObject result = ExecuteNullableQuery(connection, searchText);
                 if (result == null)

@@ -121,7 +121,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 LogLine(LogFile, "Now in AddDriverToCategory\n", DebugEnabled);
 
-                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + FixWmiQueryString(categoryName) + "'";
+                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + categoryName.Replace("'", "''") + "'";
                 IResultObject rObj = ExecuteNullableQuery(connection, wql);
 
                 result = null;
@@ -182,7 +182,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     throw new ArgumentException("driver", Resources.Error_InvalidParameter);
                 }
 
-                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + FixWmiQueryString(categoryName) + "'";
+                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + categoryName.Replace("'", "''") + "'";
 
                 IResultObject rObj = ExecuteNullableQuery(connection, wql); 
 

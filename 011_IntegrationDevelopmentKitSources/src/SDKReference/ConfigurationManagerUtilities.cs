@@ -744,7 +744,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             try
             {
-                query = "Select * from SMS_TaskSequencePackage where Name = '" + FixWmiQueryString(taskSequenceName) + "'";
+                query = "Select * from SMS_TaskSequencePackage where Name = '" + taskSequenceName.Replace("'", "''") + "'";
                 taskSequencePackages = ExecuteNullableQuery((WqlConnectionManager)connection, query);
             }
             catch (Exception err)

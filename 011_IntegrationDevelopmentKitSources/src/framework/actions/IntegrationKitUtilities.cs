@@ -39,7 +39,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 string properyName = string.Empty;
 
                 string originalItemName = itemName;
-                itemName = FixWmiQueryString(itemName);
+                itemName = itemName.Replace("'", "''");
 
                 switch (objectType)
                 {
@@ -232,6 +232,10 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     {
                         connection.Connect(serverName, userName, userPassword);
                     }
+                    else
+                    {
+                        connection.Connect(serverName);
+                    }
                 }
                 return connection;
             }
@@ -278,7 +282,9 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                     if (iCount > 0)
                     {
-                        return queryResult;
+                        IResultObject matchedResult = queryResult;
+                        queryResult = null;
+                        return matchedResult;
                     }
                     else
                     {
