@@ -97,8 +97,9 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder {
                 if (raidMinDiskQty > raidDiskQty) {
                     raidMinDiskQty -= raidDiskQty;
                     if (Utilities.IsControllerFixedDiskQty(controllerNode)) {
-                        if (!PopJbodDisk(arrayNode, raidMinDiskQty)) {
+                        if (Utilities.GetJbodDiskQty(variableNode) < raidMinDiskQty || !PopJbodDisk(arrayNode, raidMinDiskQty)) {
                             this.StatusMessage = Resources.ArrayBuilder_Error_DeleteDisks_NoMoreDisksEvenQty;
+                            return null;
                         }
                     }
 
@@ -222,8 +223,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder {
 
                 if (arrayNodes[index].Attributes["RaidLevel"].Value.Contains("None")) {
                     arrays.AppendChild(arrayNodes[index]);
-                    start = 65 + arrayNodes.Count - 1;
-                    arrayNodes[index].Attributes["Name"].Value = Convert.ToChar(start).ToString(CultureInfo.InvariantCulture);
+                    arrayNodes[index].Attributes["Name"].Value = Convert.ToChar(65 + arrayNodes.Count - 1).ToString(CultureInfo.InvariantCulture);
                 } else {
                     arrayNodes[index].Attributes["Name"].Value = Convert.ToChar(start).ToString(CultureInfo.InvariantCulture);
                     start += 1;
@@ -495,6 +495,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder {
                     }
                 }
             } else {
+                oemOptionsNode = this.GetOemOptionsNode("LogicalDriveOptions", null);
                 //// Get the OemOptions values for this drive, if they exist.
                 optionsValues = this.GetOemOptionsNode("LogicalDriveOptions", logicalDriveNode);
                 string size = IntegrationKitUtilities.GetXmlAttribute(logicalDriveNode, "Size");
@@ -529,7 +530,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder {
                         if (decimal.TryParse(size, out convertedSize) == true) {
                             // Account for pre-set size
                             if (totalPercent > 0) {
-                                lds.DrivePercentLimit = totalPercent + convertedSize;
+                                lds.DrivePercentLimit = 100 - totalPercent + convertedSize;
                             }
 
                             lds.DrivePercent = size;
