@@ -352,7 +352,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 					toolStripDisksNewHotSpare.Enabled = false;
 					menuStripDiskNewHotSpare.Enabled = false;
 				}
-				if ((Utilities.NodeType)node.Parent.Parent.Tag == Utilities.NodeType.Array)
+				if ((Utilities.NodeType)node.Parent.Tag == Utilities.NodeType.Array)
 				{
 					XmlNode arrayNode = Utilities.GetXmlNodeFromTree(treeNodeToXml, node, Utilities.NodeType.Array);
 					Utilities.ArgumentNotNull(arrayNode, "arrayNode");
