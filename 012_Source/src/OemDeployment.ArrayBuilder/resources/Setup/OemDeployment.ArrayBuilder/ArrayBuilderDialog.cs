@@ -693,6 +693,8 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     arraysNode.RemoveChild(arrayNode);
                 }
 
+                variableNode = ReorderArrayNamesInVariableCondition(variableNode);
+                LoadTreeView();
                 return;
             }
             else
