@@ -464,10 +464,10 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
 
             // If disks moved into or out of the target array and raid requires disk quanity that is even or disks specified in variable
             // or spans of equal length, update the quanity of disks in the target array
-            if (minDiskMoveof1 == 2 && fromArrayDisks.HasChildNodes)
+            if (minDiskMoveof1 >= 2 && fromArrayDisks.HasChildNodes)
             {
                 // if the from array has JBOD disks, check if it's valid/allowed to move an old disk into the array (node being removed)
-                if (Utilities.GetControllerMinimumDiskQty(controllerNode) > 0 && !PushJbodDisk(fromArray, 1))
+                if (Utilities.GetControllerMinimumDiskQty(controllerNode) > 0 && !PushJbodDisk(fromArray, minDiskMoveof1 - 1))
                 {
                     // if not valid to move disk into jbod, is it because the controller is fixed number of disks? If so, halt move
                     // if the fromArray has number of disks provided in Variable, which is same as minimum allowed, disallow the move
@@ -481,12 +481,15 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                         return;
                     }
                 }
-                fromArrayDisks.RemoveChild(fromArrayDisks.FirstChild);
+                for (int i = 1; i < minDiskMoveof1 && fromArrayDisks.HasChildNodes; i++)
+                {
+                    fromArrayDisks.RemoveChild(fromArrayDisks.FirstChild);
+                }
             }
-            if (minDiskMoveof2 == 2)
+            if (minDiskMoveof2 >= 2)
             {
                 // if the toArray has JBOD disks, see if something was moved there to replace the old disk 
-                if (Utilities.GetControllerMinimumDiskQty(controllerNode) > 0 && !PopJbodDisk(toArray, 1))
+                if (Utilities.GetControllerMinimumDiskQty(controllerNode) > 0 && !PopJbodDisk(toArray, minDiskMoveof2 - 1))
                 {
                     // if not valid to move disk into jbod, is it because the controller is fixed number of disks? If so, halt move
                     // otherwise, gracefully remove the disk
@@ -499,7 +502,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     }
                 }
 
-                AddDefaultDisk(toArray, Utilities.NodeType.Disk, 1);
+                AddDefaultDisk(toArray, Utilities.NodeType.Disk, minDiskMoveof2 - 1);
             }
 
             // if the fromArray has no disks, remove the logical drives
