@@ -121,7 +121,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
                 LogLine(LogFile, "Now in AddDriverToCategory\n", DebugEnabled);
 
-                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + FixWmiQueryString(categoryName) + "'";
+                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + categoryName.Replace("'", "''") + "'";
                 IResultObject rObj = ExecuteNullableQuery(connection, wql);
 
                 result = null;
@@ -182,9 +182,15 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     throw new ArgumentException("driver", Resources.Error_InvalidParameter);
                 }
 
-                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + FixWmiQueryString(categoryName) + "'";
+                string wql = "SELECT * From SMS_CategoryInstance WHERE LocalizedCategoryInstanceName = '" + categoryName.Replace("'", "''") + "'";
 
                 IResultObject rObj = ExecuteNullableQuery(connection, wql); 
+
+                if (null == rObj)
+                {
+                    LogLine(LogFile, "Category not found in master list\n", DebugEnabled);
+                    return 1;
+                }
 
                 ArrayList updatedIds = new ArrayList(driver["CategoryInstance_UniqueIDs"].StringArrayValue);
 
