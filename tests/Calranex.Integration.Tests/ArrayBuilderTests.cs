@@ -489,13 +489,13 @@ namespace Calranex.Integration.Tests
         private static XmlDocument VendorFile()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "005_ProfilesManager")))
+            while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Calranex.Integration.ProfilesManager")))
             {
                 dir = dir.Parent;
             }
 
             XmlDocument config = new XmlDocument();
-            config.Load(Path.Combine(dir.FullName, "005_ProfilesManager", "XmlStorage", "Extensions", "Calranex", "IMC", "Calranex.ArrayBuilderConfigFile.XML"));
+            config.Load(Path.Combine(dir.FullName, "src", "Calranex.Integration.ProfilesManager", "XmlStorage", "Extensions", "Calranex", "IMC", "Calranex.ArrayBuilderConfigFile.XML"));
             return config;
         }
 

@@ -603,11 +603,11 @@ namespace Calranex.Integration.Tests
             {
                 created = !Directory.Exists(root);
                 DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                while (!Directory.Exists(Path.Combine(dir.FullName, "005_ProfilesManager")))
+                while (!Directory.Exists(Path.Combine(dir.FullName, "src", "Calranex.Integration.ProfilesManager")))
                 {
                     dir = dir.Parent;
                 }
-                string source = Path.Combine(dir.FullName, "005_ProfilesManager", "XmlStorage", "Extensions", "Calranex", "IMC");
+                string source = Path.Combine(dir.FullName, "src", "Calranex.Integration.ProfilesManager", "XmlStorage", "Extensions", "Calranex", "IMC");
                 string target = Path.Combine(root, "Extensions", "Calranex", "IMC");
                 Directory.CreateDirectory(target);
                 foreach (string file in Directory.GetFiles(source))
