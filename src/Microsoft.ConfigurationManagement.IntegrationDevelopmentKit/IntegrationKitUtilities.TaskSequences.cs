@@ -55,12 +55,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (is64Bit)
                 {
                     LogLine(LogFile, "GetRegistrySubKeys: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983359;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY;
                 }
                 else
                 {
                     LogLine(LogFile, "GetRegistrySubKeys: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983615;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY;
                 }
 
                 // First open the registry key
@@ -223,12 +223,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (is64Bit)
                 {
                     LogLine(LogFile, "GetRegistryStringValue: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983359;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY;
                 }
                 else
                 {
                     LogLine(LogFile, "GetRegistryStringValue: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983615;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY;
                 }
 
                 // Open the registry key
@@ -310,12 +310,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 if (is64Bit)
                 {
                     LogLine(LogFile, "GetRegistryDwordValue: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983359;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_64KEY;
                 }
                 else
                 {
                     LogLine(LogFile, "GetRegistryDwordValue: Access type is RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY", DebugEnabled);
-                    accessType = (RegistryKeyAccess)983615;
+                    accessType = RegistryKeyAccess.AllAccess | RegistryKeyAccess.KEY_WOW64_32KEY;
                 }
 
                 // Open the registry key
