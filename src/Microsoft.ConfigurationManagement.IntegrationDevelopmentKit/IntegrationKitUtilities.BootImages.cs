@@ -186,7 +186,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 XmlDocument imagePropXml = new XmlDocument();
 
                 IResultObject bootImage = null;
-                bootImage = ((ConnectionManagerBase)connection).GetInstance("SMS_BootImagePackage.PackageID='" + imagePackageId + "'");
+                bootImage = connection.GetInstance("SMS_BootImagePackage.PackageID='" + imagePackageId + "'");
 
                 if (bootImage != null)
                 {
@@ -456,7 +456,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 LogLine(IntegrationKitUtilities.LogFile, "ImageIndex:      " + imageIndex, IntegrationKitUtilities.DebugEnabled);
                 LogLine(IntegrationKitUtilities.LogFile, "ExportImagePath: " + dirInfo.FullName, IntegrationKitUtilities.DebugEnabled);
 
-                IResultObject result = ((ConnectionManagerBase)connection).ExecuteMethod("SMS_BootImage", "ExportDefaultBootImage", parameters);
+                IResultObject result = connection.ExecuteMethod("SMS_BootImage", "ExportDefaultBootImage", parameters);
 
                 if (result == null)
                 {
@@ -508,7 +508,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
 
             try
             {
-                IResultObject imagePackage = ((ConnectionManagerBase)connection).GetInstance("SMS_BootImagePackage.PackageID='" + imagePackageId + "'");
+                IResultObject imagePackage = connection.GetInstance("SMS_BootImagePackage.PackageID='" + imagePackageId + "'");
 
                 imagePackage.AutoCommit = true;
                 imagePackage.Put();
@@ -572,7 +572,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                 {
                     try
                     {
-                        result = ((ConnectionManagerBase)connection).ExecuteMethod("SMS_Driver", "CreateFromINF", parameters);
+                        result = connection.ExecuteMethod("SMS_Driver", "CreateFromINF", parameters);
 
                         if (result == null)
                         {

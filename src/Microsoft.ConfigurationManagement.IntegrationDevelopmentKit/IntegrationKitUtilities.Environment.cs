@@ -379,7 +379,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                     string stringValue = string.Empty;
                     try
                     {
-                        switch ((ManagementClassPropertyDescription.TypeOfData)propertyDataTypeValue)
+                        switch (propertyDataTypeValue)
                         {
                             case ManagementClassPropertyDescription.TypeOfData.TypeString:
                                 stringValue = itemObject.Properties[propertyName].StringValue;

@@ -1528,12 +1528,12 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                                 if (line.IndexOf("=") > 0)
                                 {
                                     XmlElement key = doc.CreateElement("Key");
-                                    key.SetAttribute("Name", ((string)line.Substring(0, line.IndexOf("=")).Trim()));
-                                    line = (string)line.Substring(line.IndexOf("=") + 1);
+                                    key.SetAttribute("Name", line.Substring(0, line.IndexOf("=")).Trim());
+                                    line = line.Substring(line.IndexOf("=") + 1);
 
                                     if (line.IndexOf("PCI\\") > 0)  // Hopefully the only impacted section needing special treatment
                                     {
-                                        line = (string)line.Substring(line.IndexOf("PCI\\"));
+                                        line = line.Substring(line.IndexOf("PCI\\"));
                                     }
 
                                     key.SetAttribute("Value", RemoveQuotes(line));

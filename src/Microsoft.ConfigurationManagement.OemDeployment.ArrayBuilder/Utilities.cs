@@ -385,7 +385,7 @@ namespace Microsoft.ConfigurationManagement.OemDeployment.ArrayBuilder
                     }
                 }
 
-                returnNode = rootOemOptions as XmlNode;
+                returnNode = rootOemOptions;
                 if (returnNode != null && returnNode.HasChildNodes)
                 {
                     return returnNode;

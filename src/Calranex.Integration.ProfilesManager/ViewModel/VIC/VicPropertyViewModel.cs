@@ -93,7 +93,7 @@ namespace Calranex.Integration.ProfilesManager.ViewModel.VIC
 
             CoSRange();
             SaveCommand = new RelayCommand<Object>(SaveProperties, CanSaveProperties);
-            ResetCommand = new CustomCommand((System.Action)(() => ResetProperties()), true);
+            ResetCommand = new CustomCommand(() => ResetProperties(), true);
         }
 
         /// <summary>
