@@ -896,12 +896,20 @@ private void CloseWindow(object parameter)
                 if (currentorder >= newOrder)
                 {
                     node.Attributes["order"].Value = (currentorder + 1).ToString();
-                    PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
-                    if (device != null)
-                    {
-                        device.Order = currentorder + 1;
-                    }
+                    SetListedDeviceOrder(node.Attributes["name"].Value, currentorder + 1);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Gives the listed boot device of this name its new order, when the list holds it.
+        /// </summary>
+        private void SetListedDeviceOrder(string name, int order)
+        {
+            PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(name)).FirstOrDefault();
+            if (device != null)
+            {
+                device.Order = order;
             }
         }
 
@@ -919,11 +927,7 @@ private void CloseWindow(object parameter)
                             if (currentorder >= newOrder && currentorder <= oldOrder)
                             {
                                 node.Attributes["order"].Value = (currentorder + 1).ToString();
-                                PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
-                                if (device != null)
-                                {
-                                    device.Order = currentorder + 1;
-                                }
+                                SetListedDeviceOrder(node.Attributes["name"].Value, currentorder + 1);
                             }
                         }
                         else
@@ -942,11 +946,7 @@ private void CloseWindow(object parameter)
                             if (currentorder <= newOrder && currentorder >= oldOrder)
                             {
                                 node.Attributes["order"].Value = (currentorder - 1).ToString();
-                                PrecisionBootDeviceinfo device = LstPrecisionBootDevices.Where(g => g.Name.Equals(node.Attributes["name"].Value)).FirstOrDefault();
-                                if (device != null)
-                                {
-                                    device.Order = currentorder - 1;
-                                }
+                                SetListedDeviceOrder(node.Attributes["name"].Value, currentorder - 1);
                             }
                         }
                         else
