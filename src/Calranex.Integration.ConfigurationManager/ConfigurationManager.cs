@@ -219,25 +219,22 @@ namespace Calranex.Integration.ConfigurationManager
                     IResultObject outboundParams = wqlConnection.ExecuteMethod("SMS_Site", "ImportMachineEntry", inboundVariables);
                     string resourceID = outboundParams["ResourceId"].StringValue;
 
-                    if (serverInformation.MACAddresses.Count > 0)
+                    string errorString = serverInformation.MACAddresses.Count > 1 ? UpdateSystemMACAddressUsingDDR(serverInformation.SMBIOSGUID, serverInformation.SerialTag, serverInformation.MACAddresses.ToArray()) : string.Empty;
+                    // If no error has occured then only proceed with collection and GARVILIA class creation since these two are dependent on the DDR and might result in 
+                    //duplicate class or corruption.
+                    if (string.IsNullOrEmpty(errorString))
                     {
-                        string errorString = serverInformation.MACAddresses.Count > 1 ? UpdateSystemMACAddressUsingDDR(serverInformation.SMBIOSGUID, serverInformation.SerialTag, serverInformation.MACAddresses.ToArray()) : string.Empty;
-                        // If no error has occured then only proceed with collection and GARVILIA class creation since these two are dependent on the DDR and might result in 
-                        //duplicate class or corruption.
-                        if (string.IsNullOrEmpty(errorString))
-                        {
-                            GARVILIAApplicationLogger.Instance.LogInfo("Updated the MAC address successfully for the system", serverInformation.SerialTag);
-                            CreateCIMCDDR(serverInformation, resourceID);
-                            GARVILIAApplicationLogger.Instance.LogInfo("Created the GARVILIA DDR for the system", serverInformation.SerialTag);
+                        GARVILIAApplicationLogger.Instance.LogInfo("Updated the MAC address successfully for the system", serverInformation.SerialTag);
+                        CreateCIMCDDR(serverInformation, resourceID);
+                        GARVILIAApplicationLogger.Instance.LogInfo("Created the GARVILIA DDR for the system", serverInformation.SerialTag);
 
-                            //Once we are done, start creating SCCM collections
-                            //Dont Create COLLROOT COllection as they are not supported from Configuration Manager 2012
-                            CreateCalranexCollections(serverInformation);
-                        }
-                        else
-                        {
-                            result = false;
-                        }
+                        //Once we are done, start creating SCCM collections
+                        //Dont Create COLLROOT COllection as they are not supported from Configuration Manager 2012
+                        CreateCalranexCollections(serverInformation);
+                    }
+                    else
+                    {
+                        result = false;
                     }
                 }
                 catch (Exception ex)
