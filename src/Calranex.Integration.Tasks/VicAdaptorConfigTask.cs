@@ -121,7 +121,7 @@ namespace Calranex.Integration.Tasks
                                     }
                                     else
                                     {
-                                        if (isAutoApplied == false)
+                                        if (isAutoApplied == false && _profileXml.SelectSingleNode(string.Format("//adaptorUnit[@pciSlot='{0}']", "ANY")) != null)
                                         {
                                             GARVILIAApplicationLogger.Instance.LogInfo(HostName, "Applying VIC Adapter Settings(ANY) at PCI Slot : " + adaptor.PciSlot);
                                             adaptorNode = _profileXml.SelectSingleNode(string.Format("//adaptorUnit[@pciSlot='{0}']", "ANY"));
@@ -141,7 +141,7 @@ namespace Calranex.Integration.Tasks
                                         }
                                         else
                                         {
-                                            //To avoid the applying of (ANY) defined setting in the Second Iteration of for Loop. 
+                                            //To avoid the applying of (ANY) defined setting in the Second Iteration of for Loop, or when the profile defines none. 
                                             SetFailedStatus(string.Format("Error : Rule Matching fails for PCI Slot {0}. No Vic Adapter found for this PCI Slot in VIC Adapter Profile." , adaptor.PciSlot));
                                             GARVILIAApplicationLogger.Instance.LogError(HostName, string.Format("Error : Rule Matching fails for PCI Slot {0}. No Vic Adapter found for this PCI Slot in VIC Adapter Profile.", adaptor.PciSlot));
                                         }

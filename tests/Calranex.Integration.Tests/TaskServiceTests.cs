@@ -368,6 +368,12 @@ namespace Calranex.Integration.Tests
                 Assert.Equal(new[] { "00:25:B5:AA:10:01", "00:25:B5:AA:10:02" }, macs.UsedItems.OrderBy(x => x));
                 Assert.Equal(new[] { "00:25:B5:AA:10:03" }, macs.FreeItems);
                 Assert.Equal(new[] { "20:00:00:25:B5:AA:20:01" }, wrapper.GetConfigurationPool(wwnnPool.ID).UsedItems);
+
+                // an adapter in a slot the profile names neither by number nor as ANY fails its rule
+                XDocument otherSlot = XDocument.Parse(VicProfile(out macPool, out wwnnPool));
+                otherSlot.Descendants("adaptorUnit").Single().SetAttributeValue("pciSlot", "2");
+                Assert.Equal("Failed", Run(Queue(resourceId, "VIC Adapter Configuration", ConfigurationProfileType.VicAdapter, otherSlot.ToString())).TaskStatus);
+                Assert.Contains("Rule Matching fails for PCI Slot 1", File.ReadAllText(site.LogFile));
             }
         }
 
