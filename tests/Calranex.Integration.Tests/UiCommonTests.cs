@@ -175,6 +175,10 @@ namespace Calranex.Integration.Tests
             Assert.Equal("10.1.1.29", saved.FreeItems.Last());
             IpAddressPool data = Utilities.DeSerialize<IpAddressPool>(new StringReader(saved.PoolData));
             Assert.Equal("255.255.255.0", data.PoolBlocks.Single().SubnetMask);
+
+            // so does the common pool editor, made for a type or for none
+            Assert.Equal(ConfigurationPoolType.UuIdPool, new CommonPoolViewModel(ConfigurationPoolType.UuIdPool).ConfigPool.PoolType);
+            Assert.Equal("Spare", new CommonPoolViewModel { Name = "Spare" }.ConfigPool.Name);
         }
 
         [Fact]

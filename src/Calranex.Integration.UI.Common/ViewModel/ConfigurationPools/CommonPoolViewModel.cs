@@ -21,17 +21,18 @@ namespace Calranex.Integration.UI.Common.ViewModel.ConfigurationPools
         {
             // Initialize the Pool
             _pool = new CommonPool ();
+            _configPool = new CalranexConfigurationPool ();
             BlockList = new ObservableCollection<CommonPoolBlock> ();
 
         }
 
         public CommonPoolViewModel (ConfigurationPoolType poolType)
         {
-            ConfigPool.PoolType = poolType;
+            _configPool = new CalranexConfigurationPool ();
+            _configPool.PoolType = poolType;
             // Initialize the Pool
             _pool = new CommonPool ();
 
-            _configPool = new CalranexConfigurationPool ();
             BlockList = new ObservableCollection<CommonPoolBlock> ();
         }
 
