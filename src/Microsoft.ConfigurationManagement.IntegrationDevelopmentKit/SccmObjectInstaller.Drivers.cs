@@ -537,14 +537,13 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
         {
             XmlNode folderNode = IntegrationKitUtilities.GetXmlNode(packageNode, "./Folder");
 
-            string packageXmlName = string.Empty;
+            //get the package XML name from the package node
+            string packageXmlName = IntegrationKitUtilities.GetXmlAttribute(packageNode, "ID");
 
             //Is there a Folder defined? Create the folder (if needed) and move the program there
             //if no folder node defined, do nothing.
             if (folderNode != null)
             {
-                //get the package XML name from the package node
-                packageXmlName = IntegrationKitUtilities.GetXmlAttribute(packageNode, "ID");
                 //get the package installed instance ID from the resultObject
                 string packageInstanceID = IntegrationKitUtilities.GetObjectInstanceID(packageObject, itemType);
 
@@ -570,7 +569,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             else
             {
                 WriteLog("No folder was specified for this package. It will be placed in the root.");
-                WriteXmlLog(NodeType.Package, packageObject, packageXmlName);
+                WriteXmlLog((NodeType)Enum.Parse(typeof(NodeType), itemType.ToString()), packageObject, packageXmlName);
             }
 
             return InstallerReturnValue.Success;

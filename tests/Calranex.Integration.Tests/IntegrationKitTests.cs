@@ -273,6 +273,14 @@ namespace Calranex.Integration.Tests
             Assert.Equal("1.0", package["Version"].StringValue);
             Assert.True(Directory.Exists(package["PkgSourcePath"].StringValue.Replace('\\', '/')));
             Assert.Equal(Single("Select * From SMS_ObjectContainerNode Where Name = 'Calranex Tools'")["ContainerNodeID"].IntegerValue, FolderOf(package["PackageID"].StringValue));
+
+            // a package without a folder stays in the root and the kit's record holds it as a package
+            File.WriteAllText(Path.Combine(site.Root, "RootPackage.xml"), "<InstallConfiguration><Packages><SWDPackage ID=\"PackageRootTools\" Action=\"Create\"><Name>Calranex Root Tools</Name><Version>1.0</Version>" +
+                "<PkgSourcePath IsRelative=\"true\" RelativeTo=\"ConfigMgrLocalInstallDir\">\\Calranex\\Tools</PkgSourcePath></SWDPackage></Packages></InstallConfiguration>");
+            site.Install(Path.Combine(site.Root, "RootPackage.xml"));
+            XmlDocument record = new XmlDocument();
+            record.Load(Path.Combine(site.Work, "_ComponentsInstalled.xml"));
+            Assert.NotNull(record.SelectSingleNode("//Package[@ID='PackageRootTools']"));
         }
 
         [Fact]
