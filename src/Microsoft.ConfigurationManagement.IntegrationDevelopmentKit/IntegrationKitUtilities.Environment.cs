@@ -124,7 +124,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             string ValueName,
             IntPtr Reserved,
             ref RegistryKeyType Type,
-            [Out] UInt32 Data,
+            ref UInt32 Data,
             ref int DataSize);
 
         [DllImport("advapi32.dll", SetLastError = true)]

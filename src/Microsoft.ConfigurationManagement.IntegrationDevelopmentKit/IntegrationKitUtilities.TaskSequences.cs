@@ -328,9 +328,9 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
                         LogLine(LogFile, "GetRegistryDwordValue: Querying for value of '" + valueName + "'", DebugEnabled);
 
                         UInt32 dword = 0;
-                        int dataAllocated = 1;
+                        int dataAllocated = sizeof(UInt32);
                         RegistryKeyType keyType = RegistryKeyType.String;
-                        RetCode = RegQueryDwordValueEx(hKey, valueName, IntPtr.Zero, ref keyType, dword, ref dataAllocated);
+                        RetCode = RegQueryDwordValueEx(hKey, valueName, IntPtr.Zero, ref keyType, ref dword, ref dataAllocated);
 
                         if (RetCode != 0)
                         {
