@@ -862,7 +862,6 @@ namespace Calranex.Integration.Common
             try
             {
                 GARVILIAApplicationLogger.Instance.LogInfo("Getting the site code from the registry");
-                MessageBox.Show("Site code start");
                
                 RegistryKey rk = Registry.LocalMachine;
                 RegistryKey subKey = rk.OpenSubKey("SOFTWARE\\Microsoft\\SMS\\Identification");
@@ -873,12 +872,11 @@ namespace Calranex.Integration.Common
                 }
                 else
                 {
-                    MessageBox.Show("Site code registry is null");
+                    GARVILIAApplicationLogger.Instance.LogError(string.Empty, "Site code registry is null");
                 }
             }
             catch (Exception exc)
             {
-                MessageBox.Show("Site code" + exc.Message + exc.StackTrace);
                 GARVILIAApplicationLogger.Instance.LogError("Excpetion while getting the Site code value from registry", exc);
             }
             return retVal;
