@@ -146,7 +146,7 @@ namespace Calranex.Integration.InstallHelper
                 string instanceInfo =
                     string.Format(
                         "instance of SMS_Calranex_UCS_Credentials {{ Password = \"{0}\";ResourceID = 1;Username = \"{1}\"; }};",
-                        password, userName);
+                        password.Replace("\\", "\\\\").Replace("\"", "\\\""), userName.Replace("\\", "\\\\").Replace("\"", "\\\""));
                 File.WriteAllText(mofFileFullName, text + "\n" + instanceInfo);
             }
             catch (Exception e)
