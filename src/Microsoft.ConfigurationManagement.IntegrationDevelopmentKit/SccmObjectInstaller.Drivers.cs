@@ -569,7 +569,7 @@ namespace Microsoft.ConfigurationManagement.IntegrationDevelopmentKit
             else
             {
                 WriteLog("No folder was specified for this package. It will be placed in the root.");
-                WriteXmlLog((NodeType)Enum.Parse(typeof(NodeType), itemType.ToString()), packageObject, packageXmlName);
+                WriteXmlLog(IntegrationKitUtilities.StringToEnum<NodeType>(itemType.ToString()), packageObject, packageXmlName);
             }
 
             return InstallerReturnValue.Success;
